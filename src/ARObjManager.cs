@@ -409,7 +409,7 @@ public class ARObjManager : MonoBehaviour {
     /// m_ID, or -1. Open panels take touches first, then a click picks a part, then drags rotate
     /// the model.
     /// </summary>
-    public int ProcessTouches(Touch[] touches, ref int ClickID)
+    public int ProcessTouches(Touch[] touches, out int ClickID)
     {
         bool bClick = false;
         Vector3 ClickPosition = Vector3.zero;

@@ -160,7 +160,7 @@ public class ARObjScript : MonoBehaviour {
 			}
 			else
 			{
-				m_AniClass.PlayIdleAnim();
+				m_AniClass.PlayIdleAnim(-1);
 			}
 			if(m_InfoPanelClass!=null)
 			{
@@ -275,7 +275,7 @@ public class ARObjScript : MonoBehaviour {
 		}
 		else
 		{
-			m_AniClass.PlayIdleAnim();
+			m_AniClass.PlayIdleAnim(-1);
 		}
 	}
 	public void ReAttach(ARObjManager manager)

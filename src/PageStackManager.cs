@@ -125,6 +125,16 @@ public class PageStackManager : MonoBehaviour
         }
     }
 
+    public int PushPage(int ID)
+    {
+        return PushPage(ID, 0);
+    }
+
+    public int ReplacePage(int ID)
+    {
+        return ReplacePage(ID, 0);
+    }
+
     /// <summary>
     /// Returns -1 for an unknown ID, 0 while a fade is running, 1 on success. An initstat of 0
     /// fades the page in and blocks further changes until it ends; any other value shows it at

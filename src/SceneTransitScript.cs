@@ -155,6 +155,11 @@ public class SceneTransitScript : MonoBehaviour {
         }
     }
 
+    public void StartTransitToScene(int scenedest)
+    {
+        StartTransitToScene(scenedest, 0, 0, 0);
+    }
+
     /// <summary>
     /// Only start the transition to scene,But not finish it.
     /// </summary>

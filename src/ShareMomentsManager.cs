@@ -107,6 +107,12 @@ public class ShareMomentsManager : MonoBehaviour {
         m_shareCallback = shareCallback;
     }
 
+    public enum eScreenShareMode { EDITING = 1, SETTING_IMG = 2, SHARING = 3 }
+
+    public void SetMode(eScreenShareMode mode, Texture2D tex, string fpath) {
+        SetMode((int)mode, tex, fpath);
+    }
+
     public void SetMode(int mode, Texture2D tex, string fpath) {
         if (mode == 0) {
             m_logoCanvasGroup.alpha = 0;

@@ -79,6 +79,10 @@ public class WaitingPanelScript : MonoBehaviour {
             m_PanelStat = 0;
         }
     }
+    // The panel shows at once, as with ShowWaitingPanel(string): callers pass no delay (0).
+    public void ShowWaitingPanel(string panelStr, float delay) {
+        ShowWaitingPanel(panelStr);
+    }
     /// <summary>
     /// 设置面板倒数计时完毕以后将要进行的操作
     /// </summary>

@@ -834,6 +834,9 @@ namespace UserInfo
 	/// </summary>
 	public class UserInfoManager
 	{
+        // results of CheckPasswordFormat: -1 length not 6..32, -2 not only letters and digits
+        public const int PASSWORD_STATUS_BELOW_LIMIT = -1;
+        public const int PASSWORD_STATUS_OVER_LIMIT = -2;
 
         public UserInfoManager()
         {

@@ -271,6 +271,7 @@ namespace StartScene.Production
                         m_TaskList.Add(node);
                     }
                 }
+                m_PendingAddTask.Clear();
             }
         }
         #endregion Running Coroutine

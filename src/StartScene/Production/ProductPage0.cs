@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 using Vuforia;
 using StartScene.Menger;
-using Application.CustomComponent;
 using WebServices;
 
 namespace StartScene.Production

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 using Vuforia;
 using StartScene.Menger;
-using Application.CustomComponent;
 using WebServices;
 
 namespace StartScene.Production
@@ -309,7 +308,7 @@ namespace StartScene.Production
 			ProductPageIntent intent = new ProductPageIntent ();
 			intent.m_ActionID = 8;
 			intent.m_ProductID = node.ProductID;
-			m_ParentPageManager.PushPage (2, 0, intent);
+			if (m_ParentPageManager.PushPage (2, 0, intent) != 1) { m_ActivatePageStat = 0; yield break; }
 
 			yield return new WaitUntil (IsActivatePageReturn);
 
@@ -353,7 +352,7 @@ namespace StartScene.Production
 			ProductPageIntent intent = new ProductPageIntent ();
 			intent.m_ActionID = 16;
 			intent.m_ProductID = node.ProductID;
-            m_ParentPageManager.PushPage (5, 0, intent);
+            if (m_ParentPageManager.PushPage (5, 0, intent) != 1) { m_DeleteProductStat = 0; yield break; }
 
 			yield return new WaitUntil (IsDeleteConfirmPageReturn);
 

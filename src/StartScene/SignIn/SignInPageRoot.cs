@@ -13,6 +13,26 @@ namespace StartScene.SignIn
         private PageStackManager m_CurrentPageManager;
         private SigninPageIntent m_StartIntent;
 
+        // page ids of this root's sub-page stack
+        public enum SigninMessage
+        {
+            SIGNINPAGE = 0,
+            SIGNUP = 1,
+            CHANGEPASSWORD = 2,
+        }
+
+        // MessageTable ids of the forgotten-password page
+        public enum MessageList
+        {
+            WAITING = 0,
+            NOT_RESPONSE = -4,
+            FAILED = -1,
+            PASSWORD_OVER_LIMIT = 202,
+            PASSWORD_NOT_SAME = 204,
+            RESET_PASS_FAILED = 301,
+            RESET_PASS_SUCCESS = 404,
+        }
+
         #region inherited
 
         public override int GetPageID()

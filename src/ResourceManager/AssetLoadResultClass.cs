@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ResourceManager
+{
+    public class AssetLoadResultClass
+    {
+        public GameObject m_GameObj;
+    }
+}

@@ -1,0 +1,11 @@
+namespace ResourceManager
+{
+    public class ImageAssetLoadResult
+    {
+        public ImageAssetBundlePackageInfo m_ImgPak;
+
+        public ImageAssetLoadResult()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ResourceManager
+{
+    public enum ProductInfoType
+    {
+        product = 0,
+        category = 1
+    }
+}

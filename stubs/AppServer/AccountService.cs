@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using Newtonsoft.Json;
+
+namespace WebService
+{
+    /// <summary>
+    /// Accounts kept in a JSON file: sign up, sign in, reset and change password, change
+    /// nickname, and SMS codes (written to the console, returned to the app, which checks them).
+    /// Results: 1 done, 0 refused by a rule, -1 phone not known.
+    /// </summary>
+    public class AccountService
+    {
+        private string m_File;
+        private Dictionary<string, Account> m_Accounts;
+        private Random m_Random = new Random();
+
+        public AccountService(string file)
+        {
+            m_File = file;
+            if (File.Exists(m_File))
+                m_Accounts = JsonConvert.DeserializeObject<Dictionary<string, Account>>(File.ReadAllText(m_File));
+            if (m_Accounts == null)
+            {
+                m_Accounts = new Dictionary<string, Account>();
+                Save();
+            }
+        }
+
+        public void Register(AppServer server)
+        {
+            server.Methods["userSignup"] = UserSignup;
+            server.Methods["userSignin"] = UserSignin;
+            server.Methods["getSmsCode"] = GetSmsCode;
+            server.Methods["resetPass"] = ResetPass;
+            server.Methods["changeNickname"] = ChangeNickname;
+            server.Methods["changePass"] = ChangePass;
+        }
+
+        // null when the phone has no account
+        public Account GetAccount(string phone)
+        {
+            Account account;
+            m_Accounts.TryGetValue(phone ?? "", out account);
+            return account;
+        }
+
+        object UserSignup(NameValueCollection q)
+        {
+            string phone = q["phone"] ?? "";
+            if (phone == "")
+                return AppServer.Answer(-1, "");
+            if (GetAccount(phone) != null)
+                return AppServer.Answer(0, "");
+            Account account = new Account();
+            account.m_Nickname = q["nickname"] ?? "";
+            account.m_PasswordHash = Hash(phone, q["password"]);
+            m_Accounts[phone] = account;
+            Save();
+            return AppServer.Answer(1, account.m_Nickname);
+        }
+
+        object UserSignin(NameValueCollection q)
+        {
+            Account account = GetAccount(q["phone"]);
+            if (account == null)
+                return AppServer.Answer(-1, "");
+            if (account.m_PasswordHash != Hash(q["phone"], q["password"]))
+                return AppServer.Answer(0, "");
+            return AppServer.Answer(1, account.m_Nickname);
+        }
+
+        // existingUser=true (forgotten password) needs an account, false (sign up) needs none
+        object GetSmsCode(NameValueCollection q)
+        {
+            string phone = q["phone"] ?? "";
+            bool existing = string.Equals(q["existingUser"], "true", StringComparison.OrdinalIgnoreCase);
+            if (phone == "" || (existing && GetAccount(phone) == null))
+                return AppServer.Answer(-1, "");
+            if (!existing && GetAccount(phone) != null)
+                return AppServer.Answer(0, "");
+            string code = m_Random.Next(0, 1000000).ToString("D6");
+            Console.WriteLine("SMS to " + phone + ": " + code);
+            return AppServer.Answer(1, code);
+        }
+
+        object ResetPass(NameValueCollection q)
+        {
+            Account account = GetAccount(q["phone"]);
+            if (account == null)
+                return AppServer.Answer(-1, "");
+            account.m_PasswordHash = Hash(q["phone"], q["password"]);
+            Save();
+            return AppServer.Answer(1, "");
+        }
+
+        object ChangeNickname(NameValueCollection q)
+        {
+            Account account = GetAccount(q["phone"]);
+            if (account == null)
+                return AppServer.Answer(-1, "");
+            account.m_Nickname = q["nickname"] ?? "";
+            Save();
+            return AppServer.Answer(1, account.m_Nickname);
+        }
+
+        object ChangePass(NameValueCollection q)
+        {
+            Account account = GetAccount(q["phone"]);
+            if (account == null)
+                return AppServer.Answer(-1, "");
+            if (account.m_PasswordHash != Hash(q["phone"], q["oldPassword"]))
+                return AppServer.Answer(0, "");
+            account.m_PasswordHash = Hash(q["phone"], q["newPassword"]);
+            Save();
+            return AppServer.Answer(1, "");
+        }
+
+        // passwords are kept as salted SHA-256 only
+        static string Hash(string phone, string password)
+        {
+            byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(phone + ":" + (password ?? "")));
+            return Convert.ToHexString(hash);
+        }
+
+        void Save()
+        {
+            File.WriteAllText(m_File, JsonConvert.SerializeObject(m_Accounts, Formatting.Indented));
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The engine stand-in is one static state: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AliveWithAR.Tests
+{
+    public class StartSceneTests : IDisposable
+    {
+        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-start-" + Guid.NewGuid().ToString("N"));
+        readonly PlayerCommands m_Player = new PlayerCommands();
+
+        // A new data folder each test; the web helper points at a closed loopback port.
+        public StartSceneTests()
+        {
+            Scenes.Init(m_Data, "http://127.0.0.1:9/app_http_service.jspx?");
+            SceneManager.LoadScene(0);
+            EngineHost.Step();
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_Data, true);
+        }
+
+        [Fact]
+        public void NewUserStartShowsSpinnerThenWelcomeButtons()
+        {
+            Assert.Contains("StartCanvas/StartupWaitingPage [Page 11]", m_Player.Execute("show"));
+
+            m_Player.Execute("wait 5");
+            string shown = m_Player.Execute("show");
+
+            Assert.DoesNotContain("StartupWaitingPage", shown);
+            foreach (string button in new[] { "SignUpButton", "SignInButton", "TrialButton", "InstructButton" })
+            {
+                Assert.Matches("UserLogRootPage/Buttons/\\w+Root/" + button + " \\[Button\\]\n", shown + "\n");
+            }
+            Assert.DoesNotContain("(disabled)", shown);
+        }
+
+        [Fact]
+        public void PageStackRefusesChangesDuringFadeAndUnknownPages()
+        {
+            m_Player.Execute("wait 5");
+            PageStackManager stack = UnityEngine.Object.FindObjectOfType<StartScene.StartSceneClass>().GetComponent<PageStackManager>();
+
+            Assert.Equal(-1, stack.PushPage(42, 0, null));
+            Assert.Equal(-1, stack.ReplacePage(42, 0));
+
+            Assert.Equal(1, stack.ReplacePage(1, 0));
+            Assert.Equal(0, stack.PushPage(2, 1));
+            Assert.Equal(0, stack.PopPage());
+
+            m_Player.Execute("wait 2");
+            string shown = m_Player.Execute("show");
+            Assert.Contains("MainPageButton/StartRoot/StartButton [Button]", shown);
+            Assert.DoesNotContain("UserLogRootPage", shown);
+
+            Assert.Equal(1, stack.PopPage());
+            m_Player.Execute("wait 2");
+            Assert.DoesNotContain("MainPageButton", m_Player.Execute("show"));
+            Assert.Equal(1, stack.PopPage());
+            m_Player.Execute("wait 1");
+            Assert.Equal(-1, stack.PopPage());
+        }
+    }
+}
