@@ -21,6 +21,7 @@ namespace Player
         public static readonly List<Func<GameObject, string>> Describers = new List<Func<GameObject, string>>
         {
             go => go.GetComponent<PageBaseClass>() is PageBaseClass p ? "[Page " + p.GetPageID() + "]" : null,
+            go => go.GetComponent<SceneTransitObjScript>() != null ? "[Transition]" : null,
             go => go.GetComponent<Button>() != null ? "[Button]" + Quote(LabelOf(go)) : null,
             go => go.GetComponent<Toggle>() is Toggle t ? "[Toggle]" + Quote(LabelOf(go)) + (t.isOn ? " on" : " off") : null,
             go => go.GetComponent<SliderButton>() is SliderButton s ? "[Slider] " + s.Value.ToString("0.###", CultureInfo.InvariantCulture) : null,
