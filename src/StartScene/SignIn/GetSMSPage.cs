@@ -206,7 +206,7 @@ namespace StartScene.SignIn
         private void ResetVars()
         {
             m_SMSCodeInput.text = string.Empty;
-            m_PhoneNumInput.text = string.Empty;
+            m_PhoneNumInput.text = m_PhoneNumber;
         }
 
         private void FreezeUI()

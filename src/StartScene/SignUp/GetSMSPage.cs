@@ -234,7 +234,7 @@ namespace StartScene.SignUp
         private void ResetVars()
         {
             m_SMSCodeInput.text = string.Empty;
-            m_PhoneNumInput.text = string.Empty;
+            m_PhoneNumInput.text = m_PhoneNumber;
         }
 
         private void StopCountDownTime()

@@ -53,7 +53,7 @@ namespace Player
             foreach (MethodInfo m in Parts<ScenePartAttribute>().Where(p => p.GetCustomAttribute<ScenePartAttribute>().Scene == index)
                 .OrderBy(p => p.GetCustomAttribute<ScenePartAttribute>().Order))
             {
-                m.Invoke(null, null);
+                m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
             }
             foreach (GameObject root in s_Roots)
             {
@@ -90,7 +90,7 @@ namespace Player
         {
             foreach (MethodInfo m in Parts<PrefabPartAttribute>())
             {
-                m.Invoke(null, null);
+                m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
             }
         }
 
