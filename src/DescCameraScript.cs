@@ -131,13 +131,9 @@ public class DescCameraScript : MonoBehaviour
         Debug.Log("RTSize:" + sizex + "x" + sizey);
         if (m_RT != null)
         {
-            if (m_SizeX != sizex || m_SizeY != sizey)
-            {
-                // The old texture is destroyed only when the size changes, but a new one is
-                // created below either way.
-                DestroyImmediate(m_RT);
-                m_RT = null;
-            }
+            // A new one is created below.
+            DestroyImmediate(m_RT);
+            m_RT = null;
         }
 
         m_SizeX = sizex;

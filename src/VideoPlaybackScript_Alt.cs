@@ -360,8 +360,7 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
             if (m_path != null && m_path.Length > 0)
             {
                 // A successful load is reported with zero size and length because those values are
-                // only read in the prepare step. A failed load leaves mIsLoadOK false, so the
-                // load, and the LoadFailed callback, repeat on every frame.
+                // only read in the prepare step.
                 if (mVideoPlayer.Load(this.m_path, mMediaType, false, 0.0f))
                 {
                     mIsLoadOK = true;
@@ -373,6 +372,8 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
                 }
                 else
                 {
+                    // Reported once: the path is dropped before the callback, which may set the next one.
+                    m_path = null;
                     if (m_LoadFinishAction != null)
                     {
                         m_LoadFinishAction(VideoPlayStat.LoadFailed, 0, 0, 0);

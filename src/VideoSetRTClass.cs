@@ -100,6 +100,8 @@ public class VideoSetRTClass : BaseSetRTClass
     /// </summary>
     void LateUpdate()
     {
+        if (!m_bInitialized)
+            return;
         UpdatePanelInfo();
     }
 

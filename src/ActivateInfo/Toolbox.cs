@@ -766,6 +766,7 @@ namespace ActivateInfo
 			{
                 File.Delete(activateinfofile);
 			}
+            Directory.CreateDirectory(Path.GetDirectoryName(activateinfofile));
 
             using (FileStream fs = new FileStream(activateinfofile, FileMode.Create, FileAccess.Write))
             {

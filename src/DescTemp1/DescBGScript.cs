@@ -39,12 +39,15 @@ namespace DescTemp1
 			m_BGRectTrans=m_BGPanel.GetComponent<RectTransform>();
 			m_SideRectTrans=m_SidePanel.GetComponent<RectTransform>();
 			m_SidePanelScript=m_SidePanel.GetComponent<DescSidePanelScript>();
-
-			testButtons.Add(new TestDescButtonInfo(0, "But0"));
-			testButtons.Add(new TestDescButtonInfo(1, "But2"));
-			testButtons.Add(new TestDescButtonInfo(2, "But4"));
-			testButtons.Add(new TestDescButtonInfo(3, "But6"));
-			testButtons.Add(new TestDescButtonInfo(4, "But8"));
+		}
+		// One button a topic, its ID the topic index.
+		public void SetTopicNames(string[] names)
+		{
+			testButtons.Clear();
+			for(int i=0;i<names.Length;i++)
+			{
+				testButtons.Add(new TestDescButtonInfo(i, names[i]));
+			}
 		}
 		void Start()
 		{

@@ -62,6 +62,7 @@ public class DescCanvasScript : BaseDescSceneClass
 		public override void SetDescObjID(int ID)
 		{
 			m_DescObjID=ID;
+			m_BGScript.SetTopicNames(m_DescPrefabManager.GetTopicNames(ID));
 		}
 		public override void ShowDesc()
 		{
@@ -153,6 +154,12 @@ public class DescCanvasScript : BaseDescSceneClass
 		}
 		public void OnDescButtonClick(int buttonid)
 		{
+			// Button i is topic i: its model takes the place of the one shown.
+			GameObject descPrefab=m_DescPrefabManager.GetDescPrefab(m_DescObjID, buttonid);
+			if(descPrefab!=null)
+			{
+				m_DescCameraScript.SetGameObject(descPrefab);
+			}
 		}
 		void OnCloseButClick()
 		{

@@ -28,6 +28,10 @@ public class DescPrefabManager : MonoBehaviour
 		{
 			return m_ObjMapping.ContainsKey(ID);
 		}
+		public string[] GetTopicNames(int ID)
+		{
+			return m_DescPrefabs[m_ObjMapping[ID]].GetComponent<DescInfoScript>().m_TopicName;
+		}
 		void Start()
 		{
 			

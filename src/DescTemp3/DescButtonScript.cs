@@ -33,8 +33,7 @@ namespace DescTemp3
 		public void Init(GameObject parentObj, DescShowManager descShow)
 		{
 			RectTransform rtrans=GetComponent<RectTransform>();
-			// SetParent keeps world position here, so the anchored position is set after it.
-			rtrans.SetParent(parentObj.transform);
+			rtrans.SetParent(parentObj.transform, false);
 			rtrans.anchoredPosition3D=new Vector3(m_PosX, m_PosY, 0f);
 
 			m_DescShow=descShow;

@@ -132,7 +132,7 @@ public class DescPanelScript : MonoBehaviour {
 		Graphics.Blit(m_FrameTexture,m_DispRT,m_CombineMaterial);
 		m_CanvasGroup=GetComponent<CanvasGroup>();
 		RectTransform recttran=GetComponent<RectTransform>();
-		recttran.SetParent(parentObj.transform);
+		recttran.SetParent(parentObj.transform, false);
 		recttran.anchoredPosition3D=Vector3.zero;
 		m_ParentShowManager=showManager;
 		m_CanvasGroup.alpha=0;

@@ -29,7 +29,7 @@ public class DescPrefabManager : MonoBehaviour {
 	}
 
 	public bool HasID(int ID){
-		return true;
+		return m_ObjMapping.ContainsKey(ID);
 	}
 
 	/// <summary>

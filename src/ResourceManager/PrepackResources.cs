@@ -12,7 +12,7 @@ namespace ResourceManager
         public string[] m_PrepackDatasetFiles = { "Prepack/datasets.json" };
         public string[] m_PrepackModelFiles = { "Prepack/models.json" };
         public string[] m_PrepackImgResFiles = new string[0];
-        public string[] m_PrepackVideoFiles = new string[0];
+        public string[] m_PrepackVideoFiles = { "Prepack/videos.json" };
         public string[] m_PrepackProductInfos = { "Prepack/products.json" };
     }
 }

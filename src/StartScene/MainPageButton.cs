@@ -35,6 +35,7 @@ namespace StartScene
         public Button m_StartButton;
         public Button m_SettingButton;
         public Button m_InstructionButton;
+        public Button m_ProductButton;
 
         public RectTransform m_SettingButtonShadow;
 
@@ -138,6 +139,9 @@ namespace StartScene
             m_InstructionButton.onClick.RemoveAllListeners();
             m_InstructionButton.onClick.AddListener(OpenInstruction);
 
+            m_ProductButton.onClick.RemoveAllListeners();
+            m_ProductButton.onClick.AddListener(OpenProduct);
+
             m_InstructionRootRT = m_InstructionButton.GetComponent<RectTransform>();
 
             m_CanvasGroup = GetComponent<CanvasGroup>();
@@ -186,6 +190,12 @@ namespace StartScene
         void OpenInstruction()
         {
             m_ParentPageManager.PushPage(PAGE_INDEX.INSTRUCTIONS);
+        }
+
+        // The product screens replace the menu; ProductPageRoot.CloseProductPage replaces them with it again.
+        void OpenProduct()
+        {
+            m_ParentPageManager.ReplacePage(12);
         }
 
         void DisableButton()

@@ -15,16 +15,13 @@ namespace UnityEngine
 
         public static int PropertyToID(string name)
         {
-            lock (s_Ids)
+            int id;
+            if (!s_Ids.TryGetValue(name, out id))
             {
-                int id;
-                if (!s_Ids.TryGetValue(name, out id))
-                {
-                    id = s_Ids.Count + 1;
-                    s_Ids[name] = id;
-                }
-                return id;
+                id = s_Ids.Count + 1;
+                s_Ids[name] = id;
             }
+            return id;
         }
 
         public static void SetGlobalVector(string name, Vector4 vec)
@@ -43,20 +40,12 @@ namespace UnityEngine
             name = shader != null ? shader.name : "";
         }
 
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            renderQueue = source.renderQueue;
-            m_Values = new Dictionary<int, object>(source.m_Values);
-        }
-
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
 
         public Texture mainTexture
         {
-            get { return GetTexture("_MainTex"); }
+            get { return Get<Texture>(Shader.PropertyToID("_MainTex")); }
             set { SetTexture("_MainTex", value); }
         }
 
@@ -73,7 +62,6 @@ namespace UnityEngine
 
         public void SetTexture(string name, Texture value) { m_Values[Shader.PropertyToID(name)] = value; }
         public void SetTexture(int nameID, Texture value) { m_Values[nameID] = value; }
-        public Texture GetTexture(string name) { return Get<Texture>(Shader.PropertyToID(name)); }
         public void SetVector(string name, Vector4 value) { m_Values[Shader.PropertyToID(name)] = value; }
         public void SetVector(int nameID, Vector4 value) { m_Values[nameID] = value; }
         public void SetFloat(int nameID, float value) { m_Values[nameID] = value; }

@@ -7,9 +7,9 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGBA32 = 4, RGB565 = 7, BGRA32 = 14 }
     public enum RenderTextureFormat { ARGB32 = 0 }
-    public enum FilterMode { Point = 0, Bilinear = 1 }
+    public enum FilterMode { Bilinear = 1 }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Depth = 3, Nothing = 4 }
 
     public class Texture : Object
     {

@@ -73,7 +73,6 @@ namespace UnityEngine
             {
                 // Looking along the up vector: any right vector will do.
                 r = Vector3.Cross(Math.Abs(f.x) < 0.9f ? Vector3.right : Vector3.up, f).normalized;
-                r = Vector3.Cross(r, f);
             }
             Vector3 u = Vector3.Cross(f, r);
             float m00 = r.x, m01 = u.x, m02 = f.x, m10 = r.y, m11 = u.y, m12 = f.y, m20 = r.z, m21 = u.z, m22 = f.z;

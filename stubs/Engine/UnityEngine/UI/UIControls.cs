@@ -116,12 +116,6 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        float m_VerticalNormalizedPosition = 1f;
-
-        public float verticalNormalizedPosition
-        {
-            get { return m_VerticalNormalizedPosition; }
-            set { m_VerticalNormalizedPosition = value; }
-        }
+        public float verticalNormalizedPosition { get; set; } = 1f;
     }
 }
