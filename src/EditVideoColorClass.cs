@@ -32,6 +32,13 @@ public class EditVideoColorClass : MonoBehaviour
 	void Update () {
 	}
 
+	// Shows the controls again when re-enabled; the first time, Start does it.
+	void OnEnable()
+	{
+		if (m_mat != null)
+			InitEditButtonInfos ();
+	}
+
 	/// <summary>
 	/// Only hides the controls. Their listeners stay attached until InitEditButtonInfos clears them
 	/// again.

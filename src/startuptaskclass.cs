@@ -280,7 +280,6 @@ public class StartupTaskClass : MonoBehaviour
         {
             Singleton<Toolbox>.Instance.m_AllProductResSet.Add(plist[i], new ProductResSet(plist[i]));
             Singleton<Toolbox>.Instance.m_AllProductResSet[plist[i]].InitTargets(Singleton<Toolbox>.Instance.m_ProductInfoManager, Singleton<Toolbox>.Instance.m_TargetAssetInfoManager);
-            Debug.Log("DBG CPRS " + plist[i]);
             yield return null;
         }
     }

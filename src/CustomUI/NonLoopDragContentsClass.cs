@@ -29,7 +29,8 @@ namespace CustomUI
         float m_TargetPosition;
         bool m_bDragging;
         int m_FocusIndex = -1;
-        // items are made once the strip is active, so that their Awake has run when they are bound
+        // items are made in the strip's first Update once it is active: their Awake has run when they are
+        // bound, and the page's Start calls (TextContainerClass clears its text) come before the focus report
         bool m_bPendingBuild;
 
         public void SetFocusAction(UnityAction<int> action)
@@ -72,14 +73,6 @@ namespace CustomUI
             }
         }
 
-        void OnEnable()
-        {
-            if (m_bPendingBuild)
-            {
-                Build();
-            }
-        }
-
         void Build()
         {
             m_bPendingBuild = false;
@@ -99,6 +92,10 @@ namespace CustomUI
 
         void Update()
         {
+            if (m_bPendingBuild)
+            {
+                Build();
+            }
             if (m_bDragging || m_Items.Count < 1 || Mathf.Abs(m_Position - m_TargetPosition) < 0.0001f)
             {
                 return;

@@ -128,11 +128,14 @@ namespace StartScene
         }
 
         /// <summary>
-        /// m_VideoTex is only assigned in PreInit, so this page expects the movie to have been
-        /// started before its first frame runs.
+        /// m_VideoTex is only assigned in PreInit: until the movie has been started there is
+        /// nothing to draw.
         /// </summary>
         private void Update()
         {
+            if (m_VideoTex == null)
+                return;
+
             int movieplaying = m_VideoTex.IsPlaying();
 
              // -1 from IsPlaying marks the end of playback; m_bMovieEnd stops the close coroutine
@@ -195,8 +198,10 @@ namespace StartScene
             yield return new WaitForSeconds(delaytime);
 
             Debug.Log("End Movie");
-            // Replaces this page once the movie has ended or failed to start.
+            // Replaces this page once the movie has ended or failed to start; the intent, given
+            // once the start-up page is active, starts the start-up sequence.
             m_ParentPageManager.ReplacePage(11, 1);
+            m_ParentPageManager.SetIntent(11, new IntroMoviePageIntent());
         }
 
         /// <summary>

@@ -36,6 +36,7 @@ namespace StartScene
         public Button m_SettingButton;
         public Button m_InstructionButton;
         public Button m_ProductButton;
+        public Button m_AboutButton;
 
         public RectTransform m_SettingButtonShadow;
 
@@ -142,6 +143,9 @@ namespace StartScene
             m_ProductButton.onClick.RemoveAllListeners();
             m_ProductButton.onClick.AddListener(OpenProduct);
 
+            m_AboutButton.onClick.RemoveAllListeners();
+            m_AboutButton.onClick.AddListener(OpenAbout);
+
             m_InstructionRootRT = m_InstructionButton.GetComponent<RectTransform>();
 
             m_CanvasGroup = GetComponent<CanvasGroup>();
@@ -190,6 +194,12 @@ namespace StartScene
         void OpenInstruction()
         {
             m_ParentPageManager.PushPage(PAGE_INDEX.INSTRUCTIONS);
+        }
+
+        // The about panel (root page 14) opens over the menu as the guide does, and pops itself.
+        void OpenAbout()
+        {
+            m_ParentPageManager.PushPage(14);
         }
 
         // The product screens replace the menu; ProductPageRoot.CloseProductPage replaces them with it again.

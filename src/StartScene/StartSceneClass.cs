@@ -54,7 +54,7 @@ namespace StartScene
 				Singleton<Toolbox>.Instance.m_PlayIntroMovieState=0;
 				IntroMoviePageIntent aIntroMovieIntent = new IntroMoviePageIntent();
 				aIntroMovieIntent.m_PlayMovie = 1;
-				m_MainPageStack.PushPage(11, 2, aIntroMovieIntent);
+				m_MainPageStack.PushPage(7, 1, aIntroMovieIntent);
 			}
 			else if (Singleton<Toolbox>.Instance.m_UserInfo.CheckUserInfoValid()<1)
 			{

@@ -114,11 +114,18 @@ namespace StartScene
 			// Each step finishes before the next starts; product sets are built only after local
 			// data and user sync.
 			yield return StartCoroutine( m_StartUpClass.LoadLocalInfos());
+			yield return StartCoroutine( m_StartUpClass.UpdatePrepackLocalFileInfos());
 			yield return StartCoroutine( m_StartUpClass.SyncUserInfos());
+			yield return StartCoroutine( m_StartUpClass.SyncActivateInfos());
+			yield return StartCoroutine( m_StartUpClass.UpdateProductInfos());
 			m_StartUpClass.PrepairProductInfo();
 			yield return StartCoroutine( m_StartUpClass.CreateProductResSets());
-			yield return StartCoroutine( m_StartUpClass.CheckAllProductRes());
+			yield return StartCoroutine( m_StartUpClass.SyncAllTargetsInfos());
+			yield return StartCoroutine( m_StartUpClass.SyncAllDataset_ModelInfos());
+			yield return StartCoroutine( m_StartUpClass.SyncAllVideoInfos());
 			yield return StartCoroutine( m_StartUpClass.GenProductStat());
+			yield return StartCoroutine( m_StartUpClass.ClearWideFiles());
+			m_StartUpClass.GenProductLoadList(false);
 			
 			// A value below 1 means the user info is not valid, so the user is sent to sign-in
 			// instead of the product view.

@@ -36,13 +36,13 @@ namespace AliveWithAR.Tests
             Directory.Delete(m_Data, true);
         }
 
-        // A start of the Player on the same data folder, through the start-up.
+        // A start of the Player on the same data folder, through the intro movie and the start-up.
         void StartApp()
         {
             Scenes.Init(Path.Combine(m_Data, "player"), m_Server.BaseUrl);
             SceneManager.LoadScene(0);
             EngineHost.Step();
-            Do("wait 5");
+            Do("wait 10");
         }
 
         void Do(params string[] commands)
@@ -111,7 +111,7 @@ namespace AliveWithAR.Tests
             Assert.Equal("验证码已发送", Popup("click SendCodeButton"));
             Do("type SMSCodeInput 00000x");
             Assert.Equal("验证码错误", Popup("click NextButton"));
-            Do("type SMSCodeInput " + SmsCode(Phone), "click NextButton", "wait 1");
+            Do("type SMSCodeInput " + SmsCode(Phone), "click NextButton", "wait 1.5");
             Do("type NickNameInput 小明", "type PasswordInput abc123", "type PasswordConfirmInput abc123");
 
             Assert.Equal("注册成功", Popup("click NextButton"));
@@ -119,8 +119,8 @@ namespace AliveWithAR.Tests
             string shown = m_Player.Execute("show");
             Assert.Contains("SignInPageRoot/SigninPage/PhoneInput [InputField] \"" + Phone + "\"", shown);
 
-            // sign up again from the sign-in page: the number is taken
-            Do("click GoSignUpButton", "wait 1.5", "type PhoneInput " + Phone);
+            // sign up again from the sign-in page, once the code button's countdown is over: the number is taken
+            Do("click GoSignUpButton", "wait 60", "type PhoneInput " + Phone);
             Assert.Equal("该手机号码已注册", Popup("click SendCodeButton"));
         }
 
@@ -159,7 +159,9 @@ namespace AliveWithAR.Tests
         public void ForgottenPasswordIsResetByAnSmsCode()
         {
             ServerAccount(Phone, "abc123", "小明");
-            Do("click SignInButton", "wait 1", "type PhoneInput " + Phone, "click ForgetPassButton", "wait 1.5");
+            Do("click SignInButton", "wait 1", "type PhoneInput " + Phone, "type PasswordInput abc999");
+            Assert.Equal("密码错误", Popup("click NextButton"));
+            Do("click ForgetPassButton", "wait 1.5");
             Assert.Contains("SigninSMSPage/PhoneInput [InputField] \"" + Phone + "\"", m_Player.Execute("show"));
             Assert.Equal("验证码已发送", Popup("click SendCodeButton"));
             Do("type SMSCodeInput " + SmsCode(Phone), "click NextButton", "wait 1.5");
@@ -254,8 +256,8 @@ namespace AliveWithAR.Tests
                 // the sign-up info page, reached with a good code
                 Do("click SignUpButton", "wait 1", "type PhoneInput " + phone);
                 Popup("click SendCodeButton");
-                Do("type SMSCodeInput " + SmsCode(phone), "click NextButton", "wait 1",
-                    "type NickNameInput " + nickname, "type PasswordInput " + password, "type PasswordConfirmInput " + confirm);
+                Do("type SMSCodeInput " + SmsCode(phone), "click NextButton", "wait 1.5",
+                    nickname == "" ? "wait 0" : "type NickNameInput " + nickname, "type PasswordInput " + password, "type PasswordConfirmInput " + confirm);
             }
             Assert.Equal(message, Popup("click NextButton"));
             Assert.Null(m_Server.Accounts.GetAccount(Phone));
@@ -264,7 +266,7 @@ namespace AliveWithAR.Tests
         [Fact]
         public void ForgottenPasswordPageRefusesBadCharactersAndUnknownNumbers()
         {
-            Do("click SignInButton", "wait 1", "type PhoneInput 13900009999", "click ForgetPassButton", "wait 1.5");
+            Do("click SignInButton", "wait 1", "click ForgetPassButton", "wait 1.5", "type PhoneInput 13900009999");
             Assert.Equal("用户不存在", Popup("click SendCodeButton"));
 
             ServerAccount(Phone, "abc123", "小明");

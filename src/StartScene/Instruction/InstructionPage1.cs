@@ -145,7 +145,11 @@ namespace StartScene.Instruction
 		}
 
 		void Update () {
-
+			// A left swipe goes on to page 2, as on the later pages; only while this page has focus.
+			if (m_CanvasGroup.interactable && Toolbox.RegisterComponent<TouchManager>().GetMoveDirection() == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDLeft)
+			{
+				OnNextPageButtonClick();
+			}
 		}
 
 		private void OnCloseButton()

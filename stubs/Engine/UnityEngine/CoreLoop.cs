@@ -112,11 +112,16 @@ namespace UnityEngine
         }
 
         // Runs frames for that much virtual time, then on (up to 60 s more) while web requests are under way.
+        // The service is on this machine: an answer comes in before the next frame (up to 10 s real time).
         public static void Run(float seconds)
         {
             int frames = (int)Math.Ceiling(seconds / FrameTime - 0.001);
             for (int i = 0; i < frames && !QuitRequested; i++)
             {
+                for (int w = 0; w < 200 && RequestsPending(); w++)
+                {
+                    Task.WaitAny(s_Requests.ToArray(), 50);
+                }
                 Step();
             }
             for (int i = 0; i < 60 * 30 && !QuitRequested && RequestsPending(); i++)

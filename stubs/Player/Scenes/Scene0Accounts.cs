@@ -1,5 +1,6 @@
 // Scene 0, accounts part: the shared message table, the settings (4), sign-up (5) and sign-in (6) page roots,
 // each with its own page stack of sub-pages; and the "Arial" font the settings header measures with.
+using System.Collections.Generic;
 using StartScene.Setting;
 using StartScene.SignIn;
 using StartScene.SignUp;
@@ -35,7 +36,7 @@ namespace Player
         {
             Transform t = Scenes.Root("StartCanvas").transform;
             MessageTable msgs = UiKit.Obj("AccountMessages", t).AddComponent<MessageTable>();
-            msgs.m_Msgs = new System.Collections.Generic.List<MessageTable.MsgClass>();
+            msgs.m_Msgs = new List<MessageTable.MsgClass>();
             for (int i = 0; i < s_Msgs.Length; i += 2)
             {
                 msgs.m_Msgs.Add(new MessageTable.MsgClass { m_ID = (int)s_Msgs[i], m_Msgs = new[] { (string)s_Msgs[i + 1] } });

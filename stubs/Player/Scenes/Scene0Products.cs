@@ -13,12 +13,14 @@ namespace Player
 {
     public static class Scene0Products
     {
-        // `show` names a card's centre icon by its texture (download, update, purchase, ready) and the OK mark.
+        // `show` names a card's centre icon by its texture (download, update, purchase, ready), the OK mark and a
+        // category's update notice.
         static Scene0Products()
         {
-            PlayerCommands.Describers.Add(go => go.transform.parent != null && go.transform.parent.GetComponent<ProductNodeDisplayClass>() is ProductNodeDisplayClass c
-                && c.m_RawImage_Center.gameObject == go ? "[Icon] " + c.m_RawImage_Center.texture.name : null);
+            PlayerCommands.Describers.Add(go => go.name == "CenterIcon" && go.GetComponentInParent<ProductNodeDisplayClass>() != null
+                ? "[Icon] " + go.GetComponent<RawImage>().texture?.name : null);
             PlayerCommands.Describers.Add(go => go.name == "OKImage" && go.GetComponentInParent<ProductDisplayClass>() != null ? "[Icon] ready" : null);
+            PlayerCommands.Describers.Add(go => go.name == "NoticeIcon" && go.GetComponentInParent<ProductCategoryDisplayClass>() != null ? "[Icon] update" : null);
         }
 
         // The icon packages the server's image bundles hold (img_category.ab, img_product.ab).

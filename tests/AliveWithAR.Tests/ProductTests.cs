@@ -1,0 +1,332 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ActivateInfo;
+using Player;
+using ResourceManager;
+using StartScene.Production;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace AliveWithAR.Tests
+{
+    // The product jobs as a user does them: scene 0 built by the Player, the typed commands, the AppServer
+    // in-process with a copy of its catalogue. Product 1 is the prepacked demo, 2 the downloadable demo
+    // (category item 1), 3 the product that needs activation (category item 2).
+    public class ProductTests : IDisposable
+    {
+        const string Phone = "13800004444";
+        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-products-" + Guid.NewGuid().ToString("N"));
+        readonly PlayerCommands m_Player = new PlayerCommands();
+        readonly WebService.AppServer m_Server;
+
+        public ProductTests()
+        {
+            CopyDir(Path.Combine(AppContext.BaseDirectory, "data"), Server(""));
+            m_Server = new WebService.AppServer(Server(""), 0);
+            m_Server.Start();
+            m_Server.Methods["userSignup"](new NameValueCollection { { "phone", Phone }, { "password", "abc123" }, { "nickname", "Tester" } });
+        }
+
+        public void Dispose()
+        {
+            m_Server.Stop();
+            Directory.Delete(m_Data, true);
+        }
+
+        string Server(string file) => Path.Combine(m_Data, "server", file);
+        string Res(string file) => Path.Combine(m_Data, "player", "Res", file);
+        static Toolbox Box => Singleton<Toolbox>.Instance;
+
+        static void CopyDir(string from, string to)
+        {
+            foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string dest = Path.Combine(to, Path.GetRelativePath(from, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(dest));
+                File.Copy(f, dest);
+            }
+        }
+
+        // A start of the Player on the same data folder, through the intro movie and the start-up.
+        void StartApp()
+        {
+            Scenes.Init(Path.Combine(m_Data, "player"), m_Server.BaseUrl);
+            SceneManager.LoadScene(0);
+            EngineHost.Step();
+            Do("wait 15");
+        }
+
+        void Do(params string[] commands)
+        {
+            foreach (string c in commands)
+            {
+                Assert.Equal("", m_Player.Execute(c));
+            }
+        }
+
+        string Show(params string[] commands)
+        {
+            Do(commands);
+            return m_Player.Execute("show");
+        }
+
+        // Signed in through the welcome and sign-in pages, then the product screens from the main menu; the
+        // help overlay shows on the first visit only.
+        void SignInAndOpenProducts()
+        {
+            StartApp();
+            Do("click SignInButton", "wait 2", "type PhoneInput " + Phone, "type PasswordInput abc123", "click NextButton", "wait 5");
+            OpenProducts();
+        }
+
+        void OpenProducts()
+        {
+            if (Show("click ProductButton", "wait 3").Contains("ProductHelp [Page 4]"))
+            {
+                Do("click ProductHelp", "wait 1");
+            }
+        }
+
+        string Card(string category)
+        {
+            return Regex.Match(Show("click " + category, "wait 1"), "ProductItem0/CenterIcon \\[Icon\\] (\\w+)").Groups[1].Value;
+        }
+
+        void DownloadDino()
+        {
+            Card("CategoryItem1");
+            Do("click DownloadButton", "wait 3");
+        }
+
+        [Fact]
+        public void ProductScreensShowCategoriesAndCardStates()
+        {
+            SignInAndOpenProducts();
+            string shown = m_Player.Execute("show");
+
+            Assert.Contains("ProductPageRoot/ProductPage1 [Page 1]", shown);
+            Assert.Equal(3, Regex.Matches(shown, "CategoryView/CategoryItem\\d \\[Toggle\\]").Count);
+            Assert.Contains("Text [Text] \"两张示例卡片，随应用附带。\"", shown);
+            Assert.Equal("purchase", Card("CategoryItem0"));
+            Assert.Equal("download", Card("CategoryItem1"));
+            Assert.Equal("purchase", Card("CategoryItem2"));
+            Assert.Contains("DownloadButton [Button] \"下载\"", Show("click CloseButton", "wait 1", "click ProductButton", "wait 3"));
+            Assert.DoesNotContain("ProductHelp", m_Player.Execute("show"));
+        }
+
+        [Fact]
+        public void DownloadShowsProgressThenReadyWithFilesInDataFolder()
+        {
+            SignInAndOpenProducts();
+            Card("CategoryItem1");
+            Do("click DownloadButton");
+            HashSet<string> seen = new HashSet<string>();
+            for (int i = 0; i < 60; i++)
+            {
+                seen.UnionWith(Regex.Matches(Show("wait 0.03"), "DownloadProgress/Percent \\[Text\\] \"([\\d.]+%)\"").Select(m => m.Groups[1].Value));
+            }
+
+            Assert.Contains("33.3%", seen);
+            Assert.Contains("OKImage [Icon] ready", m_Player.Execute("show"));
+            Assert.Equal("ready", Card("CategoryItem1"));
+            foreach (string file in new[] { "targets/tar_dino1.ab", "QCAR/DinoSet.xml", "models/mdl_dino1.ab" })
+            {
+                Assert.True(File.Exists(Res(file)), file);
+            }
+        }
+
+        [Fact]
+        public void CancelMidwayLeavesTheProductNotDownloaded()
+        {
+            SignInAndOpenProducts();
+            Card("CategoryItem1");
+            Do("click DownloadButton", "click UpperRightButton", "wait 3");
+
+            Assert.Equal(-2, UnityEngine.Object.FindObjectOfType<ProductDownloadHelper>().m_DownloadResult);
+            Assert.DoesNotContain("PanelText", m_Player.Execute("show"));
+            Assert.Equal("download", Card("CategoryItem1"));
+            Assert.False(File.Exists(Res("targets/tar_dino1.ab")) && File.Exists(Res("models/mdl_dino1.ab")));
+        }
+
+        [Fact]
+        public void DeleteAfterConfirmingRemovesTheFiles()
+        {
+            SignInAndOpenProducts();
+            DownloadDino();
+            Assert.Contains("DeleteConfirmPage/OKButton", Show("hold SubImage 1", "click UpperRightButton", "wait 1"));
+            Do("click CancelButton", "wait 1");
+            Assert.Equal("ready", Card("CategoryItem1"));
+
+            Do("hold SubImage 1", "click UpperRightButton", "wait 1", "click OKButton", "wait 1");
+
+            Assert.Equal("download", Card("CategoryItem1"));
+            Assert.False(File.Exists(Res("models/mdl_dino1.ab")));
+        }
+
+        [Fact]
+        public void UpdatedProductOnServerShowsUpdateAndUpdates()
+        {
+            SignInAndOpenProducts();
+            DownloadDino();
+            File.WriteAllText(Server("resinfos.json"), File.ReadAllText(Server("resinfos.json"))
+                .Replace("\"mdl_dino1\", \"m_Version\": 1", "\"mdl_dino1\", \"m_Version\": 2"));
+            StartApp();
+            OpenProducts();
+
+            Assert.Contains("CategoryItem1/NoticeIcon [Icon] update", m_Player.Execute("show"));
+            Assert.Equal("update", Card("CategoryItem1"));
+            Assert.Contains("新版本：恐龙模型更新。", m_Player.Execute("show"));
+            Do("click UpdateButton", "wait 3");
+            Assert.Equal("ready", Card("CategoryItem1"));
+            Assert.Equal(2, Box.m_ModelAssetInfoManager.GetModelAssetInfo("mdl_dino1").m_Version);
+        }
+
+        [Fact]
+        public void ActivationCodeIsRefusedAndAnEmptyCodeAsked()
+        {
+            SignInAndOpenProducts();
+            Card("CategoryItem2");
+            Do("click DownloadButton", "wait 1");
+            Assert.Contains("ActivateCodeInputPage/ActivateButton", Show("click ActivateButton", "wait 0.3"));
+            Assert.Contains("PanelText [Text] \"请输入激活码\"", m_Player.Execute("show"));
+
+            string shown = Show("wait 3", "type ActivateCodeInput ABCD-1234", "click ActivateButton", "wait 0.3");
+
+            Assert.Contains("PanelText [Text] \"激活码无效\"", shown);
+            Do("wait 3", "click CancelButton", "wait 1");
+            Assert.Equal("purchase", Card("CategoryItem2"));
+            Assert.NotEqual(ActivateStat.Activated, Box.m_ActivateInfo.GetProductActivationStat(ActivateInfoManager.GetDeviceUUID(), 3));
+        }
+
+        [Fact]
+        public void MainMenuStartLoadsDownloadedProductsOnly()
+        {
+            SignInAndOpenProducts();
+            Do("click CloseButton", "wait 2", "click StartButton", "wait 3");
+            Assert.Contains("MainPageButton/StartRoot/StartButton", Show("scene"));
+            Assert.Equal("scene 0 StartScene", m_Player.Execute("scene"));
+
+            OpenProducts();
+            DownloadDino();
+            Do("click CloseButton", "wait 2", "click StartButton", "wait 5");
+
+            Assert.Equal("scene 1 ARScene", m_Player.Execute("scene"));
+            Assert.Equal(new[] { "tar_dino1" }, Box.GetTargets());
+            Assert.Equal(new[] { "DinoSet" }, Box.GetDatasets());
+        }
+
+        [Fact]
+        public void TrialLoadsTheDemoProducts()
+        {
+            StartApp();
+            Do("click TrialButton", "wait 5");
+
+            Assert.Equal("scene 1 ARScene", m_Player.Execute("scene"));
+            Assert.Equal(new[] { "tar_demo1", "tar_demo2" }, Box.GetTargets().OrderBy(t => t));
+        }
+
+        [Fact]
+        public void RestartKeepsDownloadedProductsReady()
+        {
+            SignInAndOpenProducts();
+            DownloadDino();
+            StartApp();
+            Assert.Contains("MainPageButton/ProductButton", m_Player.Execute("show"));
+            OpenProducts();
+
+            Assert.Equal("ready", Card("CategoryItem1"));
+        }
+
+        // Rules the jobs rest on.
+
+        [Fact]
+        public void ResourceStateFollowsTheFilesOfEachProduct()
+        {
+            SignInAndOpenProducts();
+            ProductDownloadHelper helper = UnityEngine.Object.FindObjectOfType<ProductDownloadHelper>();
+            Func<int, ProductResSet.ResourceStat> stat = pid => helper.RefreshProductStat(pid, Box.m_AllProductResSet);
+            Assert.Equal(ProductResSet.ResourceStat.Ready, stat(1));
+            Assert.Equal(ProductResSet.ResourceStat.NotDown, stat(2));
+            Assert.Equal(ProductResSet.ResourceStat.NotDown, stat(3));
+
+            DownloadDino();
+            Assert.Equal(ProductResSet.ResourceStat.Ready, stat(2));
+            File.Delete(Res("QCAR/DinoSet.xml"));
+            Assert.Equal(ProductResSet.ResourceStat.NotDown, stat(2));
+        }
+
+        [Fact]
+        public void FailedUpdateKeepsTheOlderFilesReady()
+        {
+            SignInAndOpenProducts();
+            DownloadDino();
+            File.WriteAllText(Server("resinfos.json"), File.ReadAllText(Server("resinfos.json"))
+                .Replace("\"mdl_dino1\", \"m_Version\": 1", "\"mdl_dino1\", \"m_Version\": 2"));
+            File.Delete(Server("files/models/mdl_dino1.ab"));
+            StartApp();
+            OpenProducts();
+            Assert.Equal(ProductResSet.ResourceStat.PendingUpdate, Box.m_AllProductResSet[2].GetProductStat());
+
+            Card("CategoryItem1");
+            Do("click UpdateButton", "wait 3");
+
+            Assert.Equal(ProductResSet.ResourceStat.UpdateError, Box.m_AllProductResSet[2].GetProductStat());
+            Assert.Equal("ready", Card("CategoryItem1"));
+            Assert.True(Box.GenProductLoadList(false));
+        }
+
+        [Fact]
+        public void OnlyAnActivationRecordUnlocksAProductThatIsNoDemo()
+        {
+            StartApp();
+            Dictionary<int, ActivateStat> stats = new Dictionary<int, ActivateStat>();
+            UnityEngine.Object.FindObjectOfType<SpecialUserClass>().GetProductActivationStats(stats);
+            Assert.Equal(new[] { 2 }, stats.Keys);
+            Assert.False(Box.m_ProductInfoManager.IsProductRequired(3));
+            Box.m_ActivateInfo.Reset();
+            Assert.True(Box.GenProductLoadList(true));
+            Assert.DoesNotContain("tar_animal1", Box.GetTargets());
+
+            // behind the check: a record set here (never by the app or the server) makes product 3 downloadable
+            Do("click SignInButton", "wait 2", "type PhoneInput " + Phone, "type PasswordInput abc123", "click NextButton", "wait 5");
+            OpenProducts();
+            Box.m_ActivateInfo.UpdateActivateInfo(ActivateInfoManager.GetDeviceUUID(),
+                new WebCommu.ProductActivateInfo { m_PID = 3, m_ActType = 0 }, Box.m_Json);
+            Do("click CloseButton", "wait 2");
+            OpenProducts();
+            Assert.Equal("download", Card("CategoryItem2"));
+        }
+
+        [Fact]
+        public void LoadListDropsTargetsWithARepeatedPrefab()
+        {
+            File.WriteAllText(Server("products.json"), File.ReadAllText(Server("products.json")).Replace("[ \"tar_dino1\" ]", "[ \"tar_dino1\", \"tar_dino2\" ]"));
+            File.WriteAllText(Server("resinfos.json"), File.ReadAllText(Server("resinfos.json")).Replace("\"target\": [", "\"target\": [\n"
+                + "{ \"m_ID\": \"tar_dino2\", \"m_Version\": 1, \"m_File\": \"targets/tar_dino1.ab\", \"m_MainPrefabName\": \"tar_dino1\", \"m_DatasetID\": \"DinoSet\", \"m_ModelIDs\": [ \"mdl_dino1\" ] },"));
+            SignInAndOpenProducts();
+            DownloadDino();
+
+            Assert.True(Box.GenProductLoadList(false));
+            Assert.Single(Box.GetTargets());
+            Assert.Equal(new[] { "DinoSet" }, Box.GetDatasets());
+        }
+
+        [Fact]
+        public void MissingFileOnServerFailsTheDownloadWithANotice()
+        {
+            File.Delete(Server("files/models/mdl_dino1.ab"));
+            SignInAndOpenProducts();
+            Card("CategoryItem1");
+            string shown = Show("click DownloadButton", "wait 0.5");
+
+            Assert.Contains("PanelText [Text] \"下载失败！\"", shown);
+            Assert.Equal(-1, UnityEngine.Object.FindObjectOfType<ProductDownloadHelper>().m_DownloadResult);
+            Assert.Equal("download", Card("CategoryItem1"));
+        }
+    }
+}
