@@ -231,6 +231,9 @@ public class ARInfoPanelManager : MutexPanelBase
 		
 		m_bInTransit = false;
 		
+		// A shown panel gives back the holder its fade-in took, as the fade-out does.
+		if(m_bShow)
+			Singleton<Toolbox>.Instance.ARUICommand = 0;
 		m_bShow = false;
 		
 		m_bCancelCoroutine = false;

@@ -459,7 +459,11 @@ public class ARObjAnimClass1 : MonoBehaviour, IARObjAnimInterf
             animTime = m_TriggerAnimTimeOverride[index];
         }
 
-        // postIndex is not range-checked here, unlike index.
+        if (postIndex < 0 || postIndex >= m_AnimNames.Length)
+        {
+            StartPlayAnim(index);
+            return;
+        }
         m_ARObjAnimSubClass[m_AnimObjIndexs[index]].StartPlayTriggerAnim(m_AnimNames[index], m_AnimNames[postIndex], animTime);
     }
 
@@ -530,17 +534,18 @@ public class ARObjAnimClass1 : MonoBehaviour, IARObjAnimInterf
 
     public void Init()
     {
-        if (m_ARObjAnimSubClass == null || m_IdleGroupIndex < 0 || m_IdleGroupIndex >= m_AnimNames.Length)
+        List<int> idleList = m_AnimGroups == null ? null : GetAnimIndexs(m_IdleGroupIndex);
+        if (m_ARObjAnimSubClass == null || idleList == null)
         {
             return;
         }
 
         // The idle group's i-th animation initialises the i-th sub object, so the group's order
         // must match m_ARObjAnimSubClass.
-        for (int i = 0; i < m_AnimGroups[m_IdleGroupIndex].m_AnimIndexs.Count; ++i)
+        for (int i = 0; i < idleList.Count; ++i)
         {
             string animName = string.Empty;
-            animName = m_AnimNames[m_AnimGroups[m_IdleGroupIndex].m_AnimIndexs[i]];
+            animName = m_AnimNames[idleList[i]];
             m_ARObjAnimSubClass[i].Init(animName);
         }
     }
@@ -586,9 +591,11 @@ public class ARObjAnimClass1 : MonoBehaviour, IARObjAnimInterf
             m_CurrentGroupIndex = nIndex;
             for (int i = 0; i < list.Count; ++i)
             {
-                // postlist is read by the same position as list, so the post group needs at least
-                // as many entries.
-                StartPlayAnim(list[i], postlist[i]);
+                // A post group shorter than the main group leaves the rest without a post clip.
+                if (i < postlist.Count)
+                    StartPlayAnim(list[i], postlist[i]);
+                else
+                    StartPlayAnim(list[i]);
             }
         }
 
@@ -624,9 +631,8 @@ public class ARObjAnimClass1 : MonoBehaviour, IARObjAnimInterf
 
     public void PlayIdleAnim(int index)
     {
-        // Here -1 selects m_IdleGroupIndex; the upper bound is checked against m_AnimNames.Length
-        // rather than the group count.
-        if (m_ARObjAnimSubClass == null || m_AnimGroups == null || index < -1 || index >= m_AnimNames.Length)
+        // Here -1 selects m_IdleGroupIndex.
+        if (m_ARObjAnimSubClass == null || m_AnimGroups == null || index < -1 || index >= m_AnimGroups.Length)
         {
             return;
         }
@@ -948,9 +954,6 @@ public class ARObjAnimSubClass : MonoBehaviour
     IEnumerator TriggerAnimWatcher()
     {
         bool bFade = false;
-        // Overwrites any post name given to StartPlayTriggerAnim, so the post clip is always
-        // m_IdleAnimName.
-        m_PostAnimName = m_IdleAnimName;
         while (Time.time < m_StartTime + m_TriggerAnimLength && !m_bAbort)
         {
             if (!bFade && Time.time >= m_StartTime + m_TriggerAnimLength - m_FadeOutTime)

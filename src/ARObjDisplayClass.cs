@@ -99,10 +99,8 @@ public class ARObjDisplayClass : MonoBehaviour, IARObjDisplayInterf
 
 		if(Singleton<Toolbox>.Instance.m_bEnablePauseVideo && bHaveClick && m_ClickAction!=null)
 		{
-			// The callback gets the state before the toggle: the first click passes false, then
-			// the flag flips to true.
-			m_ClickAction(m_bPaused);
 			m_bPaused = !m_bPaused;
+			m_ClickAction(m_bPaused);
 		}
 	}
 

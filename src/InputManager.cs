@@ -77,7 +77,7 @@ public class InputManager : MonoBehaviour
 
 
         m_ShareMomentsManager.Init(onStartShareAction, onSharePanelCloseAction, onShareFinishCallBack);
-        m_ARObjManager.RestartCamera();
+        m_ARObjManager.StartCoroutine(m_ARObjManager.RestartCamera());
     }
 
     /// <summary>
@@ -207,6 +207,7 @@ public class InputManager : MonoBehaviour
     void onReplaySoundButtonClick()
     {
         m_ARObjManager.ReplayAnim();
+        m_ARObjManager.ReplayCommVoice();
         Toolbox.Instance.ARUICommand = 2;
     }
 

@@ -219,6 +219,9 @@ public class LocalePanelScript : MutexPanelBase
         m_RectTransform.localPosition = new Vector3(m_HidePos.x, m_HidePos.y, 0);
 
         m_bInTransit = false;
+        // A shown panel gives back the holder its fade-in took, as the fade-out does.
+        if (m_bShow)
+            Toolbox.Instance.ARUICommand = 0;
         m_bShow = false;
         m_bCancelCoroutine = false;
     }

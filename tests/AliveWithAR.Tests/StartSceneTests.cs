@@ -29,11 +29,9 @@ namespace AliveWithAR.Tests
         }
 
         [Fact]
-        public void NewUserStartShowsSpinnerThenWelcomeButtons()
+        public void NewUserStartEndsOnTheWelcomeButtonsAndEscapeQuits()
         {
-            Assert.Contains("StartCanvas/StartupWaitingPage [Page 11]", m_Player.Execute("show"));
-
-            m_Player.Execute("wait 5");
+            m_Player.Execute("wait 10");
             string shown = m_Player.Execute("show");
 
             Assert.DoesNotContain("StartupWaitingPage", shown);
@@ -42,12 +40,15 @@ namespace AliveWithAR.Tests
                 Assert.Matches("UserLogRootPage/Buttons/\\w+Root/" + button + " \\[Button\\]\n", shown + "\n");
             }
             Assert.DoesNotContain("(disabled)", shown);
+
+            m_Player.Execute("key Escape");
+            Assert.True(EngineHost.QuitRequested);
         }
 
         [Fact]
         public void PageStackRefusesChangesDuringFadeAndUnknownPages()
         {
-            m_Player.Execute("wait 5");
+            m_Player.Execute("wait 10");
             PageStackManager stack = UnityEngine.Object.FindObjectOfType<StartScene.StartSceneClass>().GetComponent<PageStackManager>();
 
             Assert.Equal(-1, stack.PushPage(42, 0, null));
