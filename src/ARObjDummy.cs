@@ -90,15 +90,10 @@ public class ARObjDummy : MonoBehaviour
 					PlayOpeningParticle();
 					StartCoroutine(DelayRecheck());
 				}
-				else
+				// Outside the chain above, so an object with no delay follows a hand-over too.
+				if(m_bDetected && m_TrackableType == 2 && m_MutexGroup.IsRootChanged())
 				{
-					if(m_bDetected && m_TrackableType == 2)
-					{
-							if(m_MutexGroup.IsRootChanged())
-							{
-								ChangeARRoot();
-							}
-					}
+					ChangeARRoot();
 				}
 				
 			}
@@ -289,6 +284,9 @@ public class ARObjDummy : MonoBehaviour
 			ARObjScript objInstance = m_ObjPool.GetARObjInstance(this);
 			if(objInstance!=null)
 			{
+				// The pooled object may still sit on the target that showed it last.
+				if(m_TrackableType == 2)
+					ChangeARRoot();
 				objInstance.SetVisble(m_bVis, m_Manager);
 			}
 		}

@@ -12,7 +12,7 @@ namespace Player
     public static class Scene1Desc
     {
         // `show` tells where a description backdrop is, what the 3D window shows and from where, a panel's page,
-        // and what a video player and a video quad show.
+        // the clip a video player was given and what a video quad shows.
         static Scene1Desc()
         {
             PlayerCommands.Describers.Add(go => go.GetComponent<DescTemp1.DescBGScript>() is DescTemp1.DescBGScript b ? Backdrop(b.m_BGPanel)
@@ -200,15 +200,11 @@ namespace Player
                 model, Math.Atan2(d.z, d.x), Math.Asin(d.y / d.magnitude), d.magnitude);
         }
 
+        // The clip a player was last given (its state shows as [Movie]).
         static string Video(VideoPlayerControlClass v)
         {
-            VideoPlaybackScript_Alt alt = v.GetComponent<VideoPlaybackScript_Alt>();
             string file = (string)Get(v, "m_LoadFileName");
-            string[] states = { "error", "not loaded", "stopped", "ended", "paused", "playing" };
-            int code = alt.IsPlaying();
-            string state = code >= -4 && code <= 1 ? states[code + 4] : "off";
-            return "[Video" + (file != null ? " \"" + System.IO.Path.GetFileName(file) + "\"" : "") + " " + state
-                + (code >= -1 ? string.Format(System.Globalization.CultureInfo.InvariantCulture, " {0:0.0} s", alt.VideoPlayer.GetCurrentPosition()) : "") + "]";
+            return file != null ? "[Video \"" + System.IO.Path.GetFileName(file) + "\"]" : null;
         }
 
         static object Get(object target, string field)

@@ -45,14 +45,14 @@ namespace Player
             // buttons at 0.2 of the width apart from 0.2, or 0.25 apart from 0.25 without Weibo
             share.m_buttonsInfo = new Vector4(0.2f, 0.2f, 0.25f, 0.25f);
 
-            // the toast with its own canvas
-            GameObject toast = UiKit.Obj("NotifyMsg", Scenes.Root("NotifyCanvas").transform);
+            // the toast with its own canvas (Scene1AR.Link gives both to InputManager and ARObjManager)
+            GameObject toastCanvas = Scenes.Root("NotifyCanvas");
+            toastCanvas.AddComponent<Canvas>();
+            GameObject toast = UiKit.Obj("NotifyMsg", toastCanvas.transform);
             UiKit.Group(toast).alpha = 0;
             NotifyMsgManager notify = toast.AddComponent<NotifyMsgManager>();
             notify.m_ChildText = UiKit.Label("NotifyText", toast.transform, "");
             notify.m_FadeCurve = UiKit.Curve();
-
-            // TODO link InputManager.m_ShareMomentsManager and ARObjManager.m_NotifyManager
         }
     }
 }

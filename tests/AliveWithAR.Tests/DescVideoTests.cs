@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace AliveWithAR.Tests
+{
+    // The description overlays and the video part of the second demo card's model, as a new user meets them: trial
+    // from the welcome page, the card found, taps on the model's parts (screen points of Body, PlayButton, Book, Board).
+    public class DescVideoTests : IDisposable
+    {
+        const string Body = "tap 640 381", PlayButton = "tap 705 429", Book = "tap 746 381", Board = "tap 534 381";
+        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-desc-" + Guid.NewGuid().ToString("N"));
+        readonly PlayerCommands m_Player = new PlayerCommands();
+
+        public DescVideoTests()
+        {
+            Scenes.Init(m_Data, "http://127.0.0.1:9/app_http_service.jspx?");
+            SceneManager.LoadScene(0);
+            EngineHost.Step();
+            Do("wait 10", "click TrialButton", "wait 5");
+        }
+
+        void Found()
+        {
+            Do("target card_demo2 found", "wait 3");
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_Data, true);
+        }
+
+        void Do(params string[] commands)
+        {
+            foreach (string c in commands)
+            {
+                Assert.Equal("", m_Player.Execute(c));
+            }
+        }
+
+        string Show(params string[] commands)
+        {
+            Do(commands);
+            return m_Player.Execute("show");
+        }
+
+        static T Find<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        [Fact]
+        public void BookOpensModelViewThatTurnsZoomsShowsTopicsAndCloses()
+        {
+            Found();
+            string shown = Show(Book, "wait 3");
+            Assert.Contains("DescTemp1 [Backdrop on screen]", shown);
+            Assert.Matches("Buttons/整体 .*\n.*Buttons/细节 .*\n.*Buttons/内部 ", shown);
+            Assert.Contains("[3D view \"DemoWhole(Clone)\" yaw 0.00 tilt 0.50 distance 5.00]", shown);
+
+            shown = Show("drag 700 360 1000 360 1", "pinch 780 360 100 400 1", "click 细节");
+            Assert.Contains("[3D view \"DemoDetail(Clone)\" yaw -0.98 tilt 0.50 distance 4.00]", shown);
+            Assert.Contains("[3D view \"DemoInside(Clone)\"", Show("click 内部"));
+
+            shown = Show("click Desc1Close", "wait 3");
+            Assert.Contains("DescTemp1 [Backdrop off screen]", shown);
+            Assert.DoesNotContain("3D view", shown);
+            Assert.Contains("playing \"spin\"", Show(Body, "wait 0.5"));
+        }
+
+        [Fact]
+        public void BoardOpensPanelsThatPageAndClose()
+        {
+            Found();
+            string shown = Show(Board, "wait 1");
+            Assert.Contains("DescTemp3 [Backdrop on screen]", shown);
+            Assert.Contains("PanelButtons/PanelButton1(Clone) [Button] \"图集\"", shown);
+
+            shown = Show("click PanelButton0(Clone)", "wait 1", "click Panel0Next", "wait 0.5", "click Panel0Next", "wait 0.5");
+            Assert.Contains("DescPanel0(Clone) [Panel page 3/3]", shown);
+            Assert.DoesNotContain("PanelButton0", shown);
+            Assert.Contains("[Panel page 2/3]", Show("click Panel0Prev", "wait 0.5"));
+
+            shown = Show("click Panel0Close", "wait 1");
+            Assert.DoesNotContain("[Panel", shown);
+            Assert.Contains("PanelButton0(Clone) [Button]", shown);
+            shown = Show("click Desc3Close", "wait 2");
+            Assert.Contains("DescTemp3 [Backdrop off screen]", shown);
+            Assert.Contains("mdl_demo2(Clone) [AR object", shown);
+        }
+
+        [Fact]
+        public void PlayButtonPlaysTheClipsInOrderWithPauseAndResume()
+        {
+            Found();
+            string shown = Show(PlayButton, "wait 1");
+            Assert.Contains("VideoPlayer0 [Movie] PLAYING 1.0/4.0 s [Video \"vid_demo1.mp4\"]", shown);
+            Assert.Contains("Screen [Video quad movie, on the card]", shown);
+
+            // the tap-to-pause handler's call
+            ARObjScript obj = Find<ARObjScript>();
+            obj.ClickAnim(true);
+            Assert.Contains("[Movie] PAUSED 1.0/4.0 s", Show("wait 2"));
+            obj.ClickAnim(false);
+            Assert.Contains("[Movie] PLAYING 2.0/4.0 s", Show("wait 1"));
+
+            // end of the first clip, the gap, then the second clip; after it the player is given back
+            Assert.Contains("PLAYING 0.9/3.0 s [Video \"vid_demo2.mp4\"]", Show("wait 6"));
+            Assert.Contains("VideoPlayer0 [Movie] NOT_READY", Show("wait 6"));
+        }
+
+        [Fact]
+        public void MissingVideoFileIsReportedOnceAndTheGroupGoesOn()
+        {
+            Singleton<Toolbox>.Instance.m_VideoFileInfoManager.GetVideoAssetInfo("vid_demo1").m_File = "videos/gone.mp4";
+            Found();
+
+            Assert.Contains("[Movie] ERROR 0.0/0.0 s [Video \"gone.mp4\"]", Show(PlayButton, "wait 1"));
+            Assert.Contains("PLAYING 1.9/3.0 s [Video \"vid_demo2.mp4\"]", Show("wait 4"));
+        }
+
+        [Fact]
+        public void VideoGoesFullScreenInTheCloseUpWhereItsCameraFollowsTheARCamera()
+        {
+            Found();
+            Assert.Contains("Screen [Video quad movie, full screen]", Show(PlayButton, "wait 1", "target card_demo2 lost", "wait 2"));
+            Assert.Contains("Screen [Video quad movie, on the card]", Show("click CenterCloseButton", "wait 2", "target card_demo2 found", "wait 2"));
+
+            Camera ar = Find<ARObjManager>().m_ARCam;
+            ar.transform.position = new Vector3(5, 20, -40);
+            ar.fieldOfView = 45;
+            Do("wait 0.1");
+            Camera video = Find<FullScreenVideoCam>().GetComponent<Camera>();
+            Assert.Equal(ar.transform.position, video.transform.position);
+            Assert.Equal(45, video.fieldOfView);
+        }
+
+        [Fact]
+        public void ColourTunerStepsTheVideoColourWhileTheScreenIsOn()
+        {
+            Found();
+            Assert.Contains("Canvas/Edit/RText [Text] \"254\"", Show("click RDeBtn"));
+            Assert.Contains("Canvas/Edit/RText [Text] \"0\"", Show("click RInBtn", "click RInBtn"));
+            Assert.Contains("Canvas/Edit/BText [Text] \"255\"", Show("click BInBtn", "click BDeBtn"));
+        }
+
+        // Rules under the jobs.
+
+        [Fact]
+        public void RepeatGroupWrapsAroundAndRandomGroupStaysInItsClips()
+        {
+            Found();
+            ARObjVideoAnimClass video = Find<ARObjVideoAnimClass>();
+            video.StartPlayTriggerAnim(1);
+            Assert.Matches("PLAYING 0.\\d/3.0 s \\[Video \"vid_demo2.mp4\"\\]", Show("wait 8"));
+            Assert.Matches("PLAYING 1.\\d/4.0 s \\[Video \"vid_demo1.mp4\"\\]", Show("wait 7"));
+
+            video.StartPlayTriggerAnim(2);
+            for (int i = 0; i < 6; i++)
+            {
+                Assert.Matches("\\[Movie\\] (PLAYING|REACHED_END) .* \\[Video \"vid_demo[12].mp4\"\\]", Show("wait 4"));
+            }
+            Assert.Equal(2, video.GetCurrentAnimIndex());
+        }
+
+        [Fact]
+        public void GapAfterAClipFollowsTheToolboxGrabTimeElseTheClipsOwn()
+        {
+            Found();
+            Singleton<Toolbox>.Instance.m_VideoGrabTime = 0;
+            Do(PlayButton, "wait 4.5");
+            Assert.Contains("[Video \"vid_demo2.mp4\"]", m_Player.Execute("show"));
+        }
+
+        [Fact]
+        public void ModelViewKeepsTiltAndDistanceWithinTheCameraLimits()
+        {
+            Found();
+            Do(Book, "wait 3", "drag 700 100 700 650 4", "pinch 780 360 50 900 5");
+            Assert.Contains("yaw 0.00 tilt -0.30 distance 1.30]", m_Player.Execute("show"));
+            Do("drag 700 650 700 100 4", "pinch 780 360 900 50 2", "pinch 780 360 900 50 2", "pinch 780 360 900 50 2", "pinch 780 360 900 50 4");
+            Assert.Contains("tilt 1.43 distance 10.00]", m_Player.Execute("show"));
+        }
+
+        [Fact]
+        public void DispatcherRefusesAnIdWithoutDescriptionAndInputStaysOpen()
+        {
+            Found();
+            DescSceneDispatcher dispatcher = Find<DescSceneDispatcher>();
+            Assert.False(dispatcher.PrepareDescSceneMode(3, 99));
+            Assert.False(dispatcher.PrepareDescSceneMode(1, 99));
+            Assert.True(dispatcher.GetComponent<CanvasGroup>().blocksRaycasts);
+            Assert.Contains("playing \"spin\"", Show(Body, "wait 0.5"));
+        }
+    }
+}
