@@ -15,7 +15,7 @@ namespace Player
     public class PlayerCommands
     {
         public const string Help = "commands: show, click NAME, type NAME TEXT, slide NAME VALUE, hold NAME SECONDS, key KEYCODE, "
-            + "tap X Y, drag X1 Y1 X2 Y2 SECONDS, pinch X Y D1 D2 SECONDS, target NAME found|lost, share ok|cancel|fail, wait SECONDS, scene, quit";
+            + "tap X Y, drag X1 Y1 X2 Y2 SECONDS, pinch X Y D1 D2 SECONDS, target NAME found|lost, share ok|cancel|fail, app pause|resume, wait SECONDS, scene, quit";
 
         // What `show` says of an object: each describer gives "[kind] value" or null; a scene part may add its own.
         public static readonly List<Func<GameObject, string>> Describers = new List<Func<GameObject, string>>
@@ -102,6 +102,14 @@ namespace Player
                     bool any = VuforiaHost.SetTargetStatus(w[1], w[2] == "found");
                     EngineHost.Step();
                     return any ? "" : "no active image target \"" + w[1] + "\"";
+                case "app":
+                    if (w.Length != 2 || (w[1] != "pause" && w[1] != "resume"))
+                    {
+                        return "usage: app pause|resume";
+                    }
+                    EngineHost.SetPaused(w[1] == "pause");
+                    EngineHost.Step();
+                    return "";
                 case "share":
                     if (w.Length != 2 || (w[1] != "ok" && w[1] != "cancel" && w[1] != "fail"))
                     {

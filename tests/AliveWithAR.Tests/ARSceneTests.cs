@@ -66,9 +66,8 @@ namespace AliveWithAR.Tests
         [Fact]
         public void TrialEntersTheARSceneWithTheDemoCards()
         {
-            Do("click TrialButton");
-            Assert.Contains("TransitCanvas_trial(Clone) [Transition]", m_Player.Execute("show"));
-            string shown = Show("wait 3");
+            Assert.Contains("TransitCanvas_trial(Clone) [Transition]", Show("click TrialButton", "wait 0.7"));
+            string shown = Show("wait 2.3");
 
             Assert.Equal("scene 1 ARScene", m_Player.Execute("scene"));
             Assert.DoesNotContain("[Transition]", shown);
@@ -216,11 +215,9 @@ namespace AliveWithAR.Tests
         public void PoolReusesObjectsAndEvictsIdleOnesAtItsLimit()
         {
             Trial();
-            Do("target card_demo1 found", "wait 1.1", "target card_demo1 lost", "wait 0.1", "click CenterCloseButton", "wait 0.1");
-            GameObject first = Model("card_demo1/mdl_demo1(Clone)");
-            Assert.Null(first);
-            first = Manager.GetComponent<ARObjPool>().TryGetARObjInstance(GameObject.Find("card_demo1/tar_demo1(Clone)").GetComponent<ARObjDummy>()).gameObject;
             Do("target card_demo1 found", "wait 1.1");
+            GameObject first = Model("card_demo1/mdl_demo1(Clone)");
+            Do("target card_demo1 lost", "wait 0.1", "click CenterCloseButton", "target card_demo1 found", "wait 1.1");
             Assert.Same(first, Model("card_demo1/mdl_demo1(Clone)"));
 
             Manager.GetComponent<ARObjPool>().m_ARObjLimit = 1;

@@ -65,21 +65,23 @@ namespace Player
             input.m_AITalkButton = Button("AITalkButton", left, -580, -300);
             input.m_ReplayVoiceButton = Button("ReplayVoiceButton", right, 580, 100);
             input.m_ChangeLocaleButton = Button("ChangeLocaleButton", right, 580, -100);
-            input.m_HideButton = Button("HideButton", arUI.transform, 0, -320);
+            GameObject hideRoot = UiKit.Obj("HideRoot", arUI.transform);
+            input.m_HideButton = Button("HideButton", hideRoot.transform, 0, -320);
             input.m_ResetCamFocusModeLBtutton = Button("FocusLButton", arUI.transform, -400, 0);
             input.m_ResetCamFocusModeRBtutton = Button("FocusRButton", arUI.transform, 400, 0);
             // the info button moves with the info panel, at its right edge
             input.m_ShowInfoButton = Button("ShowInfoButton", arUI.transform, -400, 0);
 
-            // The side columns slide out after 5 s idle; start positions at 0 (ARUIManager adds no start to its slide).
+            // The side columns slide off after 5 s idle and the hide button's holder slides in from below; start
+            // positions at 0 (ARUIManager adds no start to its slide).
             ARUIManager sides = canvas.AddComponent<ARUIManager>();
             sides.m_animClip = UiKit.Curve();
             sides.m_leftTrans = left.transform;
             sides.m_rightTrans = right.transform;
-            sides.m_hideTrans = UiKit.Group(input.m_HideButton.gameObject).transform;
+            sides.m_hideTrans = UiKit.Group(hideRoot).transform;
             sides.m_ltEndPos = new Vector2(-200, 0);
             sides.m_rtEndPos = new Vector2(200, 0);
-            sides.m_htEndPos = new Vector2(0, -100);
+            sides.m_htEndPos = new Vector2(0, -200);
 
             // The close-up's close button, shown at the top right while the close-up is on.
             CenterObjCloseButton close = Button("CenterCloseButton", arUI.transform, 560, 300).gameObject.AddComponent<CenterObjCloseButton>();
@@ -132,6 +134,7 @@ namespace Player
             info.m_InfoBg = UiKit.Obj("InfoBg", arUI.transform);
             UiKit.Group(info.m_InfoBg);
             UiKit.Place(info.m_InfoBg, -1000, 0);
+            UiKit.Rect(info.m_InfoBg).sizeDelta = new Vector2(480, 560);
             info.m_InfoTitleImg = UiKit.Image("InfoTitle", info.m_InfoBg.transform);
             info.m_ImgPanel = UiKit.RawImage("InfoPage", info.m_InfoBg.transform);
             info.m_ImgPanel.rectTransform.sizeDelta = new Vector2(480, 560);

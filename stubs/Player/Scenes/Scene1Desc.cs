@@ -65,7 +65,7 @@ namespace Player
             t1.AddComponent<DescTemp1.DescPrefabManager>().m_DescPrefabs = new[] { DescPrefabs.Desc1Demo };
             DescTemp1.DescCanvasScript c1 = t1.AddComponent<DescTemp1.DescCanvasScript>();
             c1.m_CloseBut = UiKit.Button("Desc1Close", bg1.m_BGPanel.transform, "关闭");
-            UiKit.Place(c1.m_CloseBut.gameObject, 580, 320);
+            UiKit.Place(c1.m_CloseBut.gameObject, 440, 320);
             // the window: 960 x 600 pixels from (300, 60), vertical offsets symmetric (the touch rect is taken from them)
             RawImage window = UiKit.RawImage("Desc3DImage", t1.transform);
             window.rectTransform.anchorMin = Vector2.zero;
