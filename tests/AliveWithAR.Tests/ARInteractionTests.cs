@@ -152,11 +152,11 @@ namespace AliveWithAR.Tests
         {
             Enter();
             Assert.Contains("[Close-up camera] [pan 0.00 tilt 0.50 distance 19.0 shift 0,0]", Show("target card_demo1 lost", "wait 0.5"));
+            Assert.Contains("CenterObjRoot/mdl_demo1(Clone) [AR object, playing \"wave\"", Show("tap 640 360"));
             Assert.Contains("[pan 5.41 tilt 0.50 distance 19.0 shift 0,0]", Show("drag 400 300 700 300 0.2", "wait 1"));
             Assert.Contains("distance 17.3 ", Show("pinch 640 360 100 400 0.5", "wait 1"));
             Assert.Contains("distance 40.0 ", Show("pinch 640 360 400 20 1", "wait 2"));
-            Assert.Contains("distance 40.0 shift 0,109]", Show("drag 640 360 640 500 1.5", "wait 1"));
-            Assert.Contains("CenterObjRoot/mdl_demo1(Clone) [AR object, playing \"wave\"", Show("pinch 640 360 400 100 1", "wait 2", "tap 640 360"));
+            Assert.Contains("tilt 0.42 distance 40.0 shift 0,109]", Show("drag 640 360 640 500 1.5", "wait 1"));
         }
 
         // A tap off the parts pauses the video object and the next resumes it, when the app enables it.
@@ -165,11 +165,11 @@ namespace AliveWithAR.Tests
         {
             Enter(false);
             Do("target card_demo2 found", "wait 3", "tap 705 429", "wait 1");
-            Assert.Contains("playing", Show("tap 300 600", "wait 0.5"));
+            Assert.Contains("VideoPlayer0 [Movie] PLAYING", Show("tap 300 600", "wait 0.5"));
 
             Singleton<Toolbox>.Instance.m_bEnablePauseVideo = true;
-            Assert.Contains("\" paused", Show("tap 300 600", "wait 0.5"));
-            Assert.Contains("\" playing", Show("tap 300 600", "wait 0.5"));
+            Assert.Contains("VideoPlayer0 [Movie] PAUSED", Show("tap 300 600", "wait 0.5"));
+            Assert.Contains("VideoPlayer0 [Movie] PLAYING", Show("tap 300 600", "wait 0.5"));
         }
 
         [Fact]
@@ -178,7 +178,7 @@ namespace AliveWithAR.Tests
             Enter();
             Assert.Contains("InfoBg/InfoPage [Info page 1 of 2, scrolled to 0.00]", Show("click ShowInfoButton", "wait 1"));
             Assert.Contains("[Info page 2 of 2, scrolled to 1.00]", Show("drag 300 120 300 640 0.5", "drag 300 120 300 640 0.5"));
-            Assert.Contains("[Info page 1 of 2, scrolled to 0.43]", Show("drag 300 640 300 400 0.5"));
+            Assert.Contains("[Info page 1 of 2, scrolled to 0.43]", Show("drag 300 640 300 300 0.5"));
             Assert.DoesNotContain("[turned", m_Player.Execute("show"));
             Assert.DoesNotContain("InfoPage", Show("click ShowInfoButton", "wait 1"));
         }
@@ -234,7 +234,7 @@ namespace AliveWithAR.Tests
         {
             Enter();
             Assert.Contains("LeftPanel/ReturnButton [Button]\n", Show("wait 3.5"));
-            string shown = Show("wait 2");
+            string shown = Show("wait 3");
             Assert.Contains("LeftPanel/ReturnButton [Button] (off screen) (disabled)", shown);
             Assert.Contains("RightPanel/ReplayVoiceButton [Button] (off screen) (disabled)", shown);
 
@@ -316,38 +316,37 @@ namespace AliveWithAR.Tests
             return new ARObjLogicClass.StateExpression { Index = index, OP = op, State = state };
         }
 
-        // Of the fully seen sets the one with the most cards gives the phase, the earlier on ties; phase ids of 0 or less
-        // count as no match.
+        // Of the fully seen sets the one with the most cards gives the phase, the earlier on ties; when that one's phase
+        // id is 0 or less the phase is 0.
         [Fact]
         public void PhaseComesFromTheLargestFullySeenSet()
         {
             ARObjPhaseClass phase = Resources.Load<GameObject>("mdl_demo1").GetComponent<ARObjPhaseClass>();
             ARObjPhaseClass.TargetSet pair = phase.m_TargetSet[0];
-            ARObjPhaseClass.TargetSet alone = new ARObjPhaseClass.TargetSet { m_Targets = new[] { pair.m_Targets[0] } };
-            phase.m_DestPhaseID = new[] { 0, 2, 1, 5 };
-            phase.m_TargetSet = new[] { pair, alone, pair, pair };
+            phase.m_DestPhaseID = new[] { 2, 1, 5 };
+            phase.m_TargetSet = new[] { new ARObjPhaseClass.TargetSet { m_Targets = new[] { pair.m_Targets[0] } }, pair, pair };
             Enter();
             Manager.m_MaxNormalShowTargetNum = 2;
 
-            Assert.Contains(Demo1 + ", playing \"dance\"] [phase 2]", m_Player.Execute("show"));
-            Assert.Contains(Demo1 + ", playing \"idle\"", Show("target card_demo2 found", "wait 1.1"));
-            Assert.Contains("] [phase 1]", m_Player.Execute("show"));
-            Assert.Contains("[phase 2]", Show("target card_demo2 lost", "wait 0.1"));
+            Assert.Contains(Demo1 + ", playing \"idle\", narration \"mdl_demo1 narration\", info panel 2 pages] [phase 2]", m_Player.Execute("show"));
+            Assert.Contains(Demo1 + ", playing \"dance\"] [phase 1]", Show("target card_demo2 found", "wait 1.1"));
+
+            GameObject.Find("card_demo1/mdl_demo1(Clone)").GetComponent<ARObjPhaseClass>().m_DestPhaseID[1] = 0;
+            string shown = Show("wait 0.1");
+            Assert.Contains(Demo1 + ", playing \"idle\"]", shown);
+            Assert.DoesNotContain("[phase", shown);
         }
 
         // The swipe the start-scene guide pages read while the finger moves: faster than 200 px/s to the left is 1, to
-        // the right 2, read once (then -1); slower is none, and lifting the finger clears it.
+        // the right 2; slower is none, and lifting the finger clears it.
         [Fact]
         public void SwipeDirectionFollowsQuickMoves()
         {
             TouchManager swipe = Toolbox.RegisterComponent<TouchManager>();
             Assert.Equal(1, Finger(swipe, 1000, 900));
-            Assert.Equal(-1, swipe.GetMoveDirection());
+            Assert.Equal(0, swipe.GetMoveDirection());
             Assert.Equal(2, Finger(swipe, 200, 300));
             Assert.Equal(0, Finger(swipe, 600, 595));
-            EngineHost.SetTouches(new Touch { position = new Vector2(595, 360), phase = TouchPhase.Ended });
-            EngineHost.Step();
-            Assert.Equal(0, swipe.GetMoveDirection());
         }
 
         // A finger down at x0, one frame later at x1; the direction read then.

@@ -8,7 +8,8 @@ using Xunit;
 namespace AliveWithAR.Tests
 {
     // The description overlays and the video part of the second demo card's model, as a new user meets them: trial
-    // from the welcome page, the card found, taps on the model's parts (screen points of Body, PlayButton, Book, Board).
+    // from the welcome page, the first-run help tapped through, the card found, taps on the model's parts (screen
+    // points of Body, PlayButton, Book, Board).
     public class DescVideoTests : IDisposable
     {
         const string Body = "tap 640 381", PlayButton = "tap 705 429", Book = "tap 746 381", Board = "tap 534 381";
@@ -20,7 +21,7 @@ namespace AliveWithAR.Tests
             Scenes.Init(m_Data, "http://127.0.0.1:9/app_http_service.jspx?");
             SceneManager.LoadScene(0);
             EngineHost.Step();
-            Do("wait 10", "click TrialButton", "wait 5");
+            Do("wait 10", "click TrialButton", "wait 5", "click HelpPage0", "wait 1", "click HelpPage1", "wait 1");
         }
 
         void Found()

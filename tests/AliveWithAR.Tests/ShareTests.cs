@@ -20,6 +20,7 @@ namespace AliveWithAR.Tests
         public ShareTests()
         {
             Scenes.Init(m_Data, "http://127.0.0.1:9/app_http_service.jspx?");
+            Singleton<Toolbox>.Instance.SetShowHelpState(0);
             SceneManager.LoadScene(0);
             EngineHost.Step();
             Do("wait 10", "click TrialButton", "wait 5");

@@ -67,8 +67,8 @@ namespace Player
             input.m_ChangeLocaleButton = Button("ChangeLocaleButton", right, 580, -100);
             GameObject hideRoot = UiKit.Obj("HideRoot", arUI.transform);
             input.m_HideButton = Button("HideButton", hideRoot.transform, 0, -320);
-            input.m_ResetCamFocusModeLBtutton = Button("FocusLButton", arUI.transform, -400, 0);
-            input.m_ResetCamFocusModeRBtutton = Button("FocusRButton", arUI.transform, 400, 0);
+            input.m_ResetCamFocusModeLBtutton = Button("FocusLButton", arUI.transform, -450, -250);
+            input.m_ResetCamFocusModeRBtutton = Button("FocusRButton", arUI.transform, 450, -250);
             // the info button moves with the info panel, at its right edge
             input.m_ShowInfoButton = Button("ShowInfoButton", arUI.transform, -400, 0);
 
