@@ -242,13 +242,13 @@ namespace AliveWithAR.Tests
             Assert.Contains("(off screen) (disabled)", Show("wait 5"));
         }
 
-        // The info panel holds the side panels out; closed at once by a photo it lets them go again.
+        // An open panel holds the side panels out; closed at once (here the language panel, by a photo) it lets them go.
         [Fact]
         public void SidePanelsStillHideAfterAnInstantPanelClose()
         {
             Enter();
-            Assert.Contains("LeftPanel/ReturnButton [Button]\n", Show("click ShowInfoButton", "wait 6"));
-            Do("click TakePhotoButton", "wait 1", "click ClostBtn", "wait 1");
+            Do("click ChangeLocaleButton", "wait 1", "click TakePhotoButton", "wait 1", "click ClostBtn", "wait 1");
+            Assert.Contains("LeftPanel/ReturnButton [Button]\n", m_Player.Execute("show"));
             Assert.Contains("LeftPanel/ReturnButton [Button] (off screen) (disabled)", Show("wait 6"));
         }
 
@@ -314,6 +314,37 @@ namespace AliveWithAR.Tests
         static ARObjLogicClass.StateExpression Cond(int index, ARObjLogicClass.StatePairOp op, int state)
         {
             return new ARObjLogicClass.StateExpression { Index = index, OP = op, State = state };
+        }
+
+        // Clip groups over sub objects (ARObjAnimClass1), looked up by their group index: the idle group starts the
+        // sub object, and a tapped group goes on to its post group when its clip ends.
+        [Fact]
+        public void ClipGroupGoesOnToItsPostGroup()
+        {
+            GameObject sub = new GameObject("Sub");
+            Animation anim = sub.AddComponent<Animation>();
+            foreach (string clip in new[] { "idle", "a", "b" })
+            {
+                anim.AddClip(new AnimationClip { name = clip, length = 1f, wrapMode = WrapMode.Loop }, clip);
+            }
+            ARObjAnimClass1 groups = new GameObject("Groups").AddComponent<ARObjAnimClass1>();
+            groups.m_ARObjAnimSubClass = new[] { sub.AddComponent<ARObjAnimSubClass>() };
+            groups.m_AnimNames = new[] { "idle", "a", "b" };
+            groups.m_AnimObjIndexs = new[] { 0, 0, 0 };
+            groups.m_AnimGroups = new[] { Group(2, 2), Group(0, 0), Group(1, 1) };
+            groups.Init();
+
+            groups.StartPlayTriggerAnim(1, 2);
+            EngineHost.Step();
+            Assert.True(anim["a"].enabled);
+            Do("wait 1.1");
+            Assert.True(anim["b"].enabled);
+            Assert.Equal("idle", groups.m_ARObjAnimSubClass[0].m_IdleAnimName);
+        }
+
+        static ARObjAnimGroup Group(int index, int clip)
+        {
+            return new ARObjAnimGroup { m_GroupIndex = index, m_AnimIndexs = new List<int> { clip } };
         }
 
         // Of the fully seen sets the one with the most cards gives the phase, the earlier on ties; when that one's phase
