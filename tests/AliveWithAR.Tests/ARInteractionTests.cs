@@ -67,7 +67,7 @@ namespace AliveWithAR.Tests
             Assert.DoesNotContain("[AR object", shown);
 
             Assert.Contains("HelpPage1 [Page 1] [Button]", Show("click HelpPage0", "wait 0.5"));
-            shown = Show("click HelpPage1", "wait 0.5", "target card_demo1 lost", "target card_demo1 found", "wait 1.1");
+            shown = Show("click HelpPage1", "wait 1.5");
             Assert.DoesNotContain("DescTempStartUp", shown);
             Assert.Contains("ReturnButton [Button]\n", shown);
             Assert.Contains(Demo1, shown);
@@ -104,7 +104,6 @@ namespace AliveWithAR.Tests
         public void DemoCardsFoundTogetherChangePhaseAndIdle()
         {
             Enter();
-            Manager.m_MaxNormalShowTargetNum = 2;
             Assert.Contains("playing \"dance\"] [phase 1]", Show("target card_demo2 found", "wait 1.1"));
             // in phase 1 a tap's clip goes back to the dance
             Assert.Contains(Demo1 + ", playing \"wave\"] [phase 1]", Show("tap 640 360"));
@@ -123,7 +122,8 @@ namespace AliveWithAR.Tests
             ARObjDummy sp = ARPrefabs.Target("tar_demo2", "card_demo2", "mdl_demo2", 2).GetComponent<ARObjDummy>();
             sp.m_TrackableType = 1;
             sp.m_SpecialID = 7;
-            ARObjPhaseClass.Target partner = Resources.Load<GameObject>("mdl_demo1").GetComponent<ARObjPhaseClass>().m_TargetSet[0].m_Targets[1];
+            ARObjPhaseClass phase = Resources.Load<GameObject>("mdl_demo1").GetComponent<ARObjPhaseClass>();
+            ARObjPhaseClass.Target partner = phase.m_TargetSet[0].m_Targets[1];
             partner.m_ID = 7;
             partner.m_Type = ARObjPhaseClass.TargetType.SPTarget;
             Enter(false);
@@ -151,7 +151,8 @@ namespace AliveWithAR.Tests
         public void CloseUpDragOrbitsPinchZoomsAndHoldDragShifts()
         {
             Enter();
-            Assert.Contains("[Close-up camera] [pan 0.00 tilt 0.50 distance 19.0 shift 0,0]", Show("target card_demo1 lost", "wait 0.5"));
+            string shown = Show("target card_demo1 lost", "wait 0.5");
+            Assert.Contains("[Close-up camera] [pan 0.00 tilt 0.50 distance 19.0 shift 0,0]", shown);
             Assert.Contains("CenterObjRoot/mdl_demo1(Clone) [AR object, playing \"wave\"", Show("tap 640 360"));
             Assert.Contains("[pan 5.41 tilt 0.50 distance 19.0 shift 0,0]", Show("drag 400 300 700 300 0.2", "wait 1"));
             Assert.Contains("distance 17.3 ", Show("pinch 640 360 100 400 0.5", "wait 1"));
@@ -189,7 +190,8 @@ namespace AliveWithAR.Tests
         {
             Enter();
             Assert.DoesNotContain("narration", Show("wait 6.5"));
-            Assert.Contains(Demo1 + ", playing \"idle\", narration \"mdl_demo1 narration\"", Show("click HideButton", "wait 1.2", "click ReplayVoiceButton"));
+            Do("click HideButton", "wait 1.2");
+            Assert.Contains(Demo1 + ", playing \"idle\", narration \"mdl_demo1 narration\"", Show("click ReplayVoiceButton"));
 
             Do("target card_demo1 lost", "wait 0.1", "click CenterCloseButton", "wait 0.1", "click ReplayVoiceButton");
             Assert.Contains("NotifyText [Text] \"请扫描卡片！\"", m_Player.Execute("show"));
@@ -331,7 +333,7 @@ namespace AliveWithAR.Tests
             groups.m_ARObjAnimSubClass = new[] { sub.AddComponent<ARObjAnimSubClass>() };
             groups.m_AnimNames = new[] { "idle", "a", "b" };
             groups.m_AnimObjIndexs = new[] { 0, 0, 0 };
-            groups.m_AnimGroups = new[] { Group(2, 2), Group(0, 0), Group(1, 1) };
+            groups.m_AnimGroups = new[] { Group(1, 1), Group(0, 0), Group(2, 2) };
             groups.Init();
 
             groups.StartPlayTriggerAnim(1, 2);
@@ -357,7 +359,6 @@ namespace AliveWithAR.Tests
             phase.m_DestPhaseID = new[] { 2, 1, 5 };
             phase.m_TargetSet = new[] { new ARObjPhaseClass.TargetSet { m_Targets = new[] { pair.m_Targets[0] } }, pair, pair };
             Enter();
-            Manager.m_MaxNormalShowTargetNum = 2;
 
             Assert.Contains(Demo1 + ", playing \"idle\", narration \"mdl_demo1 narration\", info panel 2 pages] [phase 2]", m_Player.Execute("show"));
             Assert.Contains(Demo1 + ", playing \"dance\"] [phase 1]", Show("target card_demo2 found", "wait 1.1"));

@@ -133,6 +133,7 @@ namespace AliveWithAR.Tests
         public void ShowCapReservesTheSecondCardUntilTheFirstIsLost()
         {
             Trial();
+            Manager.m_MaxNormalShowTargetNum = 1;
             string shown = Show("target card_demo1 found", "wait 1.1", "target card_demo2 found", "wait 1.1");
             Assert.Contains("card_demo1/mdl_demo1(Clone) [AR object", shown);
             Assert.DoesNotContain("mdl_demo2(Clone) [AR object", shown);
@@ -142,12 +143,11 @@ namespace AliveWithAR.Tests
             Assert.DoesNotContain("mdl_demo1(Clone) [AR object", shown);
         }
 
-        // Show cap 2: an exclusive card takes over from the shown one, which comes back when the exclusive is lost.
+        // An exclusive card takes over from the shown one, which comes back when the exclusive is lost.
         [Fact]
         public void ExclusiveCardTakesOverAndGivesBack()
         {
             Trial();
-            Manager.m_MaxNormalShowTargetNum = 2;
             GameObject.Find("card_demo2/tar_demo2(Clone)").GetComponent<ARObjDummy>().m_Exclude = true;
 
             string shown = Show("target card_demo1 found", "wait 1.1", "target card_demo2 found", "wait 1.1");

@@ -100,6 +100,7 @@ namespace Player
             managerObj.AddComponent<ARIntroParticleManager>().m_ParticlePrefab = new[] { ARPrefabs.IntroParticle };
             InfoPanel(managerObj.AddComponent<ARInfoPanelManager>(), arUI, input.m_ShowInfoButton);
             ARObjManager manager = managerObj.AddComponent<ARObjManager>();
+            manager.m_MaxNormalShowTargetNum = 2;
             manager.m_ARCam = cam;
             manager.m_VideoCam = videoCam;
             manager.m_CenterCam = centerCam;

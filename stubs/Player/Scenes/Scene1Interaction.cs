@@ -1,7 +1,6 @@
 // Scene 1, interaction part: the first-run AR help (description template 2, three pages) under the AR canvas's
-// dispatcher; the first demo card's object gets a phase with the second demo card (its own idle then) and a jump
-// sound fired by its clip; `show` tells an object's turn, phase and sound, the info page, the camera and the close-up view.
-using System;
+// dispatcher; the first demo card's object gets a phase with the second demo card (its own idle then) and a jump sound
+// fired by its clip; `show` tells an object's turn, phase and sound, the info page, the camera and the close-up view.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
@@ -15,9 +14,10 @@ namespace Player
     {
         static Scene1Interaction()
         {
-            PlayerCommands.Describers.Add(go => go.GetComponent<ARObjScript>() is ARObjScript o && o.m_VisbleGameObj.activeSelf ? Pose(o) : null);
-            PlayerCommands.Describers.Add(go => go.GetComponent<RawImage>() != null && go.GetComponentInParent<Canvas>() != null
-                && UnityEngine.Object.FindObjectOfType<ARInfoPanelManager>() is ARInfoPanelManager i && i.m_ImgPanel.gameObject == go ? InfoPage(i) : null);
+            PlayerCommands.Describers.Add(go => go.GetComponent<ARObjScript>() is ARObjScript o && o.m_VisbleGameObj.activeSelf
+                ? Pose(o) : null);
+            PlayerCommands.Describers.Add(go => go.GetComponent<RawImage>() is RawImage r
+                && Object.FindObjectOfType<ARInfoPanelManager>() is ARInfoPanelManager i && i.m_ImgPanel == r ? InfoPage(i) : null);
             PlayerCommands.Describers.Add(go => go.GetComponent<VuforiaBehaviour>() != null ? CameraState() : null);
             PlayerCommands.Describers.Add(go => go.GetComponent<CenterCamScript>() is CenterCamScript c ? View(c) : null);
         }
@@ -64,8 +64,8 @@ namespace Player
         // Apart from the describers, so that they come after the AR part's (this runs when the prefabs are made).
         static class Demo
         {
-            // Together with card_demo2 (object 2) the first demo card's object is in phase 1: it dances instead of idling, and
-            // after a tap's clip it dances again. Its jump clip plays a sound through an animation event.
+            // Together with card_demo2 (object 2) the first demo card's object is in phase 1: it dances instead of
+            // idling, and after a tap's clip it dances again. Its jump clip plays a sound through an animation event.
             [PrefabPart]
             static void DemoCombination()
             {
@@ -92,7 +92,10 @@ namespace Player
                 logic.m_CurrentStates = new ARObjLogicClass.StateBlock[5];
                 for (int i = 0; i < 5; i++)
                 {
-                    logic.m_CurrentStates[i] = new ARObjLogicClass.StateBlock { m_States = new List<ARObjLogicClass.StateExpression>() };
+                    logic.m_CurrentStates[i] = new ARObjLogicClass.StateBlock
+                    {
+                        m_States = new List<ARObjLogicClass.StateExpression>()
+                    };
                 }
 
                 ARObjPhaseClass phase = model.AddComponent<ARObjPhaseClass>();
@@ -146,16 +149,17 @@ namespace Player
         {
             ARObjInfoPanel pages = (ARObjInfoPanel)Get(info, "m_CurrentPanel");
             float offset = (float)Get(info, "m_PageOffset");
-            return pages == null ? "[Info page blank]" : string.Format(CultureInfo.InvariantCulture, "[Info page {0} of {1}, scrolled to {2:0.00}]",
-                Mathf.FloorToInt(offset) + 1, pages.m_Pages.Length, offset);
+            return pages == null ? "[Info page blank]" : string.Format(CultureInfo.InvariantCulture,
+                "[Info page {0} of {1}, scrolled to {2:0.00}]", Mathf.FloorToInt(offset) + 1, pages.m_Pages.Length, offset);
         }
 
         // The device camera in use, and whether the AR camera's focus routine runs.
         static string CameraState()
         {
             object dir = Get(CameraDevice.Instance, "m_Direction");
-            return "[" + (dir.Equals(CameraDevice.CameraDirection.CAMERA_FRONT) ? "Front camera" : dir.Equals(CameraDevice.CameraDirection.CAMERA_BACK) ? "Back camera" : "Camera")
-                + (UnityEngine.Object.FindObjectOfType<ARObjManager>() is ARObjManager m && !(bool)Get(m, "m_bSetCamFocusMode") ? ", focusing]" : "]");
+            string name = dir.Equals(CameraDevice.CameraDirection.CAMERA_FRONT) ? "Front camera"
+                : dir.Equals(CameraDevice.CameraDirection.CAMERA_BACK) ? "Back camera" : "Camera";
+            return "[" + name + (Object.FindObjectOfType<ARObjManager>() is ARObjManager m && !(bool)Get(m, "m_bSetCamFocusMode") ? ", focusing]" : "]");
         }
 
         // Where the close-up camera looks from (pan and tilt in radians, distance) and its sideways shift in pixels.
@@ -163,7 +167,8 @@ namespace Player
         {
             Vector3 v = (Vector3)Get(cam, "m_ViewVar");
             Vector2 shift = (Vector2)Get(cam, "m_pointerDownDis");
-            return string.Format(CultureInfo.InvariantCulture, "[pan {0:0.00} tilt {1:0.00} distance {2:0.0} shift {3:0},{4:0}]", v.x, v.y, v.z, shift.x, shift.y);
+            return string.Format(CultureInfo.InvariantCulture, "[pan {0:0.00} tilt {1:0.00} distance {2:0.0} shift {3:0},{4:0}]",
+                v.x, v.y, v.z, shift.x, shift.y);
         }
 
         static object Get(object target, string field)
