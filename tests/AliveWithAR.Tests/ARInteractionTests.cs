@@ -1,62 +1,30 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using Player;
-using UnityEngine;
-using UnityEngine.SceneManagement;
 using Vuforia;
-using Xunit;
 
 namespace AliveWithAR.Tests
 {
     // Taps, gestures, combinations, the AR buttons, pause and the first-run help as a user meets them: trial from the
     // welcome page, cards shown with `target`, touches with tap/drag/pinch. Screen points: the first demo object's Head
     // at 640 360 and Body at 640 430, empty space at 300 600, the info panel over x 50..530.
-    public class ARInteractionTests : IDisposable
+    public class ARInteractionTests : AppTestBase
     {
         const string Demo1 = "card_demo1/mdl_demo1(Clone) [AR object";
-        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-touch-" + Guid.NewGuid().ToString("N"));
-        readonly PlayerCommands m_Player = new PlayerCommands();
 
         public ARInteractionTests()
         {
-            Scenes.Init(m_Data, "http://127.0.0.1:9/app_http_service.jspx?");
-            SceneManager.LoadScene(0);
-            EngineHost.Step();
-            Do("wait 10");
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_Data, true);
-        }
-
-        void Do(params string[] commands)
-        {
-            foreach (string c in commands)
-            {
-                Assert.Equal("", m_Player.Execute(c));
-            }
-        }
-
-        string Show(params string[] commands)
-        {
-            Do(commands);
-            return m_Player.Execute("show");
+            Start("wait 10");
         }
 
         // Into the AR scene as a user who has seen the help, with the first demo card's object shown.
         void Enter(bool card = true)
         {
-            Singleton<Toolbox>.Instance.SetShowHelpState(0);
-            Do("click TrialButton", "wait 3");
+            Box.SetShowHelpState(0);
+            Trial();
             if (card)
             {
                 Do("target card_demo1 found", "wait 1.1");
             }
         }
-
-        static ARObjManager Manager => UnityEngine.Object.FindObjectOfType<ARObjManager>();
 
         [Fact]
         public void HelpShowsOnTheFirstVisitPagedAndClosedAndNotAgain()
@@ -74,7 +42,7 @@ namespace AliveWithAR.Tests
 
             Do("click ReturnButton", "wait 3", "click TrialButton", "wait 3");
             Assert.DoesNotContain("DescTempStartUp", m_Player.Execute("show"));
-            Assert.Equal(0, Singleton<Toolbox>.Instance.GetShowHelpState());
+            Assert.Equal(0, Box.GetShowHelpState());
         }
 
         [Fact]
@@ -168,7 +136,7 @@ namespace AliveWithAR.Tests
             Do("target card_demo2 found", "wait 3", "tap 705 429", "wait 1");
             Assert.Contains("VideoPlayer0 [Movie] PLAYING", Show("tap 300 600", "wait 0.5"));
 
-            Singleton<Toolbox>.Instance.m_bEnablePauseVideo = true;
+            Box.m_bEnablePauseVideo = true;
             Assert.Contains("VideoPlayer0 [Movie] PAUSED", Show("tap 300 600", "wait 0.5"));
             Assert.Contains("VideoPlayer0 [Movie] PLAYING", Show("tap 300 600", "wait 0.5"));
         }
@@ -226,7 +194,7 @@ namespace AliveWithAR.Tests
         public void SceneStartOpensTheCameraLastChosen()
         {
             CameraDevice.Instance.Init(CameraDevice.CameraDirection.CAMERA_BACK);
-            Singleton<Toolbox>.Instance.m_bBackCamera = false;
+            Box.m_bBackCamera = false;
             Enter(false);
             Assert.Contains("ARCamera [Front camera]", m_Player.Execute("show"));
         }

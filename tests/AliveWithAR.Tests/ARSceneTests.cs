@@ -1,65 +1,18 @@
-using System;
-using System.IO;
-using Player;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using Xunit;
-
 namespace AliveWithAR.Tests
 {
     // The AR scene as a user meets it: the trial from the welcome page (the two demo cards), the cards shown to
     // the camera with `target`, the AppServer in-process with a copy of its catalogue. The user has closed the
     // first-run AR help before, so cards show at once.
-    public class ARSceneTests : IDisposable
+    public class ARSceneTests : AppTestBase
     {
-        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-ar-" + Guid.NewGuid().ToString("N"));
-        readonly PlayerCommands m_Player = new PlayerCommands();
-        readonly WebService.AppServer m_Server;
-
         public ARSceneTests()
         {
-            string from = Path.Combine(AppContext.BaseDirectory, "data");
-            foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(m_Data, "server", Path.GetRelativePath(from, f));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(f, dest);
-            }
-            m_Server = new WebService.AppServer(Path.Combine(m_Data, "server"), 0);
-            m_Server.Start();
-            Scenes.Init(Path.Combine(m_Data, "player"), m_Server.BaseUrl);
-            SceneManager.LoadScene(0);
-            EngineHost.Step();
-            Do("wait 15");
-            Singleton<Toolbox>.Instance.SetShowHelpState(0);
+            StartServer(true);
+            Start("wait 15");
+            Box.SetShowHelpState(0);
         }
 
-        public void Dispose()
-        {
-            m_Server.Stop();
-            Directory.Delete(m_Data, true);
-        }
-
-        void Do(params string[] commands)
-        {
-            foreach (string c in commands)
-            {
-                Assert.Equal("", m_Player.Execute(c));
-            }
-        }
-
-        string Show(params string[] commands)
-        {
-            Do(commands);
-            return m_Player.Execute("show");
-        }
-
-        void Trial()
-        {
-            Do("click TrialButton", "wait 3");
-        }
-
-        static ARObjManager Manager => UnityEngine.Object.FindObjectOfType<ARObjManager>();
+        static ARObjManager Manager => Find<ARObjManager>();
 
         static GameObject Model(string path) => GameObject.Find(path);
 

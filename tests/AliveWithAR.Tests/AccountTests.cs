@@ -1,63 +1,43 @@
-using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.IO;
 using System.Text.RegularExpressions;
-using Player;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using Xunit;
 
 namespace AliveWithAR.Tests
 {
     // The account jobs as a user does them: the start scene built by the Player, the typed commands,
     // and the AppServer in-process; its console (where the SMS codes go) is read like a user would.
-    public class AccountTests : IDisposable
+    public class AccountTests : AppTestBase
     {
         const string Phone = "13800001111";
-        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-accounts-" + Guid.NewGuid().ToString("N"));
         readonly TextWriter m_StdOut = Console.Out;
         readonly StringWriter m_Console = new StringWriter();
-        readonly PlayerCommands m_Player = new PlayerCommands();
-        readonly WebService.AppServer m_Server;
 
         public AccountTests()
         {
             Console.SetOut(m_Console);
-            m_Server = new WebService.AppServer(Path.Combine(m_Data, "server"), 0);
-            m_Server.Start();
+            StartServer(false);
             StartApp();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            m_Server.Stop();
+            base.Dispose();
             Console.SetOut(m_StdOut);
-            Directory.Delete(m_Data, true);
         }
 
         // A start of the Player on the same data folder, through the intro movie and the start-up.
         void StartApp()
         {
-            Scenes.Init(Path.Combine(m_Data, "player"), m_Server.BaseUrl);
-            SceneManager.LoadScene(0);
-            EngineHost.Step();
-            Do("wait 10");
+            Start("wait 10");
         }
 
-        void Do(params string[] commands)
+        protected override void Do(params string[] commands)
         {
             foreach (string c in commands)
             {
                 string answer = m_Player.Execute(c);
                 Assert.True(answer == "" || c.StartsWith("slide"), c + ": " + answer);
             }
-        }
-
-        string Show(params string[] commands)
-        {
-            Do(commands);
-            return m_Player.Execute("show");
         }
 
         // The text of the popup that the command opens; then waits until it has closed.
@@ -74,17 +54,11 @@ namespace AliveWithAR.Tests
             return codes[codes.Count - 1].Groups[1].Value;
         }
 
-        void ServerAccount(string phone, string password, string nickname)
-        {
-            m_Server.Methods["userSignup"](new NameValueCollection { { "phone", phone }, { "password", password }, { "nickname", nickname } });
-        }
-
         // What the server answers the app's sign-in call.
         int ServerSignin(string phone, string password)
         {
             List<int> results = new List<int>();
-            Toolbox.Instance.StartCoroutine(WebCommu.UserSigninClass.UserSignin(phone, password, (code, str) => results.Add(code),
-                Toolbox.Instance.m_WebCallHelper, Toolbox.Instance.m_Json));
+            Box.StartCoroutine(WebCommu.UserSigninClass.UserSignin(phone, password, (code, str) => results.Add(code), Box.m_WebCallHelper, Box.m_Json));
             EngineHost.Run(0.1f);
             return Assert.Single(results);
         }

@@ -1,56 +1,20 @@
-using System;
-using System.IO;
-using Player;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using Xunit;
-
 namespace AliveWithAR.Tests
 {
     // The description overlays and the video part of the second demo card's model, as a new user meets them: trial
     // from the welcome page, the first-run help tapped through, the card found, taps on the model's parts (screen
     // points of Body, PlayButton, Book, Board).
-    public class DescVideoTests : IDisposable
+    public class DescVideoTests : AppTestBase
     {
         const string Body = "tap 640 381", PlayButton = "tap 705 429", Book = "tap 746 381", Board = "tap 534 381";
-        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-desc-" + Guid.NewGuid().ToString("N"));
-        readonly PlayerCommands m_Player = new PlayerCommands();
 
         public DescVideoTests()
         {
-            Scenes.Init(m_Data, "http://127.0.0.1:9/app_http_service.jspx?");
-            SceneManager.LoadScene(0);
-            EngineHost.Step();
-            Do("wait 10", "click TrialButton", "wait 5", "click HelpPage0", "wait 1", "click HelpPage1", "wait 1");
+            Start("wait 10", "click TrialButton", "wait 5", "click HelpPage0", "wait 1", "click HelpPage1", "wait 1");
         }
 
         void Found()
         {
             Do("target card_demo2 found", "wait 3");
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_Data, true);
-        }
-
-        void Do(params string[] commands)
-        {
-            foreach (string c in commands)
-            {
-                Assert.Equal("", m_Player.Execute(c));
-            }
-        }
-
-        string Show(params string[] commands)
-        {
-            Do(commands);
-            return m_Player.Execute("show");
-        }
-
-        static T Find<T>() where T : UnityEngine.Object
-        {
-            return UnityEngine.Object.FindObjectOfType<T>();
         }
 
         [Fact]
@@ -116,7 +80,7 @@ namespace AliveWithAR.Tests
         [Fact]
         public void MissingVideoFileIsReportedOnceAndTheGroupGoesOn()
         {
-            Singleton<Toolbox>.Instance.m_VideoFileInfoManager.GetVideoAssetInfo("vid_demo1").m_File = "videos/gone.mp4";
+            Box.m_VideoFileInfoManager.GetVideoAssetInfo("vid_demo1").m_File = "videos/gone.mp4";
             Found();
 
             Assert.Contains("[Movie] ERROR 0.0/0.0 s [Video \"gone.mp4\"]", Show(PlayButton, "wait 1"));
@@ -171,7 +135,7 @@ namespace AliveWithAR.Tests
         public void GapAfterAClipFollowsTheToolboxGrabTimeElseTheClipsOwn()
         {
             Found();
-            Singleton<Toolbox>.Instance.m_VideoGrabTime = 0;
+            Box.m_VideoGrabTime = 0;
             Do(PlayButton, "wait 4.5");
             Assert.Contains("[Video \"vid_demo2.mp4\"]", m_Player.Execute("show"));
         }

@@ -1,60 +1,26 @@
-using System;
-using System.Collections.Specialized;
-using System.IO;
-using Player;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using Xunit;
-
 namespace AliveWithAR.Tests
 {
     // The intro movie, the instruction guide with its pattern page, the about panel and the activation help, as a
     // new user meets them: the start scene built by the Player, the typed commands, the AppServer in-process.
-    public class GuideTests : IDisposable
+    public class GuideTests : AppTestBase
     {
         const string Guide = "StartCanvas/InstructionPageRoot/";
-        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-guide-" + Guid.NewGuid().ToString("N"));
-        readonly PlayerCommands m_Player = new PlayerCommands();
-        readonly WebService.AppServer m_Server;
 
         public GuideTests()
         {
-            m_Server = new WebService.AppServer(Path.Combine(m_Data, "server"), 0);
-            m_Server.Start();
-            Scenes.Init(Path.Combine(m_Data, "player"), m_Server.BaseUrl);
-        }
-
-        public void Dispose()
-        {
-            m_Server.Stop();
-            Directory.Delete(m_Data, true);
+            StartServer(false);
+            Init();
         }
 
         void StartApp(float seconds)
         {
-            SceneManager.LoadScene(0);
-            EngineHost.Step();
-            Do("wait " + seconds);
-        }
-
-        void Do(params string[] commands)
-        {
-            foreach (string c in commands)
-            {
-                Assert.Equal("", m_Player.Execute(c));
-            }
-        }
-
-        string Show(params string[] commands)
-        {
-            Do(commands);
-            return m_Player.Execute("show");
+            Load("wait " + seconds);
         }
 
         // A signed-in user on the main menu.
         void SignInToMenu()
         {
-            m_Server.Methods["userSignup"](new NameValueCollection { { "phone", "13800002222" }, { "password", "abc123" }, { "nickname", "小明" } });
+            ServerAccount("13800002222", "abc123", "小明");
             StartApp(10);
             Do("click SignInButton", "wait 1", "type PhoneInput 13800002222", "type PasswordInput abc123", "click NextButton", "wait 4");
             Assert.Contains("StartCanvas/MainPageButton [Page 1]", m_Player.Execute("show"));
@@ -137,7 +103,7 @@ namespace AliveWithAR.Tests
             StartApp(10);
             string shown = Show("click InstructButton", "wait 1", "click PatternButton2", "wait 1", "click DownloadButton");
 
-            Assert.True(File.Exists(Path.Combine(m_Data, "player", "DCIM", "pattern_2.png")));
+            Assert.True(File.Exists(Local("DCIM/pattern_2.png")));
             Assert.Contains("StartCanvas/NotifyMsg/NotifyText [Text] \"扫描卡片存储完毕！\"", shown);
             Assert.Contains(Guide + "InstructionPage1 [Page 0]", Show("click PatternCloseButton", "wait 1"));
         }

@@ -1,77 +1,30 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ActivateInfo;
-using Player;
 using ResourceManager;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using Xunit;
 
 namespace AliveWithAR.Tests
 {
     // The product jobs as a user does them: scene 0 built by the Player, the typed commands, the AppServer
     // in-process with a copy of its catalogue. Product 1 is the prepacked demo, 2 the downloadable demo
     // (category item 1), 3 the product that needs activation (category item 2).
-    public class ProductTests : IDisposable
+    public class ProductTests : AppTestBase
     {
         const string Phone = "13800004444";
-        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-products-" + Guid.NewGuid().ToString("N"));
-        readonly PlayerCommands m_Player = new PlayerCommands();
-        readonly WebService.AppServer m_Server;
 
         public ProductTests()
         {
-            CopyDir(Path.Combine(AppContext.BaseDirectory, "data"), Server(""));
-            m_Server = new WebService.AppServer(Server(""), 0);
-            m_Server.Start();
-            m_Server.Methods["userSignup"](new NameValueCollection { { "phone", Phone }, { "password", "abc123" }, { "nickname", "Tester" } });
+            StartServer(true);
+            ServerAccount(Phone, "abc123", "Tester");
         }
 
-        public void Dispose()
-        {
-            m_Server.Stop();
-            Directory.Delete(m_Data, true);
-        }
-
-        string Server(string file) => Path.Combine(m_Data, "server", file);
-        string Res(string file) => Path.Combine(m_Data, "player", "Res", file);
-        static Toolbox Box => Singleton<Toolbox>.Instance;
-
-        static void CopyDir(string from, string to)
-        {
-            foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                string dest = Path.Combine(to, Path.GetRelativePath(from, f));
-                Directory.CreateDirectory(Path.GetDirectoryName(dest));
-                File.Copy(f, dest);
-            }
-        }
+        string Res(string file) => Path.Combine(Local("Res"), file);
 
         // A start of the Player on the same data folder, through the intro movie and the start-up.
         void StartApp()
         {
-            Scenes.Init(Path.Combine(m_Data, "player"), m_Server.BaseUrl);
-            SceneManager.LoadScene(0);
-            EngineHost.Step();
-            Do("wait 15");
-        }
-
-        void Do(params string[] commands)
-        {
-            foreach (string c in commands)
-            {
-                Assert.Equal("", m_Player.Execute(c));
-            }
-        }
-
-        string Show(params string[] commands)
-        {
-            Do(commands);
-            return m_Player.Execute("show");
+            Start("wait 15");
         }
 
         // Frames until `show` holds text (at most 3 s), as a user watches the screen.
@@ -157,7 +110,7 @@ namespace AliveWithAR.Tests
             Card("CategoryItem1");
             Do("click DownloadButton", "click UpperRightButton", "wait 3");
 
-            Assert.Equal(-2, UnityEngine.Object.FindObjectOfType<ProductDownloadHelper>().m_DownloadResult);
+            Assert.Equal(-2, Find<ProductDownloadHelper>().m_DownloadResult);
             Assert.DoesNotContain("PanelText", m_Player.Execute("show"));
             Assert.Equal("download", Card("CategoryItem1"));
             Assert.False(File.Exists(Res("targets/tar_dino1.ab")) && File.Exists(Res("models/mdl_dino1.ab")));
@@ -258,7 +211,7 @@ namespace AliveWithAR.Tests
         public void ResourceStateFollowsTheFilesOfEachProduct()
         {
             SignInAndOpenProducts();
-            ProductDownloadHelper helper = UnityEngine.Object.FindObjectOfType<ProductDownloadHelper>();
+            ProductDownloadHelper helper = Find<ProductDownloadHelper>();
             Func<int, ProductResSet.ResourceStat> stat = pid => helper.RefreshProductStat(pid, Box.m_AllProductResSet);
             Assert.Equal(ProductResSet.ResourceStat.Ready, stat(1));
             Assert.Equal(ProductResSet.ResourceStat.NotDown, stat(2));
@@ -295,7 +248,7 @@ namespace AliveWithAR.Tests
         {
             StartApp();
             Dictionary<int, ActivateStat> stats = new Dictionary<int, ActivateStat>();
-            UnityEngine.Object.FindObjectOfType<SpecialUserClass>().GetProductActivationStats(stats);
+            Find<SpecialUserClass>().GetProductActivationStats(stats);
             Assert.Equal(new[] { 2 }, stats.Keys);
             Assert.False(Box.m_ProductInfoManager.IsProductRequired(3));
             Box.m_ActivateInfo.Reset();
@@ -335,7 +288,7 @@ namespace AliveWithAR.Tests
             string shown = Show("click DownloadButton", "wait 0.5");
 
             Assert.Contains("PanelText [Text] \"下载失败！\"", shown);
-            Assert.Equal(-1, UnityEngine.Object.FindObjectOfType<ProductDownloadHelper>().m_DownloadResult);
+            Assert.Equal(-1, Find<ProductDownloadHelper>().m_DownloadResult);
             Assert.Equal("download", Card("CategoryItem1"));
         }
     }

@@ -1,55 +1,26 @@
-using System;
-using System.IO;
 using System.Linq;
-using Player;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using Xunit;
 
 namespace AliveWithAR.Tests
 {
     // Photo, share and save to the gallery as a new user meets them: trial from the welcome page into the AR scene,
     // the take-photo button, the share screen's buttons and the user's answer on the share sheet (`share ok|cancel|fail`).
-    public class ShareTests : IDisposable
+    public class ShareTests : AppTestBase
     {
         const string Toast = "NotifyCanvas/NotifyMsg/NotifyText [Text] ";
-        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-share-" + Guid.NewGuid().ToString("N"));
-        readonly PlayerCommands m_Player = new PlayerCommands();
 
         // In the AR scene with a photo taken and the share screen's buttons shown.
         public ShareTests()
         {
-            Scenes.Init(m_Data, "http://127.0.0.1:9/app_http_service.jspx?");
-            Singleton<Toolbox>.Instance.SetShowHelpState(0);
-            SceneManager.LoadScene(0);
-            EngineHost.Step();
-            Do("wait 10", "click TrialButton", "wait 5");
+            Init();
+            Box.SetShowHelpState(0);
+            Load("wait 10", "click TrialButton", "wait 5");
             Assert.Contains("TakePhotoButton", m_Player.Execute("show"));
             Do("click TakePhotoButton", "wait 1");
         }
 
-        public void Dispose()
-        {
-            Directory.Delete(m_Data, true);
-        }
+        string Photo => Directory.GetFiles(Local("Shot")).Single();
 
-        void Do(params string[] commands)
-        {
-            foreach (string c in commands)
-            {
-                Assert.Equal("", m_Player.Execute(c));
-            }
-        }
-
-        string Show(params string[] commands)
-        {
-            Do(commands);
-            return m_Player.Execute("show");
-        }
-
-        string Photo => Directory.GetFiles(Path.Combine(m_Data, "Shot")).Single();
-
-        string[] Outbox => Directory.Exists(Path.Combine(m_Data, "outbox")) ? Directory.GetFiles(Path.Combine(m_Data, "outbox")) : new string[0];
+        string[] Outbox => Directory.Exists(Local("outbox")) ? Directory.GetFiles(Local("outbox")) : new string[0];
 
         [Fact]
         public void PhotoIsSavedAndShownOnShareScreenInPlaceOfARUI()
@@ -97,7 +68,7 @@ namespace AliveWithAR.Tests
         public void SaveToGalleryCopiesPhotoAndShowsSaved()
         {
             string shown = Show("click SaveDCIM");
-            Assert.True(File.Exists(Path.Combine(m_Data, "DCIM", Path.GetFileName(Photo))));
+            Assert.True(File.Exists(Path.Combine(Local("DCIM"), Path.GetFileName(Photo))));
             Assert.Contains(Toast + "\"照片存储完毕！\"", shown);
         }
 

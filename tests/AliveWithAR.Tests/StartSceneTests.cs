@@ -1,31 +1,11 @@
-using System;
-using System.IO;
-using Player;
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using Xunit;
-
-// The engine stand-in is one static state: tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace AliveWithAR.Tests
 {
-    public class StartSceneTests : IDisposable
+    public class StartSceneTests : AppTestBase
     {
-        readonly string m_Data = Path.Combine(Path.GetTempPath(), "awar-start-" + Guid.NewGuid().ToString("N"));
-        readonly PlayerCommands m_Player = new PlayerCommands();
-
         // A new data folder each test; the web helper points at a closed loopback port.
         public StartSceneTests()
         {
-            Scenes.Init(m_Data, "http://127.0.0.1:9/app_http_service.jspx?");
-            SceneManager.LoadScene(0);
-            EngineHost.Step();
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_Data, true);
+            Start();
         }
 
         [Fact]
@@ -49,7 +29,7 @@ namespace AliveWithAR.Tests
         public void PageStackRefusesChangesDuringFadeAndUnknownPages()
         {
             m_Player.Execute("wait 10");
-            PageStackManager stack = UnityEngine.Object.FindObjectOfType<StartScene.StartSceneClass>().GetComponent<PageStackManager>();
+            PageStackManager stack = Find<StartScene.StartSceneClass>().GetComponent<PageStackManager>();
 
             Assert.Equal(-1, stack.PushPage(42, 0, null));
             Assert.Equal(-1, stack.ReplacePage(42, 0));
