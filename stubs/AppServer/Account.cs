@@ -1,3 +1,4 @@
+// Replacement of the app's web service: one user account, as accounts.json keeps it.
 namespace WebService
 {
     /// <summary>

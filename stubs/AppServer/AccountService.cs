@@ -1,3 +1,4 @@
+// Replacement of the app's web service: accounts and SMS codes.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -1,3 +1,4 @@
+// Replacement of the app's web service: product activation, which it always refuses (a licence check).
 using System.Collections.Specialized;
 
 namespace WebService

@@ -1,3 +1,4 @@
+// Replacement of the app's web service: the HTTP server on 127.0.0.1 and its method dispatch.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -47,11 +48,6 @@ namespace WebService
         public string FilesDir
         {
             get { return Path.Combine(m_DataDir, "files"); }
-        }
-
-        public int Port
-        {
-            get { return m_Port; }
         }
 
         public string BaseUrl

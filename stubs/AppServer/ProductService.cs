@@ -1,3 +1,4 @@
+// Replacement of the app's web service: the product catalogue and the infos of the product resources.
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;

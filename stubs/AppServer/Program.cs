@@ -1,3 +1,4 @@
+// Replacement of the app's web service: the program's start.
 using System;
 using System.IO;
 using System.Threading;

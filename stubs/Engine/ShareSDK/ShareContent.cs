@@ -20,8 +20,6 @@ namespace cn.sharesdk.unity3d
 
     public class ContentType
     {
-        public const int Auto = 0;
-        public const int Text = 1;
         public const int Image = 2;
     }
 

@@ -184,25 +184,6 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-
-        internal override float Intersect(Ray r)
-        {
-            Vector3 oc = r.origin - center;
-            float b = Vector3.Dot(oc, r.direction), c = Vector3.Dot(oc, oc) - radius * radius;
-            float disc = b * b - c;
-            if (disc < 0f)
-            {
-                return -1f;
-            }
-            float s = -b - (float)Math.Sqrt(disc);
-            return s >= 0f ? s : (c <= 0f ? 0f : -1f);
-        }
-    }
-
     // Nothing is drawn: a canvas only marks the root of a UI tree.
     public class Canvas : Behaviour
     {

@@ -14,8 +14,6 @@ namespace UnityEngine
         public const float FrameTime = 1f / 30f;
         // Builds the scene of a build index (SceneManager.LoadScene calls it after unloading the old scene).
         public static Action<int> SceneBuilder;
-        // Every line written through Debug.Log/LogWarning/LogError and print since Init.
-        public static readonly List<string> Log = new List<string>();
         // Application.Quit was called.
         public static bool QuitRequested { get; internal set; }
 
@@ -46,7 +44,6 @@ namespace UnityEngine
             s_PendingDestroy.Clear();
             s_Assets.Clear();
             s_Requests.Clear();
-            Log.Clear();
             s_Frame = 0;
             s_Time = 0f;
             s_Loading = false;
@@ -444,7 +441,6 @@ namespace UnityEngine
         internal static void WriteLog(string line)
         {
             line = line.Replace("\r", "").Replace("\n", " | ");
-            Log.Add(line);
             Console.Out.WriteLine(line);
         }
     }

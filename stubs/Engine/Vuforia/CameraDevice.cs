@@ -19,9 +19,7 @@ namespace Vuforia
 
         private static readonly CameraDevice s_Instance = new CameraDevice();
         private CameraDirection m_Direction = CameraDirection.CAMERA_DEFAULT;
-        private FocusMode m_FocusMode = FocusMode.FOCUS_MODE_NORMAL;
         private bool m_Inited;
-        private bool m_Started;
 
         public static CameraDevice Instance
         {
@@ -37,26 +35,22 @@ namespace Vuforia
 
         public bool Deinit()
         {
-            m_Started = false;
             m_Inited = false;
             return true;
         }
 
         public bool Start()
         {
-            m_Started = m_Inited;
-            return m_Started;
+            return m_Inited;
         }
 
         public bool Stop()
         {
-            m_Started = false;
             return true;
         }
 
         public bool SetFocusMode(FocusMode mode)
         {
-            m_FocusMode = mode;
             return true;
         }
     }
