@@ -13,7 +13,10 @@ public class ARObjDummy : MonoBehaviour
 	public string m_TrackableName;
 	public int m_TrackableLevel;
 	public int m_TrackableType;
-	public static class TrackableType { public const int Plane = 2; }
+	public static class TrackableType
+	{
+		public const int Plane = 2;
+	}
 	public MutexARObjGroup m_MutexGroup;
 	public int m_SpecialID;
 	public string m_ResPath;

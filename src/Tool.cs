@@ -209,7 +209,9 @@ public class WindowTouchEventProcessor : MonoBehaviour
                 m_TempIndexDic[points[i].fingerId] = i;
             }
             else
+            {
                 m_TempIndexDic.Add(points[i].fingerId, i);
+            }
         }
 
         // Existing pointers get their events first, and their values are changed in place because

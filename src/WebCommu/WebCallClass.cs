@@ -19,11 +19,6 @@ namespace WebCommu
 
         private string m_BaseUrl = "";
 
-        public WebCallClass()
-        {
-
-        }
-
         public void SetBaseUrl(string url)
         {
             m_BaseUrl = url;

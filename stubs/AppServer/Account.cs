@@ -7,6 +7,6 @@ namespace WebService
     public class Account
     {
         public string m_Nickname = "";
-        public string m_PasswordHash = "";
+        public string m_Password = "";
     }
 }

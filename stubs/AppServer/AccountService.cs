@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
 using Newtonsoft.Json;
 
 namespace WebService
@@ -59,7 +57,7 @@ namespace WebService
                 return AppServer.Answer(0, "");
             Account account = new Account();
             account.m_Nickname = q["nickname"] ?? "";
-            account.m_PasswordHash = Hash(phone, q["password"]);
+            account.m_Password = q["password"] ?? "";
             m_Accounts[phone] = account;
             Save();
             return AppServer.Answer(1, account.m_Nickname);
@@ -70,7 +68,7 @@ namespace WebService
             Account account = GetAccount(q["phone"]);
             if (account == null)
                 return AppServer.Answer(-1, "");
-            if (account.m_PasswordHash != Hash(q["phone"], q["password"]))
+            if (account.m_Password != (q["password"] ?? ""))
                 return AppServer.Answer(0, "");
             return AppServer.Answer(1, account.m_Nickname);
         }
@@ -94,7 +92,7 @@ namespace WebService
             Account account = GetAccount(q["phone"]);
             if (account == null)
                 return AppServer.Answer(-1, "");
-            account.m_PasswordHash = Hash(q["phone"], q["password"]);
+            account.m_Password = q["password"] ?? "";
             Save();
             return AppServer.Answer(1, "");
         }
@@ -114,18 +112,11 @@ namespace WebService
             Account account = GetAccount(q["phone"]);
             if (account == null)
                 return AppServer.Answer(-1, "");
-            if (account.m_PasswordHash != Hash(q["phone"], q["oldPassword"]))
+            if (account.m_Password != (q["oldPassword"] ?? ""))
                 return AppServer.Answer(0, "");
-            account.m_PasswordHash = Hash(q["phone"], q["newPassword"]);
+            account.m_Password = q["newPassword"] ?? "";
             Save();
             return AppServer.Answer(1, "");
-        }
-
-        // passwords are kept as salted SHA-256 only
-        static string Hash(string phone, string password)
-        {
-            byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(phone + ":" + (password ?? "")));
-            return Convert.ToHexString(hash);
         }
 
         void Save()

@@ -6,14 +6,6 @@ using Newtonsoft.Json.Linq;
 
 namespace WebService
 {
-    public partial class AppServer
-    {
-        partial void RegisterMore()
-        {
-            ProductService.Register(this);
-        }
-    }
-
     /// <summary>
     /// The product catalogue (data/products.json) and the infos of the product resources
     /// (data/resinfos.json, one list per kind); the files themselves are served by getFile from

@@ -308,7 +308,10 @@ namespace StartScene.Production
 			ProductPageIntent intent = new ProductPageIntent ();
 			intent.m_ActionID = 8;
 			intent.m_ProductID = node.ProductID;
-			if (m_ParentPageManager.PushPage (2, 0, intent) != 1) { m_ActivatePageStat = 0; yield break; }
+			if (m_ParentPageManager.PushPage (2, 0, intent) != 1) {
+				m_ActivatePageStat = 0;
+				yield break;
+			}
 
 			yield return new WaitUntil (IsActivatePageReturn);
 
@@ -352,7 +355,10 @@ namespace StartScene.Production
 			ProductPageIntent intent = new ProductPageIntent ();
 			intent.m_ActionID = 16;
 			intent.m_ProductID = node.ProductID;
-            if (m_ParentPageManager.PushPage (5, 0, intent) != 1) { m_DeleteProductStat = 0; yield break; }
+            if (m_ParentPageManager.PushPage (5, 0, intent) != 1) {
+				m_DeleteProductStat = 0;
+				yield break;
+			}
 
 			yield return new WaitUntil (IsDeleteConfirmPageReturn);
 
