@@ -82,27 +82,20 @@ namespace AliveWithAR.Tests
             Assert.DoesNotContain("[phase", shown);
         }
 
-        // The second demo card as a special card (id 7): it shows no object, and glows only while it completes the
-        // first card's set.
+        // The special card (id 7) shows no object, and glows only while it completes the first card's set.
         [Fact]
         public void SpecialCardGlowsOnlyWhenCombined()
         {
-            ARObjDummy sp = ARPrefabs.Target("tar_demo2", "card_demo2", "mdl_demo2", 2).GetComponent<ARObjDummy>();
-            sp.m_TrackableType = 1;
-            sp.m_SpecialID = 7;
-            ARObjPhaseClass phase = Resources.Load<GameObject>("mdl_demo1").GetComponent<ARObjPhaseClass>();
-            ARObjPhaseClass.Target partner = phase.m_TargetSet[0].m_Targets[1];
-            partner.m_ID = 7;
-            partner.m_Type = ARObjPhaseClass.TargetType.SPTarget;
             Enter(false);
-
-            string shown = Show("target card_demo2 found", "wait 1");
+            string shown = Show("target card_special found", "wait 1");
             Assert.DoesNotContain("[Intro particle]", shown);
             Assert.DoesNotContain("[AR object", shown);
 
             shown = Show("target card_demo1 found", "wait 1.1");
-            Assert.Contains("card_demo2/tar_demo2(Clone)/IntroParticle(Clone) [Intro particle]", shown);
+            Assert.Contains("card_special/tar_special(Clone)/IntroParticle(Clone) [Intro particle]", shown);
             Assert.Contains(Demo1 + ", playing \"dance\"", shown);
+
+            Assert.DoesNotContain("[Intro particle]", Show("target card_demo1 lost", "wait 0.1"));
         }
 
         [Fact]

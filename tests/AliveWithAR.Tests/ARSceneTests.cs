@@ -81,56 +81,48 @@ namespace AliveWithAR.Tests
             Assert.Contains("card_demo1/mdl_demo1(Clone) [AR object", Show("target card_demo1 found", "wait 1.1"));
         }
 
-        // Show cap 1: a second card waits in the reserve while the first is shown, and is shown when the first is lost.
+        // Show cap 2: a third card waits in the reserve while two are shown, and is shown when one is lost.
         [Fact]
-        public void ShowCapReservesTheSecondCardUntilTheFirstIsLost()
+        public void ShowCapReservesTheThirdCardUntilOneIsLost()
         {
             Trial();
-            Manager.m_MaxNormalShowTargetNum = 1;
-            string shown = Show("target card_demo1 found", "wait 1.1", "target card_demo2 found", "wait 1.1");
-            Assert.Contains("card_demo1/mdl_demo1(Clone) [AR object", shown);
-            Assert.DoesNotContain("mdl_demo2(Clone) [AR object", shown);
+            string shown = Show("target card_demo1 found", "wait 1.1", "target card_demo2 found", "wait 1.1", "target card_pair1 found", "wait 1.1");
+            Assert.Contains("card_demo2/mdl_demo2(Clone) [AR object", shown);
+            Assert.DoesNotContain("card_pair1/mdl_demo2(Clone) [AR object", shown);
 
             shown = Show("target card_demo1 lost", "wait 0.1");
-            Assert.Contains("card_demo2/mdl_demo2(Clone) [AR object, playing \"idle\", narration \"mdl_demo2 narration\"", shown);
+            Assert.Contains("card_pair1/mdl_demo2(Clone) [AR object, playing \"idle\", narration \"mdl_demo2 narration\"", shown);
             Assert.DoesNotContain("mdl_demo1(Clone) [AR object", shown);
         }
 
-        // An exclusive card takes over from the shown one, which comes back when the exclusive is lost.
+        // The exclusive card takes over from the shown one, which comes back when the exclusive is lost.
         [Fact]
         public void ExclusiveCardTakesOverAndGivesBack()
         {
             Trial();
-            GameObject.Find("card_demo2/tar_demo2(Clone)").GetComponent<ARObjDummy>().m_Exclude = true;
-
-            string shown = Show("target card_demo1 found", "wait 1.1", "target card_demo2 found", "wait 1.1");
-            Assert.Contains("card_demo2/mdl_demo2(Clone) [AR object", shown);
+            string shown = Show("target card_demo1 found", "wait 1.1", "target card_exclusive found", "wait 1.1");
+            Assert.Contains("card_exclusive/mdl_demo2(Clone) [AR object", shown);
             Assert.DoesNotContain("mdl_demo1(Clone) [AR object", shown);
 
-            shown = Show("target card_demo2 lost", "wait 0.1");
+            shown = Show("target card_exclusive lost", "wait 0.1");
             Assert.Contains("card_demo1/mdl_demo1(Clone) [AR object", shown);
             Assert.DoesNotContain("mdl_demo2(Clone) [AR object", shown);
         }
 
-        // One object over both demo cards (a "plane" target): it follows the card still seen, and after all were lost
+        // One object over the two pair cards (a "plane" target): it follows the card still seen, and after both were lost
         // it shows on the card that is seen again.
         [Fact]
         public void ObjectOverSeveralCardsFollowsTheCardSeen()
         {
-            ARObjDummy pair = ARPrefabs.Target("tar_demo1", "demo_pair", "mdl_demo1", 1).GetComponent<ARObjDummy>();
-            pair.m_TrackableType = 2;
-            pair.m_MutexGroup.m_TrackableNames = new[] { "card_demo1", "card_demo2" };
-            ARPrefabs.Target("tar_demo2", "card_none", "mdl_demo2", 2);
             Trial();
+            Assert.Contains("card_pair1/mdl_demo2(Clone) [AR object", Show("target card_pair1 found", "wait 1.1", "target card_pair2 found"));
+            Assert.Contains("card_pair2/mdl_demo2(Clone) [AR object", Show("target card_pair1 lost"));
 
-            Assert.Contains("card_demo1/mdl_demo1(Clone) [AR object", Show("target card_demo1 found", "wait 1.1", "target card_demo2 found"));
-            Assert.Contains("card_demo2/mdl_demo1(Clone) [AR object", Show("target card_demo1 lost"));
-
-            Do("target card_demo2 lost", "wait 0.1", "click CenterCloseButton", "wait 0.1");
-            Assert.NotNull(Model("card_demo1/mdl_demo1(Clone)"));
-            string shown = Show("target card_demo2 found", "wait 1.1");
-            Assert.Contains("card_demo2/mdl_demo1(Clone) [AR object", shown);
-            Assert.DoesNotContain("card_demo1/mdl_demo1", shown);
+            Do("target card_pair2 lost", "wait 0.1", "click CenterCloseButton", "wait 0.1");
+            Assert.NotNull(Model("card_pair1/mdl_demo2(Clone)"));
+            string shown = Show("target card_pair2 found", "wait 1.1");
+            Assert.Contains("card_pair2/mdl_demo2(Clone) [AR object", shown);
+            Assert.DoesNotContain("card_pair1/mdl_demo2", shown);
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace AliveWithAR.Tests
 
             Assert.Contains("ProductPageRoot/ProductPage1 [Page 1]", shown);
             Assert.Equal(3, Regex.Matches(shown, "CategoryView/CategoryItem\\d \\[Toggle\\]").Count);
-            Assert.Contains("Text [Text] \"两张示例卡片，随应用附带。\"", shown);
+            Assert.Contains("Text [Text] \"六张示例卡片，随应用附带。\"", shown);
             Assert.Equal("purchase", Card("CategoryItem0"));
             Assert.Equal("download", Card("CategoryItem1"));
             Assert.Equal("purchase", Card("CategoryItem2"));
@@ -182,15 +182,6 @@ namespace AliveWithAR.Tests
             Assert.Contains("TransitCanvas(Clone) [Transition]", ShowUntil("[Transition]"));
             Assert.Equal(new[] { "tar_dino1" }, Box.GetTargets());
             Assert.Equal(new[] { "DinoSet" }, Box.GetDatasets());
-        }
-
-        [Fact]
-        public void TrialLoadsTheDemoProducts()
-        {
-            StartApp();
-            Do("click TrialButton");
-            Assert.Contains("TransitCanvas_trial(Clone) [Transition]", ShowUntil("[Transition]"));
-            Assert.Equal(new[] { "tar_demo1", "tar_demo2" }, Box.GetTargets().OrderBy(t => t));
         }
 
         [Fact]

@@ -17,6 +17,16 @@ namespace Player
             Target("tar_demo2", "card_demo2", "mdl_demo2", 2);
             Target("tar_dino1", "card_dino1", "mdl_dino1", 3);
             Target("tar_animal1", "card_animal1", "mdl_animal1", 4);
+            // the demo product's cards of the other kinds: a special card (id 7) that shows no object and glows while it
+            // completes mdl_demo1's set, an exclusive card, and one object over two cards
+            ARObjDummy special = Target("tar_special", "card_special", "", 0).GetComponent<ARObjDummy>();
+            special.m_TrackableType = 1;
+            special.m_SpecialID = 7;
+            special.m_LoadRes = false;
+            Target("tar_exclusive", "card_exclusive", "mdl_demo2", 5).GetComponent<ARObjDummy>().m_Exclude = true;
+            ARObjDummy pair = Target("tar_pair", "card_pair", "mdl_demo2", 6).GetComponent<ARObjDummy>();
+            pair.m_TrackableType = ARObjDummy.TrackableType.Plane;
+            pair.m_MutexGroup.m_TrackableNames = new[] { "card_pair1", "card_pair2" };
             Model("mdl_demo1", new[] { "Head", "Body" }, new[] { "wave", "jump" }, 6f, 2);
             Model("mdl_demo2", new[] { "Body" }, new[] { "spin" }, 5f, 1);
             Model("mdl_dino1", new[] { "Head", "Tail" }, new[] { "roar", "stomp" }, 8f, 3);

@@ -64,8 +64,9 @@ namespace Player
         // Apart from the describers, so that they come after the AR part's (this runs when the prefabs are made).
         static class Demo
         {
-            // Together with card_demo2 (object 2) the first demo card's object is in phase 1: it dances instead of
-            // idling, and after a tap's clip it dances again. Its jump clip plays a sound through an animation event.
+            // Together with card_demo2 (object 2), or with the special card (id 7), the first demo card's object is in
+            // phase 1: it dances instead of idling, and after a tap's clip it dances again. Its jump clip plays a sound
+            // through an animation event.
             [PrefabPart]
             static void DemoCombination()
             {
@@ -99,11 +100,15 @@ namespace Player
                 }
 
                 ARObjPhaseClass phase = model.AddComponent<ARObjPhaseClass>();
-                phase.m_DestPhaseID = new[] { 1 };
+                phase.m_DestPhaseID = new[] { 1, 1 };
                 phase.m_TargetSet = new[] { new ARObjPhaseClass.TargetSet { m_Targets = new[]
                 {
                     new ARObjPhaseClass.Target { m_ID = 1, m_Type = ARObjPhaseClass.TargetType.NormalTarget },
                     new ARObjPhaseClass.Target { m_ID = 2, m_Type = ARObjPhaseClass.TargetType.NormalTarget },
+                } }, new ARObjPhaseClass.TargetSet { m_Targets = new[]
+                {
+                    new ARObjPhaseClass.Target { m_ID = 1, m_Type = ARObjPhaseClass.TargetType.NormalTarget },
+                    new ARObjPhaseClass.Target { m_ID = 7, m_Type = ARObjPhaseClass.TargetType.SPTarget },
                 } } };
             }
         }
