@@ -128,17 +128,14 @@ namespace AliveWithAR.Tests
             Assert.Contains("tilt 0.42 distance 40.0 shift 0,109]", Show("drag 640 360 640 500 1.5", "wait 1"));
         }
 
-        // A tap off the parts pauses the video object and the next resumes it, when the app enables it.
+        // A tap off the parts pauses the playing video object and the next resumes it.
         [Fact]
-        public void TapPausesAndResumesAVideoObjectWhenEnabled()
+        public void TapOffThePartsPausesAndResumesAPlayingVideo()
         {
             Enter(false);
             Do("target card_demo2 found", "wait 3", "tap 705 429", "wait 1");
-            Assert.Contains("VideoPlayer0 [Movie] PLAYING", Show("tap 300 600", "wait 0.5"));
-
-            Box.m_bEnablePauseVideo = true;
-            Assert.Contains("VideoPlayer0 [Movie] PAUSED", Show("tap 300 600", "wait 0.5"));
-            Assert.Contains("VideoPlayer0 [Movie] PLAYING", Show("tap 300 600", "wait 0.5"));
+            Assert.Contains("VideoPlayer0 [Movie] PAUSED 1.0/4.0 s", Show("tap 300 600", "wait 2"));
+            Assert.Contains("VideoPlayer0 [Movie] PLAYING 2.1/4.0 s", Show("tap 300 600", "wait 1"));
         }
 
         [Fact]

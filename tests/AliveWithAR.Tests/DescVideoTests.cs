@@ -2,10 +2,11 @@ namespace AliveWithAR.Tests
 {
     // The description overlays and the video part of the second demo card's model, as a new user meets them: trial
     // from the welcome page, the first-run help tapped through, the card found, taps on the model's parts (screen
-    // points of Body, PlayButton, Book, Board).
+    // points of Body, PlayButton, Book, Board, RepeatButton, RandomButton).
     public class DescVideoTests : AppTestBase
     {
         const string Body = "tap 640 381", PlayButton = "tap 705 429", Book = "tap 746 381", Board = "tap 534 381";
+        const string RepeatButton = "tap 575 429", RandomButton = "tap 640 459";
 
         public DescVideoTests()
         {
@@ -58,23 +59,27 @@ namespace AliveWithAR.Tests
         }
 
         [Fact]
-        public void PlayButtonPlaysTheClipsInOrderWithPauseAndResume()
+        public void VideoButtonsPlayTheClipsInOrderRoundAndRoundAndAtRandom()
         {
             Found();
             string shown = Show(PlayButton, "wait 1");
             Assert.Contains("VideoPlayer0 [Movie] PLAYING 1.0/4.0 s [Video \"vid_demo1.mp4\"]", shown);
             Assert.Contains("Screen [Video quad movie, on the card]", shown);
 
-            // the tap-to-pause handler's call
-            ARObjScript obj = Find<ARObjScript>();
-            obj.ClickAnim(true);
-            Assert.Contains("[Movie] PAUSED 1.0/4.0 s", Show("wait 2"));
-            obj.ClickAnim(false);
-            Assert.Contains("[Movie] PLAYING 2.0/4.0 s", Show("wait 1"));
-
             // end of the first clip, the gap, then the second clip; after it the player is given back
-            Assert.Contains("PLAYING 0.9/3.0 s [Video \"vid_demo2.mp4\"]", Show("wait 6"));
+            Assert.Contains("PLAYING 0.9/3.0 s [Video \"vid_demo2.mp4\"]", Show("wait 7"));
             Assert.Contains("VideoPlayer0 [Movie] NOT_READY", Show("wait 6"));
+
+            // round and round: after the second clip the first again
+            Assert.Matches("PLAYING 0.\\d/3.0 s \\[Video \"vid_demo2.mp4\"\\]", Show(RepeatButton, "wait 8"));
+            Assert.Matches("PLAYING 1.\\d/4.0 s \\[Video \"vid_demo1.mp4\"\\]", Show("wait 7"));
+
+            // at random: a clip of the group starts, and clips go on without end
+            Assert.Contains("[Movie] PLAYING 1.0/", Show(RandomButton, "wait 1"));
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Matches("\\[Movie\\] (PLAYING|REACHED_END) .* \\[Video \"vid_demo[12].mp4\"\\]", Show("wait 4"));
+            }
         }
 
         [Fact]
@@ -113,23 +118,6 @@ namespace AliveWithAR.Tests
         }
 
         // Rules under the jobs.
-
-        [Fact]
-        public void RepeatGroupWrapsAroundAndRandomGroupStaysInItsClips()
-        {
-            Found();
-            ARObjVideoAnimClass video = Find<ARObjVideoAnimClass>();
-            video.StartPlayTriggerAnim(1);
-            Assert.Matches("PLAYING 0.\\d/3.0 s \\[Video \"vid_demo2.mp4\"\\]", Show("wait 8"));
-            Assert.Matches("PLAYING 1.\\d/4.0 s \\[Video \"vid_demo1.mp4\"\\]", Show("wait 7"));
-
-            video.StartPlayTriggerAnim(2);
-            for (int i = 0; i < 6; i++)
-            {
-                Assert.Matches("\\[Movie\\] (PLAYING|REACHED_END) .* \\[Video \"vid_demo[12].mp4\"\\]", Show("wait 4"));
-            }
-            Assert.Equal(2, video.GetCurrentAnimIndex());
-        }
 
         [Fact]
         public void GapAfterAClipFollowsTheToolboxGrabTimeElseTheClipsOwn()

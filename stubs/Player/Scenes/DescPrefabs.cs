@@ -52,8 +52,9 @@ namespace Player
         }
 
         // The model's clips go to a sub animation beside a video one, under a combined animation: group 0 idle,
-        // group i+1 trigger clip i, then the video group. New parts: PlayButton plays the video clips (the model's
-        // video ids) on the Screen quad above the body, Book opens description 1, Board description 3.
+        // group i+1 trigger clip i, then the video groups. New parts: PlayButton plays the video clips (the model's
+        // video ids) on the Screen quad above the body in order, RepeatButton round and round, RandomButton at
+        // random; Book opens description 1, Board description 3.
         static void AddVideoAndDescParts(GameObject model)
         {
             ARObjAnimClass clips = model.GetComponent<ARObjAnimClass>();
@@ -92,27 +93,33 @@ namespace Player
 
             ARObjCombineAnimClass combine = model.AddComponent<ARObjCombineAnimClass>();
             combine.m_ARObjAnimSubClass = new ARObjSubAnimBaseClass[] { clipSub, video };
-            combine.m_AnimGroups = new ARObjSubAnimGrouop[triggers + 2];
+            combine.m_AnimGroups = new ARObjSubAnimGrouop[triggers + 4];
             for (int i = 0; i <= triggers; i++)
             {
                 combine.m_AnimGroups[i] = new ARObjSubAnimGrouop { m_SubAnimPairs = new[] { new ARObjSubAnimPair { m_SubAnimObjIndex = 0, m_AnimIndex = i } } };
             }
-            combine.m_AnimGroups[triggers + 1] = new ARObjSubAnimGrouop { m_SubAnimPairs = new[] { new ARObjSubAnimPair { m_SubAnimObjIndex = 1, m_AnimIndex = 0 } } };
+            for (int i = 0; i < 3; i++)
+            {
+                combine.m_AnimGroups[triggers + 1 + i] = new ARObjSubAnimGrouop { m_SubAnimPairs = new[] { new ARObjSubAnimPair { m_SubAnimObjIndex = 1, m_AnimIndex = i } } };
+            }
             combine.m_DefaultIdleAnimGroup = 0;
 
-            // clicks: the model's parts play their clip groups; PlayButton, Book and Board are the next part ids
+            // clicks: the model's parts play their clip groups; PlayButton, Book, Board, RepeatButton and RandomButton
+            // are the next part ids
             ARObjScript obj = model.GetComponent<ARObjScript>();
             int n = obj.m_ColliderObjs.Length;
             obj.m_ColliderObjs = obj.m_ColliderObjs.Concat(new[] { Part("PlayButton", visible, new Vector3(4, 6, 0), new Vector3(1.5f, 1.5f, 1.5f)), Part("Book", visible, new Vector3(7, 2, 0), new Vector3(3, 3, 3)),
-                Part("Board", visible, new Vector3(-7, 2, 0), new Vector3(3, 3, 3)) }).ToArray();
+                Part("Board", visible, new Vector3(-7, 2, 0), new Vector3(3, 3, 3)), Part("RepeatButton", visible, new Vector3(-4, 6, 0), new Vector3(1.5f, 1.5f, 1.5f)),
+                Part("RandomButton", visible, new Vector3(0, 8.5f, 0), new Vector3(1.5f, 1.5f, 1.5f)) }).ToArray();
             ARObjLogicClass logic = model.GetComponent<ARObjLogicClass>();
-            logic.m_DestIndex = logic.m_DestIndex.Select(d => d + 1).Concat(new[] { triggers + 1, 1, 3 }).ToArray();
+            logic.m_DestIndex = logic.m_DestIndex.Select(d => d + 1).Concat(new[] { triggers + 1, 1, 3, triggers + 2, triggers + 3 }).ToArray();
             logic.m_ClickAction = logic.m_ClickAction.Concat(new[] { ARObjLogicClass.ClickAction.PlayTriggerAnim,
-                ARObjLogicClass.ClickAction.SwitchScene, ARObjLogicClass.ClickAction.SwitchScene }).ToArray();
-            logic.m_ClickID = logic.m_ClickID.Concat(new[] { n, n + 1, n + 2 }).ToArray();
-            logic.m_Phase = logic.m_Phase.Concat(new int[3]).ToArray();
-            logic.m_PostAnimIndex = logic.m_PostAnimIndex.Concat(new[] { -1, -1, -1 }).ToArray();
-            logic.m_CurrentStates = logic.m_CurrentStates.Concat(Enumerable.Range(0, 3).Select(i => new ARObjLogicClass.StateBlock
+                ARObjLogicClass.ClickAction.SwitchScene, ARObjLogicClass.ClickAction.SwitchScene, ARObjLogicClass.ClickAction.PlayTriggerAnim,
+                ARObjLogicClass.ClickAction.PlayTriggerAnim }).ToArray();
+            logic.m_ClickID = logic.m_ClickID.Concat(Enumerable.Range(n, 5)).ToArray();
+            logic.m_Phase = logic.m_Phase.Concat(new int[5]).ToArray();
+            logic.m_PostAnimIndex = logic.m_PostAnimIndex.Concat(new[] { -1, -1, -1, -1, -1 }).ToArray();
+            logic.m_CurrentStates = logic.m_CurrentStates.Concat(Enumerable.Range(0, 5).Select(i => new ARObjLogicClass.StateBlock
                 { m_States = new System.Collections.Generic.List<ARObjLogicClass.StateExpression>() })).ToArray();
         }
 

@@ -41,6 +41,8 @@ namespace Player
             EngineHost.Init(dataFolder);
             EngineHost.SceneBuilder = Build;
             RegisterPrefabs();
+            // the Toolbox's Inspector value: a tap off a video object's parts pauses or resumes it
+            Singleton<Toolbox>.Instance.m_bEnablePauseVideo = true;
             Singleton<Toolbox>.Instance.m_WebCallHelper.SetBaseUrl(serviceUrl);
         }
 
