@@ -135,9 +135,9 @@ namespace AliveWithAR.Tests
         public void InfoButtonShowsPagesThatScrollAndCloses()
         {
             Enter();
-            Assert.Contains("InfoBg/InfoPage [Info page 1 of 2, scrolled to 0.00]", Show("click ShowInfoButton", "wait 1"));
-            Assert.Contains("[Info page 2 of 2, scrolled to 1.00]", Show("drag 300 120 300 640 0.5", "drag 300 120 300 640 0.5"));
-            Assert.Contains("[Info page 1 of 2, scrolled to 0.43]", Show("drag 300 640 300 300 0.5"));
+            Assert.Contains("InfoBg/InfoPage [Info page 1 of 2, scrolled to 0.00, \"mdl_demo1 page 1\"]", Show("click ShowInfoButton", "wait 1"));
+            Assert.Contains("[Info page 2 of 2, scrolled to 1.00, \"mdl_demo1 page 2\"]", Show("drag 300 120 300 640 0.5", "drag 300 120 300 640 0.5"));
+            Assert.Contains("[Info page 1 of 2, scrolled to 0.43, ", Show("drag 300 640 300 300 0.5"));
             Assert.DoesNotContain("[turned", m_Player.Execute("show"));
             Assert.DoesNotContain("InfoPage", Show("click ShowInfoButton", "wait 1"));
         }
@@ -155,17 +155,26 @@ namespace AliveWithAR.Tests
             Assert.Contains("NotifyText [Text] \"请扫描卡片！\"", m_Player.Execute("show"));
         }
 
+        // The second demo object has narration and pages in locale 1 too: choosing it (the toggles act as one group)
+        // plays and shows those. The first has locale 0 only: with it alone shown, locale 1 brings a notice.
         [Fact]
-        public void LocaleToggleKeepsTheLocaleAndRestartsNarrationWithANotice()
+        public void LocaleToggleSwitchesNarrationAndPagesOrGivesANotice()
         {
-            Enter();
-            Do("click ChangeLocaleButton", "wait 0.5");
-            Assert.Contains("LocalePanel/Btn_1 [Toggle] off\n", m_Player.Execute("show"));
-            string shown = Show("click Btn_1", "wait 0.5");
-            Assert.Contains("NotifyText [Text] \"当前展品只支持中文！\"", shown);
-            Assert.Contains("LocalePanel/Btn_1 [Toggle] on (off screen)", shown);
-            Assert.Contains(Demo1 + ", playing \"idle\", narration \"mdl_demo1 narration\"", shown);
+            Enter(false);
+            Do("target card_demo2 found", "wait 1.1", "click ChangeLocaleButton", "wait 0.5");
+            string shown = Show("click Btn_1", "wait 1", "click ShowInfoButton", "wait 1");
+            Assert.DoesNotContain("NotifyText", shown);
+            Assert.Contains("LocalePanel/Btn_0 [Toggle] off", shown);
+            Assert.Contains("card_demo2/mdl_demo2(Clone) [AR object, playing \"idle\", narration \"mdl_demo2 narration (locale 1)\"", shown);
+            Assert.Contains("[Info page 1 of 1, scrolled to 0.00, \"mdl_demo2 page 1 (locale 1)\"]", shown);
             Assert.Equal(1, PlayerPrefs.GetInt("Locale"));
+
+            Do("target card_demo2 lost", "wait 0.1", "click CenterCloseButton", "target card_demo1 found", "wait 1.1");
+            Do("click ChangeLocaleButton", "wait 0.5", "click Btn_0", "wait 0.5");
+            Assert.DoesNotContain("NotifyText", m_Player.Execute("show"));
+            shown = Show("click ChangeLocaleButton", "wait 0.5", "click Btn_1", "wait 0.5");
+            Assert.Contains("NotifyText [Text] \"当前展品只支持中文！\"", shown);
+            Assert.Contains(Demo1 + ", playing \"idle\", narration \"mdl_demo1 narration\"", shown);
         }
 
         [Fact]

@@ -62,6 +62,7 @@ namespace UnityEngine
 
         public void SetTexture(string name, Texture value) { m_Values[Shader.PropertyToID(name)] = value; }
         public void SetTexture(int nameID, Texture value) { m_Values[nameID] = value; }
+        public Texture GetTexture(int nameID) { return Get<Texture>(nameID); }
         public void SetVector(string name, Vector4 value) { m_Values[Shader.PropertyToID(name)] = value; }
         public void SetVector(int nameID, Vector4 value) { m_Values[nameID] = value; }
         public void SetFloat(int nameID, float value) { m_Values[nameID] = value; }

@@ -28,7 +28,7 @@ namespace Player
             pair.m_TrackableType = ARObjDummy.TrackableType.Plane;
             pair.m_MutexGroup.m_TrackableNames = new[] { "card_pair1", "card_pair2" };
             Model("mdl_demo1", new[] { "Head", "Body" }, new[] { "wave", "jump" }, 6f, 2);
-            Model("mdl_demo2", new[] { "Body" }, new[] { "spin" }, 5f, 1);
+            Model("mdl_demo2", new[] { "Body" }, new[] { "spin" }, 5f, 1, 2);
             Model("mdl_dino1", new[] { "Head", "Tail" }, new[] { "roar", "stomp" }, 8f, 3);
             Model("mdl_animal1", new[] { "Body" }, new[] { "walk" }, 4f, 1);
 
@@ -55,8 +55,8 @@ namespace Player
         }
 
         // A model prefab: a looping "idle" and one trigger clip per tap part (part i plays clip i, then idle), narration
-        // in locale 0 of the given length, and info pages in locale 0.
-        static void Model(string name, string[] parts, string[] triggers, float narration, int pages)
+        // of the given length and info pages in each locale below locales (from locale 1 on, named with their locale).
+        static void Model(string name, string[] parts, string[] triggers, float narration, int pages, int locales = 1)
         {
             GameObject go = Asset(name);
             GameObject visible = Child("Visible", go);
@@ -99,22 +99,30 @@ namespace Player
             }
 
             ARObjInfoPanel info = go.AddComponent<ARObjInfoPanel>();
-            info.m_Pages = new Texture2D[pages];
-            info.m_PageIndex = new int[pages];
-            info.m_LocaleIndex = new int[pages];
-            for (int i = 0; i < pages; i++)
-            {
-                info.m_Pages[i] = UiKit.Texture(480, 560);
-                info.m_Pages[i].name = name + " page " + (i + 1);
-                info.m_PageIndex[i] = i;
-            }
-            info.m_Titles = new[] { UiKit.Texture(256, 64) };
-
-            AudioSource voice = Child("Narration", go).AddComponent<AudioSource>();
-            voice.clip = AudioClip.Create(name + " narration", (int)(narration * 44100), 1, 44100, false);
+            info.m_Pages = new Texture2D[pages * locales];
+            info.m_PageIndex = new int[pages * locales];
+            info.m_LocaleIndex = new int[pages * locales];
+            info.m_Titles = new Texture2D[locales];
+            GameObject narrationObj = Child("Narration", go);
             ARObjCommentaryClass comm = go.AddComponent<ARObjCommentaryClass>();
-            comm.m_CommAudios = new[] { voice };
-            comm.m_AudioLocale = new[] { 0 };
+            comm.m_CommAudios = new AudioSource[locales];
+            comm.m_AudioLocale = new int[locales];
+            for (int l = 0; l < locales; l++)
+            {
+                string locale = l > 0 ? " (locale " + l + ")" : "";
+                for (int i = 0; i < pages; i++)
+                {
+                    int k = l * pages + i;
+                    info.m_Pages[k] = UiKit.Texture(480, 560);
+                    info.m_Pages[k].name = name + " page " + (i + 1) + locale;
+                    info.m_PageIndex[k] = i;
+                    info.m_LocaleIndex[k] = l;
+                }
+                info.m_Titles[l] = UiKit.Texture(256, 64);
+                comm.m_CommAudios[l] = narrationObj.AddComponent<AudioSource>();
+                comm.m_CommAudios[l].clip = AudioClip.Create(name + " narration" + locale, (int)(narration * 44100), 1, 44100, false);
+                comm.m_AudioLocale[l] = l;
+            }
         }
 
         // A prefab outside every scene, found by Resources.Load and bundles under its name.

@@ -155,16 +155,19 @@ namespace Player
             info.m_InterruptTouch = false;
         }
 
-        // The language panel on the right: a toggle Btn_i per locale (the four sprite sets), opened by the locale button.
+        // The language panel on the right: a toggle Btn_i per locale (the four sprite sets) in one group, opened by the
+        // locale button.
         static LocalePanelScript LocalePanel(GameObject arUI, ARObjManager manager, Button localeButton)
         {
             GameObject go = UiKit.Obj("LocalePanel", arUI.transform);
             LocalePanelScript panel = go.AddComponent<LocalePanelScript>();
+            ToggleGroup group = go.AddComponent<ToggleGroup>();
             Sprite[] sprites = new Sprite[4];
             for (int i = 0; i < sprites.Length; i++)
             {
                 sprites[i] = UiKit.Sprite();
                 Toggle t = UiKit.Toggle("Btn_" + i, go.transform, i == 0);
+                t.group = group;
                 t.gameObject.AddComponent<Image>();
                 t.gameObject.AddComponent<LocaleToggleScript>().m_LocaleIndex = i;
             }
@@ -222,8 +225,16 @@ namespace Player
             }
             ARObjInfoPanel pages = obj.GetComponent<ARObjInfoPanel>();
             ARInfoPanelManager info = Object.FindObjectOfType<ARInfoPanelManager>();
-            s += pages != null && info != null && info.CurrentPanelID() == pages.m_ID ? ", info panel " + pages.m_Pages.Length + (pages.m_Pages.Length == 1 ? " page" : " pages") : "";
+            int count = pages != null ? PageCount(pages) : 0;
+            s += pages != null && info != null && info.CurrentPanelID() == pages.m_ID ? ", info panel " + count + (count == 1 ? " page" : " pages") : "";
             return s + "]";
+        }
+
+        // The object's info pages in the locale in use, or in locale 0 when it has none in that one.
+        public static int PageCount(ARObjInfoPanel pages)
+        {
+            int locale = System.Array.IndexOf(pages.m_LocaleIndex, Toolbox.Instance.GetLocale()) >= 0 ? Toolbox.Instance.GetLocale() : 0;
+            return System.Array.FindAll(pages.m_LocaleIndex, l => l == locale).Length;
         }
     }
 }

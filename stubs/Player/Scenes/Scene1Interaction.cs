@@ -149,13 +149,15 @@ namespace Player
             return s.Count > 0 ? "[" + string.Join(", ", s) + "]" : null;
         }
 
-        // The page the info panel shows: the whole page number of its scroll position, of the object's pages.
+        // The page the info panel shows: the whole page number of its scroll position, of the object's pages in the
+        // locale shown, and the name of that page.
         static string InfoPage(ARInfoPanelManager info)
         {
             ARObjInfoPanel pages = (ARObjInfoPanel)Get(info, "m_CurrentPanel");
             float offset = (float)Get(info, "m_PageOffset");
+            Texture page = ((Material)Get(info, "m_CombineMat")).GetTexture(Shader.PropertyToID("_PageTex1"));
             return pages == null ? "[Info page blank]" : string.Format(CultureInfo.InvariantCulture,
-                "[Info page {0} of {1}, scrolled to {2:0.00}]", Mathf.FloorToInt(offset) + 1, pages.m_Pages.Length, offset);
+                "[Info page {0} of {1}, scrolled to {2:0.00}, \"{3}\"]", Mathf.FloorToInt(offset) + 1, Scene1AR.PageCount(pages), offset, page.name);
         }
 
         // The device camera in use, and whether the AR camera's focus routine runs.

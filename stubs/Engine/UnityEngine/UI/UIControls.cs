@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine: UnityEngine.UI controls (Selectable, Button, Toggle, InputField, ScrollRect).
+// Stand-in of the Unity engine: UnityEngine.UI controls (Selectable, Button, Toggle, ToggleGroup, InputField, ScrollRect).
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -58,17 +58,28 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        // Fires onValueChanged only on a real change.
+        public ToggleGroup group;
+
+        // Fires onValueChanged only on a real change. In a group the toggle switched on switches the others off, and
+        // the one that is on stays on unless the group allows switching off.
         public bool isOn
         {
             get { return m_IsOn; }
             set
             {
-                if (m_IsOn == value)
+                if (m_IsOn == value || (!value && group != null && !group.allowSwitchOff))
                 {
                     return;
                 }
                 m_IsOn = value;
+                foreach (Toggle other in value && group != null ? group.GetComponentsInChildren<Toggle>() : new Toggle[0])
+                {
+                    if (other != this && other.group == group && other.m_IsOn)
+                    {
+                        other.m_IsOn = false;
+                        other.onValueChanged.Invoke(false);
+                    }
+                }
                 onValueChanged.Invoke(m_IsOn);
             }
         }
@@ -80,6 +91,12 @@ namespace UnityEngine.UI
                 isOn = !isOn;
             }
         }
+    }
+
+    // The toggles under it that name it as their group.
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff;
     }
 
     public class InputField : Selectable
