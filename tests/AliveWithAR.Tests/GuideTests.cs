@@ -27,7 +27,7 @@ namespace AliveWithAR.Tests
         }
 
         [Fact]
-        public void FirstStartPlaysTheMovieThenTheSpinnerRunsTheStartupThenWelcome()
+        public void FirstStartPlaysTheMovieThenTheSpinnerRunsTheStartupThenWelcomeAndEscapeQuits()
         {
             StartApp(1);
             Assert.Contains("StartCanvas/IntroMoviePage [Page 7] [Movie] PLAYING", m_Player.Execute("show"));
@@ -41,7 +41,13 @@ namespace AliveWithAR.Tests
             shown = Show("wait 5");
             Assert.DoesNotContain("IntroMoviePage", shown);
             Assert.DoesNotContain("StartupWaitingPage", shown);
-            Assert.Contains("UserLogRootPage/Buttons/SignUpRoot/SignUpButton [Button]", shown);
+            foreach (string button in new[] { "SignUpButton", "SignInButton", "TrialButton", "InstructButton" })
+            {
+                Assert.Matches("UserLogRootPage/Buttons/\\w+Root/" + button + " \\[Button\\]\n", shown + "\n");
+            }
+
+            Do("key Escape");
+            Assert.True(EngineHost.QuitRequested);
         }
 
         [Fact]

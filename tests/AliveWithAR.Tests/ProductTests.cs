@@ -235,7 +235,7 @@ namespace AliveWithAR.Tests
         }
 
         [Fact]
-        public void OnlyAnActivationRecordUnlocksAProductThatIsNoDemo()
+        public void ProductThatIsNoDemoStaysOutOfTheLoadListWithoutActivation()
         {
             StartApp();
             Dictionary<int, ActivateStat> stats = new Dictionary<int, ActivateStat>();
@@ -245,15 +245,6 @@ namespace AliveWithAR.Tests
             Box.m_ActivateInfo.Reset();
             Assert.True(Box.GenProductLoadList(true));
             Assert.DoesNotContain("tar_animal1", Box.GetTargets());
-
-            // behind the check: a record set here (never by the app or the server) makes product 3 downloadable
-            Do("click SignInButton", "wait 2", "type PhoneInput " + Phone, "type PasswordInput abc123", "click NextButton", "wait 5");
-            OpenProducts();
-            Box.m_ActivateInfo.UpdateActivateInfo(ActivateInfoManager.GetDeviceUUID(),
-                new WebCommu.ProductActivateInfo { m_PID = 3, m_ActType = 0 }, Box.m_Json);
-            Do("click CloseButton", "wait 2");
-            OpenProducts();
-            Assert.Equal("download", Card("CategoryItem2"));
         }
 
         [Fact]

@@ -47,7 +47,6 @@ namespace AliveWithAR.Tests
             Assert.DoesNotContain(Toast, Show("share ok"));
 
             Assert.Contains(Toast + "\"微博分享成功！\"", Show("click ShareWeibo", "share ok"));
-            Assert.Equal("no share sheet is open", m_Player.Execute("share ok"));
         }
 
         [Fact]

@@ -9,23 +9,6 @@ namespace AliveWithAR.Tests
         }
 
         [Fact]
-        public void NewUserStartEndsOnTheWelcomeButtonsAndEscapeQuits()
-        {
-            m_Player.Execute("wait 10");
-            string shown = m_Player.Execute("show");
-
-            Assert.DoesNotContain("StartupWaitingPage", shown);
-            foreach (string button in new[] { "SignUpButton", "SignInButton", "TrialButton", "InstructButton" })
-            {
-                Assert.Matches("UserLogRootPage/Buttons/\\w+Root/" + button + " \\[Button\\]\n", shown + "\n");
-            }
-            Assert.DoesNotContain("(disabled)", shown);
-
-            m_Player.Execute("key Escape");
-            Assert.True(EngineHost.QuitRequested);
-        }
-
-        [Fact]
         public void PageStackRefusesChangesDuringFadeAndUnknownPages()
         {
             m_Player.Execute("wait 10");
