@@ -15,7 +15,7 @@ namespace Player
     public class PlayerCommands
     {
         public const string Help = "commands: show, click NAME, type NAME TEXT, slide NAME VALUE, hold NAME SECONDS, key KEYCODE, "
-            + "tap X Y, drag X1 Y1 X2 Y2 SECONDS, pinch X Y D1 D2 SECONDS, target NAME found|lost, share ok|cancel|fail, app pause|resume, wait SECONDS, scene, quit";
+            + "tap X Y, drag X1 Y1 X2 Y2 SECONDS, drag NAME DX DY SECONDS, pinch X Y D1 D2 SECONDS, target NAME found|lost, share ok|cancel|fail, app pause|resume, wait SECONDS, scene, quit";
 
         // What `show` says of an object: each describer gives "[kind] value" or null; a scene part may add its own.
         public static readonly List<Func<GameObject, string>> Describers = new List<Func<GameObject, string>>
@@ -79,10 +79,14 @@ namespace Player
                     Gesture(new Vector2(tp[0], tp[1]), new Vector2(tp[0], tp[1]), 0, 0, 0);
                     return "";
                 case "drag":
+                    if (w.Length == 5 && !Num(w[1], out _))
+                    {
+                        return Element(cmd, w, line);
+                    }
                     float[] dp = Nums(w, 5);
                     if (dp == null)
                     {
-                        return "usage: drag X1 Y1 X2 Y2 SECONDS";
+                        return "usage: drag X1 Y1 X2 Y2 SECONDS | drag NAME DX DY SECONDS";
                     }
                     Gesture(new Vector2(dp[0], dp[1]), new Vector2(dp[2], dp[3]), 0, 0, dp[4]);
                     return "";
@@ -123,7 +127,7 @@ namespace Player
             }
         }
 
-        // click, hold, type and slide on the one active object that NAME names.
+        // click, hold, type, slide and drag on the one active object that NAME names.
         string Element(string cmd, string[] w, string line)
         {
             if (w.Length < 2 || (cmd != "click" && w.Length < 3) || (cmd == "click" && w.Length != 2))
@@ -184,6 +188,13 @@ namespace Player
                     f.onEndEdit.Invoke(text);
                     EngineHost.Step();
                     return "";
+                case "drag":
+                    float[] d = Nums(w.Skip(1).ToArray(), 3);
+                    if (d == null)
+                    {
+                        return "usage: drag NAME DX DY SECONDS";
+                    }
+                    return Drag(go, new Vector2(d[0], d[1]), d[2]) ? "" : path + " takes no drags";
                 default:
                     // the app's slider is a SliderButton: its increase and decrease buttons move it a step a press
                     SliderButton s = go.GetComponent<SliderButton>();
@@ -204,6 +215,43 @@ namespace Player
                     }
                     return path + " at " + s.Value.ToString("0.###", CultureInfo.InvariantCulture);
             }
+        }
+
+        // A UI drag on the first object from go upwards that handles drags, as the event system picks it: begin,
+        // one drag a frame moving by delta in all over seconds, end; false when none does.
+        static bool Drag(GameObject go, Vector2 delta, float seconds)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                IDragHandler[] drags = t.GetComponents<IDragHandler>();
+                if (drags.Length == 0)
+                {
+                    continue;
+                }
+                PointerEventData e = new PointerEventData(UnityEngine.Object.FindObjectOfType<EventSystem>());
+                foreach (IBeginDragHandler h in t.GetComponents<IBeginDragHandler>())
+                {
+                    h.OnBeginDrag(e);
+                }
+                int moves = Math.Max(1, (int)Math.Round(seconds / EngineHost.FrameTime));
+                e.delta = delta / moves;
+                for (int i = 0; i < moves; i++)
+                {
+                    foreach (IDragHandler h in drags)
+                    {
+                        h.OnDrag(e);
+                    }
+                    EngineHost.Step();
+                }
+                e.delta = Vector2.zero;
+                foreach (IEndDragHandler h in t.GetComponents<IEndDragHandler>())
+                {
+                    h.OnEndDrag(e);
+                }
+                EngineHost.Step();
+                return true;
+            }
+            return false;
         }
 
         // Pointer down and/or up (then click) on the first object from go upwards that handles one, as the

@@ -7,8 +7,8 @@ using ResourceManager;
 namespace AliveWithAR.Tests
 {
     // The product jobs as a user does them: scene 0 built by the Player, the typed commands, the AppServer
-    // in-process with a copy of its catalogue. Product 1 is the prepacked demo, 2 the downloadable demo
-    // (category item 1), 3 the product that needs activation (category item 2).
+    // in-process with a copy of its catalogue. Product 1 is the prepacked demo, 2 the downloadable demo (the
+    // second card of category item 0), 3 the product that needs activation (category item 1).
     public class ProductTests : AppTestBase
     {
         const string Phone = "13800004444";
@@ -55,14 +55,16 @@ namespace AliveWithAR.Tests
             }
         }
 
-        string Card(string category)
+        // The centre icon of a category's card, centred by dragging the strip a card's width a step.
+        string Card(string category, int card = 0)
         {
-            return Regex.Match(Show("click " + category, "wait 1"), "ProductItem0/CenterIcon \\[Icon\\] (\\w+)").Groups[1].Value;
+            string shown = Show("click " + category, "wait 1", "drag ProductView " + -300 * card + " 0 0.5", "wait 1");
+            return Regex.Match(shown, "ProductItem" + card + "/CenterIcon \\[Icon\\] (\\w+)").Groups[1].Value;
         }
 
         void DownloadDino()
         {
-            Card("CategoryItem1");
+            Card("CategoryItem0", 1);
             Do("click DownloadButton", "wait 3");
         }
 
@@ -73,20 +75,30 @@ namespace AliveWithAR.Tests
             string shown = m_Player.Execute("show");
 
             Assert.Contains("ProductPageRoot/ProductPage1 [Page 1]", shown);
-            Assert.Equal(3, Regex.Matches(shown, "CategoryView/CategoryItem\\d \\[Toggle\\]").Count);
+            Assert.Equal(2, Regex.Matches(shown, "CategoryView/CategoryItem\\d \\[Toggle\\]").Count);
             Assert.Contains("Text [Text] \"两张示例卡片，随应用附带。\"", shown);
             Assert.Equal("purchase", Card("CategoryItem0"));
-            Assert.Equal("download", Card("CategoryItem1"));
-            Assert.Equal("purchase", Card("CategoryItem2"));
+            Assert.Equal("download", Card("CategoryItem0", 1));
+            Assert.Equal("purchase", Card("CategoryItem1"));
             Assert.Contains("DownloadButton [Button] \"下载\"", Show("click CloseButton", "wait 2", "click ProductButton", "wait 3"));
             Assert.DoesNotContain("ProductHelp", m_Player.Execute("show"));
+        }
+
+        [Fact]
+        public void DragOnTheStripCentresTheSecondCardAndItsDownloadWorks()
+        {
+            SignInAndOpenProducts();
+            string shown = Show("click CategoryItem0", "wait 1", "drag ProductItem0 -300 0 0.5", "wait 1");
+
+            Assert.Contains("Text [Text] \"一张恐龙示例卡片，可下载。\"", shown);
+            Assert.Contains("OKImage [Icon] ready", Show("click DownloadButton", "wait 3"));
         }
 
         [Fact]
         public void DownloadShowsProgressThenReadyWithFilesInDataFolder()
         {
             SignInAndOpenProducts();
-            Card("CategoryItem1");
+            Card("CategoryItem0", 1);
             Do("click DownloadButton");
             HashSet<string> seen = new HashSet<string>();
             for (int i = 0; i < 60; i++)
@@ -96,7 +108,7 @@ namespace AliveWithAR.Tests
 
             Assert.Contains(seen, p => p != "0.0%" && p != "100.0%");
             Assert.Contains("OKImage [Icon] ready", m_Player.Execute("show"));
-            Assert.Equal("ready", Card("CategoryItem1"));
+            Assert.Equal("ready", Card("CategoryItem0", 1));
             foreach (string file in new[] { "targets/tar_dino1.ab", "QCAR/DinoSet.xml", "models/mdl_dino1.ab" })
             {
                 Assert.True(File.Exists(Res(file)), file);
@@ -107,12 +119,12 @@ namespace AliveWithAR.Tests
         public void CancelMidwayLeavesTheProductNotDownloaded()
         {
             SignInAndOpenProducts();
-            Card("CategoryItem1");
+            Card("CategoryItem0", 1);
             Do("click DownloadButton", "click UpperRightButton", "wait 3");
 
             Assert.Equal(-2, Find<ProductDownloadHelper>().m_DownloadResult);
             Assert.DoesNotContain("PanelText", m_Player.Execute("show"));
-            Assert.Equal("download", Card("CategoryItem1"));
+            Assert.Equal("download", Card("CategoryItem0", 1));
             Assert.False(File.Exists(Res("targets/tar_dino1.ab")) && File.Exists(Res("models/mdl_dino1.ab")));
         }
 
@@ -121,13 +133,13 @@ namespace AliveWithAR.Tests
         {
             SignInAndOpenProducts();
             DownloadDino();
-            Assert.Contains("DeleteConfirmPage/OKButton", Show("hold SubImage 1", "click UpperRightButton", "wait 1"));
+            Assert.Contains("DeleteConfirmPage/OKButton", Show("hold ProductItem1/SubImage 1", "click UpperRightButton", "wait 1"));
             Do("click CancelButton", "wait 1");
-            Assert.Equal("ready", Card("CategoryItem1"));
+            Assert.Equal("ready", Card("CategoryItem0", 1));
 
-            Do("hold SubImage 1", "click UpperRightButton", "wait 1", "click OKButton", "wait 1");
+            Do("hold ProductItem1/SubImage 1", "click UpperRightButton", "wait 1", "click OKButton", "wait 1");
 
-            Assert.Equal("download", Card("CategoryItem1"));
+            Assert.Equal("download", Card("CategoryItem0", 1));
             Assert.False(File.Exists(Res("models/mdl_dino1.ab")));
         }
 
@@ -141,11 +153,11 @@ namespace AliveWithAR.Tests
             StartApp();
             OpenProducts();
 
-            Assert.Contains("CategoryItem1/NoticeIcon [Icon] update", m_Player.Execute("show"));
-            Assert.Equal("update", Card("CategoryItem1"));
+            Assert.Contains("CategoryItem0/NoticeIcon [Icon] update", m_Player.Execute("show"));
+            Assert.Equal("update", Card("CategoryItem0", 1));
             Assert.Contains("新版本：恐龙模型更新。", m_Player.Execute("show"));
             Do("click UpdateButton", "wait 3");
-            Assert.Equal("ready", Card("CategoryItem1"));
+            Assert.Equal("ready", Card("CategoryItem0", 1));
             Assert.Equal(2, Box.m_ModelAssetInfoManager.GetModelAssetInfo("mdl_dino1").m_Version);
         }
 
@@ -153,7 +165,7 @@ namespace AliveWithAR.Tests
         public void ActivationCodeIsRefusedAndAnEmptyCodeAsked()
         {
             SignInAndOpenProducts();
-            Card("CategoryItem2");
+            Card("CategoryItem1");
             Do("click DownloadButton", "wait 1");
             Assert.Contains("ActivateCodeInputPage/ActivateButton", Show("click ActivateButton", "wait 0.3"));
             Assert.Contains("PanelText [Text] \"请输入激活码\"", m_Player.Execute("show"));
@@ -162,7 +174,7 @@ namespace AliveWithAR.Tests
 
             Assert.Contains("PanelText [Text] \"激活码无效\"", shown);
             Do("wait 3", "click CancelButton", "wait 1");
-            Assert.Equal("purchase", Card("CategoryItem2"));
+            Assert.Equal("purchase", Card("CategoryItem1"));
             Assert.NotEqual(ActivateStat.Activated, Box.m_ActivateInfo.GetProductActivationStat(ActivateInfoManager.GetDeviceUUID(), 3));
         }
 
@@ -202,7 +214,7 @@ namespace AliveWithAR.Tests
             Assert.Contains("MainPageButton/ProductButton", m_Player.Execute("show"));
             OpenProducts();
 
-            Assert.Equal("ready", Card("CategoryItem1"));
+            Assert.Equal("ready", Card("CategoryItem0", 1));
         }
 
         // Rules the jobs rest on.
@@ -235,11 +247,11 @@ namespace AliveWithAR.Tests
             OpenProducts();
             Assert.Equal(ProductResSet.ResourceStat.PendingUpdate, Box.m_AllProductResSet[2].GetProductStat());
 
-            Card("CategoryItem1");
+            Card("CategoryItem0", 1);
             Do("click UpdateButton", "wait 3");
 
             Assert.Equal(ProductResSet.ResourceStat.UpdateError, Box.m_AllProductResSet[2].GetProductStat());
-            Assert.Equal("ready", Card("CategoryItem1"));
+            Assert.Equal("ready", Card("CategoryItem0", 1));
             Assert.True(Box.GenProductLoadList(false));
         }
 
@@ -262,7 +274,7 @@ namespace AliveWithAR.Tests
                 new WebCommu.ProductActivateInfo { m_PID = 3, m_ActType = 0 }, Box.m_Json);
             Do("click CloseButton", "wait 2");
             OpenProducts();
-            Assert.Equal("download", Card("CategoryItem2"));
+            Assert.Equal("download", Card("CategoryItem1"));
         }
 
         [Fact]
@@ -284,12 +296,12 @@ namespace AliveWithAR.Tests
         {
             File.Delete(Server("files/models/mdl_dino1.ab"));
             SignInAndOpenProducts();
-            Card("CategoryItem1");
+            Card("CategoryItem0", 1);
             string shown = Show("click DownloadButton", "wait 0.5");
 
             Assert.Contains("PanelText [Text] \"下载失败！\"", shown);
             Assert.Equal(-1, Find<ProductDownloadHelper>().m_DownloadResult);
-            Assert.Equal("download", Card("CategoryItem1"));
+            Assert.Equal("download", Card("CategoryItem0", 1));
         }
     }
 }
