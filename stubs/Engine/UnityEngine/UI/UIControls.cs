@@ -72,12 +72,15 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_IsOn = value;
-                foreach (Toggle other in value && group != null ? group.GetComponentsInChildren<Toggle>() : new Toggle[0])
+                if (value && group != null)
                 {
-                    if (other != this && other.group == group && other.m_IsOn)
+                    foreach (Toggle other in group.GetComponentsInChildren<Toggle>())
                     {
-                        other.m_IsOn = false;
-                        other.onValueChanged.Invoke(false);
+                        if (other != this && other.group == group && other.m_IsOn)
+                        {
+                            other.m_IsOn = false;
+                            other.onValueChanged.Invoke(false);
+                        }
                     }
                 }
                 onValueChanged.Invoke(m_IsOn);
