@@ -16,6 +16,9 @@ public class ARIntroParticleManager : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
+		// Init called before Start is already creating the objects.
+		if(m_initState != -1)
+			return;
 		m_initState = -1;
 		InstantiateObjsAtStart();
 		m_initState = 1;

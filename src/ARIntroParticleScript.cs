@@ -34,7 +34,9 @@ public class ARIntroParticleScript : MonoBehaviour
 		// Scaled to a sixteenth of the root's scale.
 		this.gameObject.transform.localScale = Vector3.one / 16f;
 		
-		// Started by name so StopParticle can stop it by name.
+		// Started by name so StopParticle can stop it by name; an earlier play's run is stopped so it
+		// cannot close this one early.
+		StopCoroutine("PlayAudioDelayed");
 		StartCoroutine("PlayAudioDelayed");
 	}
 	

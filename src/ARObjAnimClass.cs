@@ -175,6 +175,8 @@ public class ARObjAnimClass : MonoBehaviour, IARObjAnimInterf
 
     public void ResetAnim()
     {
+        // The running watcher is stopped, or it would run on beside the next trigger's watcher.
+        StopAllCoroutines();
         m_bTriggeredAnimPlaying = false;
         m_bAbort = false;
     }
@@ -843,6 +845,8 @@ public class ARObjAnimSubClass : MonoBehaviour
     /// </summary>
     public void Reset()
     {
+        // The running watcher is stopped, or it would run on beside the next trigger's watcher.
+        StopAllCoroutines();
         m_bTriggeredAnimPlaying = false;
         m_bAbort = false;
         this.m_CurrentAnimName = string.Empty;

@@ -83,6 +83,12 @@ public class ARObjCommentaryClass : MonoBehaviour {
             return 0;
         }
 
+        // Another locale's clip is stopped here, or it would play on where StopVoice cannot reach it.
+        if (m_CurrentPlaySourceIndex >= 0 && m_CurrentPlaySourceIndex != index)
+        {
+            m_CommAudios[m_CurrentPlaySourceIndex].Stop();
+        }
+
         m_CurrentPlaySourceIndex = index;
         m_LastTimePlay = timeNow;
         m_AudioLength = m_CommAudios[m_CurrentPlaySourceIndex].clip.length;

@@ -249,6 +249,9 @@ public class ARObjDisplayClass : MonoBehaviour, IARObjDisplayInterf
 		{
 			if(!pointEvents.ContainsKey(m_PointerID[m_PointStat]))
 			{
+				// A finger gone from the events ends its pan as a release does.
+				m_bTransit = false;
+				m_oldDownPos = m_pointerDownDis;
 				m_PointerID[m_PointStat] = int.MinValue;
 				m_SubState = 0;
 				m_PointStat = -1;
@@ -346,9 +349,10 @@ public class ARObjDisplayClass : MonoBehaviour, IARObjDisplayInterf
 			{
 				m_bTransit = false;
 				m_oldDownPos = m_pointerDownDis;
-				// The finger that is left restarts the hold timer, so it must be held again before
-				// it pans; this stops it from jumping straight into a pan.
+				// The finger that is left restarts the hold timer from where it is, so it must be held
+				// again before it pans; this stops it from jumping straight into a pan.
 				m_pointerDownTime = Time.time;
+				m_pointerDownPos = pointEvents[m_PointerID[m_PointStat]].Position;
 				return ProcessPointer_2_Sub1(ref pointEvents);
 			}
 			else

@@ -149,9 +149,10 @@ public class ARObjInfoPanel : MonoBehaviour {
 
     public void GetRollTitle(int locale,Texture2D blacktex,Texture2D titleTex,ref Image titleImg)
     {
+        // A new Sprite is created on every call, so the one it replaces is destroyed.
+        Destroy(titleImg.GetComponent<Image>().sprite);
         if (!m_PageMapping.ContainsKey(locale))
         {
-            // A new Sprite is created on every call.
             titleImg.GetComponent<Image>().sprite = Sprite.Create(blacktex, new Rect(0, 0, blacktex.width, blacktex.height), new Vector2(0.5f, 0.5f));
 
         }

@@ -267,6 +267,9 @@ public class ARObjPool : MonoBehaviour {
 			{
 				yield return null;
 			}
+			// Another request or a sync get may have made the entry during the wait.
+			if(m_CreatedARObj.ContainsKey(objinfo.m_TrackableName))
+				yield break;
 			AddLoadingObj(objinfo.m_TrackableName);
 			ARObjInstance objinstance = null;
 			ResourceManager.ModelAssetBundleInfo bundleinfo = Singleton<Toolbox>.Instance.m_ModelAssetInfoManager.GetModelAssetInfo(objinfo.m_ResPath);
@@ -299,6 +302,9 @@ public class ARObjPool : MonoBehaviour {
 				{
 					yield return null;
 				}
+				// A poll may have dropped the failed entry during the wait; the next request starts over.
+				if(!m_CreatedARObj.ContainsKey(objinfo.m_TrackableName))
+					yield break;
 				AddLoadingObj(objinfo.m_TrackableName);
 				Debug.Log("Retry load Obj:"+objinfo.m_TrackableName);
 				yield return StartCoroutine(m_CreatedARObj[objinfo.m_TrackableName].WaitLoadComplete(m_BackupRoot));
@@ -384,14 +390,22 @@ public class ARObjPool : MonoBehaviour {
 				{
 					return null;
 				}
-				bundle = AssetBundle.LoadFromFile(loadparams.m_ABName);
-				if(bundle==null)
-					return null;
-				prefabObj = bundle.LoadAsset<GameObject>(loadparams.m_PrefabName);
-				if(prefabObj==null)
+				// Load type 1 names a Resources prefab, as in WaitLoadComplete.
+				if(loadparams.m_LoadType==1)
 				{
-					bundle.Unload(false);
-					return null;
+					prefabObj = Resources.Load<GameObject>(loadparams.m_PrefabName);
+				}
+				else
+				{
+					bundle = AssetBundle.LoadFromFile(loadparams.m_ABName);
+					if(bundle==null)
+						return null;
+					prefabObj = bundle.LoadAsset<GameObject>(loadparams.m_PrefabName);
+					if(prefabObj==null)
+					{
+						bundle.Unload(false);
+						return null;
+					}
 				}
 				
 			}

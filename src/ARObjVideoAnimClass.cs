@@ -597,6 +597,11 @@ public class ARObjVideoAnimClass : ARObjSubAnimBaseClass, IARObjAnimInterf
 	void StopPlayGroup()
 	{
 		m_bPaused = false;
+		// A follow-on job still queued would claim a controller and play on the next Update.
+		lock(m_JobQueue)
+		{
+			m_JobQueue.Clear();
+		}
 		for (int i = 0; i < m_VideoGroups.Length; i++)
 		{
 			// All callbacks are dropped so that stopping the movie cannot trigger OnPlayEnd.

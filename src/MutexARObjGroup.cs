@@ -133,9 +133,11 @@ public class MutexARObjGroup
     /// <returns></returns>
     public GameObject GetDetectedRoot()
     {
-        if (m_DetectedIndex >= 0)
+        // Read once: a loss reported on another thread may set the index to -1 meanwhile.
+        int index = m_DetectedIndex;
+        if (index >= 0)
         {
-            return m_RootObjs[m_DetectedIndex];
+            return m_RootObjs[index];
         }
         return null;
     }
@@ -147,9 +149,10 @@ public class MutexARObjGroup
     {
         // With nothing detected it falls back to the root at index 0, which is null if that root
         // was never set.
-        if (m_DetectedIndex >= 0)
+        int index = m_DetectedIndex;
+        if (index >= 0)
         {
-            return m_RootObjs[m_DetectedIndex];
+            return m_RootObjs[index];
         }
         if (m_RootObjs.Length > 0)
         {

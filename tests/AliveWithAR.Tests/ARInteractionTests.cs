@@ -168,6 +168,8 @@ namespace AliveWithAR.Tests
             Assert.Contains("card_demo2/mdl_demo2(Clone) [AR object, playing \"idle\", narration \"mdl_demo2 narration (locale 1)\"", shown);
             Assert.Contains("[Info page 1 of 1, scrolled to 0.00, \"mdl_demo2 page 1 (locale 1)\"]", shown);
             Assert.Equal(1, PlayerPrefs.GetInt("Locale"));
+            GameObject.Find("card_demo2/mdl_demo2(Clone)").GetComponent<ARObjCommentaryClass>().PlayVoice(0, false, 0);
+            Assert.Contains("playing \"idle\", narration \"mdl_demo2 narration\", info panel", m_Player.Execute("show"));
 
             Do("target card_demo2 lost", "wait 0.1", "click CenterCloseButton", "target card_demo1 found", "wait 1.1");
             Do("click ChangeLocaleButton", "wait 0.5", "click Btn_0", "wait 0.5");
@@ -309,6 +311,12 @@ namespace AliveWithAR.Tests
             Do("wait 1.1");
             Assert.True(anim["b"].enabled);
             Assert.Equal("idle", groups.m_ARObjAnimSubClass[0].m_IdleAnimName);
+
+            // a post group shorter than the group: the clips past its end play without a post clip
+            groups.m_AnimGroups = new[] { Group(0, 0), new ARObjAnimGroup { m_GroupIndex = 1, m_AnimIndexs = new List<int> { 1, 2 } } };
+            groups.StartPlayTriggerAnim(1, 0);
+            Do("wait 0.1");
+            Assert.True(anim["b"].enabled);
         }
 
         static ARObjAnimGroup Group(int index, int clip)

@@ -42,6 +42,10 @@ namespace AliveWithAR.Tests
             Assert.Contains("card_demo1/mdl_demo1(Clone) [AR object, playing \"idle\", narration \"mdl_demo1 narration\", info panel 2 pages]", shown);
 
             Assert.DoesNotContain("[Intro particle]", Show("wait 0.5"));
+
+            // played again before its end, the effect lasts its full time from the new play
+            Do("target card_demo1 lost", "wait 0.1", "target card_demo1 found", "wait 1", "target card_demo1 lost", "wait 0.1", "target card_demo1 found");
+            Assert.Contains("[Intro particle]", Show("wait 1.1"));
         }
 
         [Fact]

@@ -119,6 +119,21 @@ namespace AliveWithAR.Tests
 
         // Rules under the jobs.
 
+        // A follow-on group queued behind the one playing goes with it when the card is lost or the video is reset.
+        [Fact]
+        public void LostOrResetVideoDropsItsQueuedFollowOn()
+        {
+            Found();
+            ARObjVideoAnimClass video = Find<ARObjVideoAnimClass>();
+            video.StartPlayTriggerAnim(0, 1);
+            Do("wait 1", "target card_demo2 lost", "wait 0.1", "click CenterCloseButton", "wait 1", "target card_demo2 found");
+            Assert.DoesNotContain("PLAYING", Show("wait 2"));
+            video.StartPlayTriggerAnim(0, 1);
+            Do("wait 1");
+            video.ResetAnim();
+            Assert.DoesNotContain("PLAYING", Show("wait 1"));
+        }
+
         [Fact]
         public void GapAfterAClipFollowsTheToolboxGrabTimeElseTheClipsOwn()
         {
