@@ -178,7 +178,12 @@ public class ARInfoPanelManager : MutexPanelBase
 	{
 		RefreshPage();
 		
-		m_ImgPanel.GetComponent<RectTransform>().localPosition = new Vector3(m_ShowPos.x, m_ShowPos.y, 0f);
+		// The same end state as the fade-in: the background shown at the show position, with the
+		// move button beside it.
+		m_InfoBg.SetActive(true);
+		m_InfoBg.GetComponent<RectTransform>().localPosition = new Vector3(m_ShowPos.x, m_ShowPos.y, 0f);
+		m_MoveBtn.GetComponent<RectTransform>().localPosition = new Vector3(m_ShowPos.x + m_DisOfBtnAndPanel.x, m_ShowPos.y + m_DisOfBtnAndPanel.y, 0f);
+		m_InfoBg.GetComponent<CanvasGroup>().alpha = 1f;
 		
 		ResetPoint();
 		
@@ -740,7 +745,7 @@ public class ARInfoPanelManager : MutexPanelBase
 		float top = m_InfoBg.GetComponent<RectTransform>().anchorMax.y * nowHr;
 		
 		m_TouchRect.x = left + m_InfoBg.GetComponent<RectTransform>().offsetMin.x * ratio;
-		m_TouchRect.y = bottom - m_InfoBg.GetComponent<RectTransform>().offsetMax.y * ratio;
+		m_TouchRect.y = nowHr - top - m_InfoBg.GetComponent<RectTransform>().offsetMax.y * ratio;
 		m_TouchRect.height = top - bottom + (m_InfoBg.GetComponent<RectTransform>().offsetMax.y - m_InfoBg.GetComponent<RectTransform>().offsetMin.y) * ratio;
 		m_TouchRect.width = right - left + (m_InfoBg.GetComponent<RectTransform>().offsetMax.x - m_InfoBg.GetComponent<RectTransform>().offsetMin.x) * ratio;
 		

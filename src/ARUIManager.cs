@@ -209,15 +209,15 @@ public class ARUIManager : MonoBehaviour
             {
                 ratio = timeDif / m_animIntervel;
                 curveValue = m_animClip.Evaluate(ratio);
-                // Position is the curve value times the start-to-end offset, with no start
-                // position added, and z is kept.
-                float x = (m_ltEndPos.x - m_ltStartPos.x) * curveValue;
-                float y = (m_ltEndPos.y - m_ltStartPos.y) * curveValue;
+                // Position is the start position plus the curve value times the start-to-end
+                // offset, and z is kept.
+                float x = m_ltStartPos.x + (m_ltEndPos.x - m_ltStartPos.x) * curveValue;
+                float y = m_ltStartPos.y + (m_ltEndPos.y - m_ltStartPos.y) * curveValue;
                 float z = m_leftTrans.localPosition.z;
                 m_leftTrans.localPosition = new Vector3(x, y, z);
 
-                x = (m_rtEndPos.x - m_rtStartPos.x) * curveValue;
-                y = (m_rtEndPos.y - m_rtStartPos.y) * curveValue;
+                x = m_rtStartPos.x + (m_rtEndPos.x - m_rtStartPos.x) * curveValue;
+                y = m_rtStartPos.y + (m_rtEndPos.y - m_rtStartPos.y) * curveValue;
                 z = m_rightTrans.localPosition.z;
                 m_rightTrans.localPosition = new Vector3(x, y, z);
             }
@@ -227,11 +227,11 @@ public class ARUIManager : MonoBehaviour
             if (timeDif >= (m_animIntervel * m_crossFadeOutRatio))
             {
                 ratio = (timeDif - m_animIntervel * m_crossFadeOutRatio) / m_hideAnimIntervel;
-                // Inverted curve: the button moves from the offset times (1 - curve(0)) toward the
-                // offset times (1 - curve(1)).
+                // Inverted curve: the button moves from its end position toward its start
+                // position.
                 curveValue = 1.0f - m_animClip.Evaluate(ratio);
-                float x = (m_htEndPos.x - m_htStartPos.x) * curveValue;
-                float y = (m_htEndPos.y - m_htStartPos.y) * curveValue;
+                float x = m_htStartPos.x + (m_htEndPos.x - m_htStartPos.x) * curveValue;
+                float y = m_htStartPos.y + (m_htEndPos.y - m_htStartPos.y) * curveValue;
                 float z = m_hideTrans.localPosition.z;
                 m_hideTrans.localPosition = new Vector3(x, y, z);
             }
@@ -267,8 +267,8 @@ public class ARUIManager : MonoBehaviour
             {
                 ratio = timeDif / m_hideAnimIntervel;
                 curveValue = m_animClip.Evaluate(ratio);
-                float x = (m_htEndPos.x - m_htStartPos.x) * curveValue;
-                float y = (m_htEndPos.y - m_htStartPos.y) * curveValue;
+                float x = m_htStartPos.x + (m_htEndPos.x - m_htStartPos.x) * curveValue;
+                float y = m_htStartPos.y + (m_htEndPos.y - m_htStartPos.y) * curveValue;
                 float z = m_hideTrans.localPosition.z;
                 m_hideTrans.localPosition = new Vector3(x, y, z);
             }
@@ -278,13 +278,13 @@ public class ARUIManager : MonoBehaviour
             {
                 ratio = (timeDif - m_hideAnimIntervel * m_crossFadeInRatio) / m_animIntervel;
                 curveValue = 1 - m_animClip.Evaluate(ratio);
-                float x = (m_ltEndPos.x - m_ltStartPos.x) * curveValue;
-                float y = (m_ltEndPos.y - m_ltStartPos.y) * curveValue;
+                float x = m_ltStartPos.x + (m_ltEndPos.x - m_ltStartPos.x) * curveValue;
+                float y = m_ltStartPos.y + (m_ltEndPos.y - m_ltStartPos.y) * curveValue;
                 float z = m_leftTrans.localPosition.z;
                 m_leftTrans.localPosition = new Vector3(x, y, z);
 
-                x = (m_rtEndPos.x - m_rtStartPos.x) * curveValue;
-                y = (m_rtEndPos.y - m_rtStartPos.y) * curveValue;
+                x = m_rtStartPos.x + (m_rtEndPos.x - m_rtStartPos.x) * curveValue;
+                y = m_rtStartPos.y + (m_rtEndPos.y - m_rtStartPos.y) * curveValue;
                 z = m_rightTrans.localPosition.z;
                 m_rightTrans.localPosition = new Vector3(x, y, z);
             }

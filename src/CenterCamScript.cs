@@ -396,12 +396,13 @@ public class CenterCamScript : MonoBehaviour
         float WHRatio = m_camera.aspect;
         // Converts pixels to world units at the given distance. HorzDis is the visible extent from
         // the vertical field of view, converted from degrees to radians, and VertDis is that times
-        // the aspect. Both axes are scaled by VertDis and then clamped to the screen move area.
+        // the aspect. Each axis is scaled by its own extent and then clamped to the screen move
+        // area.
         float newFOV = m_camera.fieldOfView * 0.5f * 0.017453292f;
         float HorzDis = 2.0f * deltaDis * Mathf.Tan(newFOV);
         float VertDis = WHRatio * HorzDis;
         movdis.x = pointerDis.x * VertDis / Screen.width;
-        movdis.y = pointerDis.y * VertDis / Screen.height;
+        movdis.y = pointerDis.y * HorzDis / Screen.height;
         movdis.x = Mathf.Clamp(movdis.x, VertDis * m_ScreenMoveArea_Current.x, VertDis * m_ScreenMoveArea_Current.y);
         movdis.y = Mathf.Clamp(movdis.y, HorzDis * m_ScreenMoveArea_Current.z, HorzDis * m_ScreenMoveArea_Current.w);
 
@@ -534,11 +535,12 @@ public class CenterCamScript : MonoBehaviour
 
             if (m_SubState == 1)
             {
-                // The remaining finger restarts swipe-or-hold timing from now and continues as a
-                // one-finger gesture in this same batch.
+                // The remaining finger restarts swipe-or-hold timing from now and from where it
+                // is, and continues as a one-finger gesture in this same batch.
                 m_bTransit = false;
                 m_oldDownPos = m_pointerDownDis;
                 m_pointerDownTime = Time.time;
+                m_pointerDownPos = pointEvents[m_PointerID[m_PointStat]].Position;
                 return ProcessPointer_2_Sub1(ref pointEvents);
             }
 

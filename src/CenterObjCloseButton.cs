@@ -56,8 +56,8 @@ public class CenterObjCloseButton : MonoBehaviour
     /// <param name="action">按下按鈕時要執行的方法</param>
     public void SetOnClick(UnityEngine.Events.UnityAction action)
     {
-        // Listeners accumulate; calling this twice with the same action makes one click run it
-        // twice.
+        // The new action replaces the one set before.
+        m_Button.onClick.RemoveAllListeners();
         m_Button.onClick.AddListener(action);
     }
 }

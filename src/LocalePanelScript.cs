@@ -26,7 +26,7 @@ public class LocalePanelScript : MutexPanelBase
 {
     /// <summary>
     /// Countdown in seconds; it runs only while the panel is shown and not moving, and is reset to
-    /// 5 on every locale change and on each auto-close.
+    /// 5 on every locale change, on each auto-close and while the panel is hidden.
     /// </summary>
     private float m_panelExistTime = 5.0f;
 
@@ -120,6 +120,11 @@ public class LocalePanelScript : MutexPanelBase
         if (m_bShow && !m_bInTransit)
         {
             m_panelExistTime -= Time.deltaTime;
+        }
+        else if (!m_bShow)
+        {
+            // A hidden panel keeps a full countdown for its next showing.
+            m_panelExistTime = 5.0f;
         }
     }
 

@@ -145,13 +145,14 @@ public class SliderButton : MonoBehaviour {
 
         SetSelectedBtnSprite();
         if (m_bgCanvasGroup != null && m_HideOnNotSeleted) {
+            // A fade still running from the last change is ended, so only one writes the alpha.
+            StopAllCoroutines();
             if (m_bSelected) {
                 m_bgCanvasGroup.gameObject.SetActive(true);
                 StartCoroutine(StartFadeIn());
             }
             else {
                 StartCoroutine(StartFadeOut());
-                m_bgCanvasGroup.gameObject.SetActive(false);
             }
         }
     }
@@ -195,6 +196,8 @@ public class SliderButton : MonoBehaviour {
 
             yield return 0;
         }
+        // The background is hidden once the fade-out has played.
+        m_bgCanvasGroup.gameObject.SetActive(false);
     }
 
     /// <summary>

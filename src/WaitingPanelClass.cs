@@ -20,8 +20,9 @@ public class WaitingPanelClass : MonoBehaviour {
     private bool m_bInTransiting;
 
     private bool m_bEnableClickClose;
-	// Use this for initialization
-	void Start () 
+	// Use this for initialization; Awake, so that it runs when the panel is made and cannot undo
+	// a tap-to-close set in the same frame.
+	void Awake () 
     {
         m_bEnableClickClose = false;
         m_Button.onClick.RemoveAllListeners();

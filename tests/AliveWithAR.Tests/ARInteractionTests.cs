@@ -140,6 +140,8 @@ namespace AliveWithAR.Tests
             Assert.Contains("[Info page 1 of 2, scrolled to 0.43, ", Show("drag 300 640 300 300 0.5"));
             Assert.DoesNotContain("[turned", m_Player.Execute("show"));
             Assert.DoesNotContain("InfoPage", Show("click ShowInfoButton", "wait 1"));
+            Find<ARInfoPanelManager>().OpenPanelInstant();
+            Assert.Contains("InfoBg/InfoPage [Info page 1 of 2, scrolled to 0.00, ", m_Player.Execute("show"));
         }
 
         // The replay button restarts the narration once it has ended (and has nothing to replay without a card).
@@ -209,6 +211,28 @@ namespace AliveWithAR.Tests
 
             Assert.Contains("LeftPanel/ReturnButton [Button]\n", Show("click HideButton", "wait 1.2"));
             Assert.Contains("(off screen) (disabled)", Show("wait 5"));
+        }
+
+        // The side columns and the hide button's holder slide between their own start and end positions, both ways.
+        [Fact]
+        public void SidePanelsAndHideButtonSlideBetweenTheirOwnPositions()
+        {
+            Enter();
+            foreach (string shown in new[] { Show("wait 5.6"), Show("wait 1", "click HideButton", "wait 0.7") })
+            {
+                Assert.Contains("LeftPanel/ReturnButton [Button] (off screen) (disabled)", shown);
+                Assert.Contains("HideRoot/HideButton [Button] (off screen)", shown);
+            }
+        }
+
+        // Opened again after a manual close, the language panel stays its full five seconds.
+        [Fact]
+        public void LocalePanelStaysFiveSecondsEachTimeItOpens()
+        {
+            Enter();
+            Do("click ChangeLocaleButton", "wait 3", "click ChangeLocaleButton", "wait 0.5", "click ChangeLocaleButton");
+            Assert.Contains("LocalePanel/Btn_0 [Toggle] on\n", Show("wait 4"));
+            Assert.Contains("LocalePanel/Btn_0 [Toggle] on (off screen)", Show("wait 2"));
         }
 
         // An open panel holds the side panels out; closed at once (here the language panel, by a photo) it lets them go.

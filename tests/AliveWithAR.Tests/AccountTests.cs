@@ -187,7 +187,9 @@ namespace AliveWithAR.Tests
             Do("click GameTab", "wait 1.5", "slide PanSlider 1");
             Assert.Contains("DistSlider/SelectButton", m_Player.Execute("show"));
             Assert.DoesNotContain("DistSlider/BG/IncreaseButton", m_Player.Execute("show"));
-            Do("click DistSlider/SelectButton", "wait 0.5", "slide DistSlider 0.25");
+            Assert.Contains("PanSlider/BG/IncreaseButton", Show("click DistSlider/SelectButton", "wait 0.1"));
+            Assert.DoesNotContain("PanSlider/BG/IncreaseButton", Show("wait 0.4"));
+            Do("slide DistSlider 0.25");
             Assert.Equal(1f, PlayerPrefs.GetFloat("PanSpeed"));
             Assert.Equal(0.25f, PlayerPrefs.GetFloat("DistSpeed"));
 

@@ -33,5 +33,17 @@ namespace AliveWithAR.Tests
             m_Player.Execute("wait 1");
             Assert.Equal(-1, stack.PopPage());
         }
+
+        // A waiting panel made tap-to-close in the frame it shows closes on a tap.
+        [Fact]
+        public void WaitingPanelMadeTapToCloseAsItShowsClosesOnATap()
+        {
+            m_Player.Execute("wait 10");
+            WaitingPanelScript waiting = Toolbox.RegisterComponent<WaitingPanelScript>();
+            waiting.ShowWaitingPanel("a");
+            waiting.SetPanelIntent(1, "b", 0, null);
+            Do("wait 1", "click PanelButton", "wait 1");
+            Assert.DoesNotContain("PanelText", m_Player.Execute("show"));
+        }
     }
 }

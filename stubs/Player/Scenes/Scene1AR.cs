@@ -53,35 +53,40 @@ namespace Player
             GameObject arUI = UiKit.Obj("ARUI", canvas.transform);
             CanvasGroup left = UiKit.Group(UiKit.Obj("LeftPanel", arUI.transform));
             CanvasGroup right = UiKit.Group(UiKit.Obj("RightPanel", arUI.transform));
+            UiKit.Place(left.gameObject, -580, 0);
+            UiKit.Place(right.gameObject, 580, 0);
             InputManager input = canvas.AddComponent<InputManager>();
             input.m_ARObjManagerObj = managerObj;
             input.m_UICanvas = canvas;
             input.m_arCanvasGroup = UiKit.Group(arUI);
             input.m_ARButtonGroups = new[] { left, right };
             input.m_UseTouch = true;
-            input.m_ReturnButton = Button("ReturnButton", left, -580, 300);
-            input.m_TakePhotoButton = Button("TakePhotoButton", left, -580, 100);
-            input.m_ChangeCamButton = Button("ChangeCamButton", left, -580, -100);
-            input.m_AITalkButton = Button("AITalkButton", left, -580, -300);
-            input.m_ReplayVoiceButton = Button("ReplayVoiceButton", right, 580, 100);
-            input.m_ChangeLocaleButton = Button("ChangeLocaleButton", right, 580, -100);
+            input.m_ReturnButton = Button("ReturnButton", left, 0, 300);
+            input.m_TakePhotoButton = Button("TakePhotoButton", left, 0, 100);
+            input.m_ChangeCamButton = Button("ChangeCamButton", left, 0, -100);
+            input.m_AITalkButton = Button("AITalkButton", left, 0, -300);
+            input.m_ReplayVoiceButton = Button("ReplayVoiceButton", right, 0, 100);
+            input.m_ChangeLocaleButton = Button("ChangeLocaleButton", right, 0, -100);
             GameObject hideRoot = UiKit.Obj("HideRoot", arUI.transform);
-            input.m_HideButton = Button("HideButton", hideRoot.transform, 0, -320);
+            input.m_HideButton = Button("HideButton", hideRoot.transform, 0, 0);
             input.m_ResetCamFocusModeLBtutton = Button("FocusLButton", arUI.transform, -450, -250);
             input.m_ResetCamFocusModeRBtutton = Button("FocusRButton", arUI.transform, 450, -250);
             // the info button moves with the info panel, at its right edge
             input.m_ShowInfoButton = Button("ShowInfoButton", arUI.transform, -400, 0);
 
-            // The side columns slide off after 5 s idle and the hide button's holder slides in from below; start
-            // positions at 0 (ARUIManager adds no start to its slide).
+            // The side columns stand at the screen's edges and slide 200 outward, off the screen, after 5 s idle; the
+            // hide button's holder slides up from below the screen.
             ARUIManager sides = canvas.AddComponent<ARUIManager>();
             sides.m_animClip = UiKit.Curve();
             sides.m_leftTrans = left.transform;
             sides.m_rightTrans = right.transform;
             sides.m_hideTrans = UiKit.Group(hideRoot).transform;
-            sides.m_ltEndPos = new Vector2(-200, 0);
-            sides.m_rtEndPos = new Vector2(200, 0);
-            sides.m_htEndPos = new Vector2(0, -200);
+            sides.m_ltStartPos = new Vector2(-580, 0);
+            sides.m_ltEndPos = new Vector2(-780, 0);
+            sides.m_rtStartPos = new Vector2(580, 0);
+            sides.m_rtEndPos = new Vector2(780, 0);
+            sides.m_htStartPos = new Vector2(0, -320);
+            sides.m_htEndPos = new Vector2(0, -520);
 
             // The close-up's close button, shown at the top right while the close-up is on.
             CenterObjCloseButton close = Button("CenterCloseButton", arUI.transform, 560, 300).gameObject.AddComponent<CenterObjCloseButton>();
