@@ -167,13 +167,14 @@ public class Desc3DImageScript : MonoBehaviour
 
     public void StartFadeIn()
     {
-        // Starting a fade does not stop a running one; two overlapping fades fight over the colour
-        // and share m_StartTime.
+        // A running fade is stopped first, so two fades never fight over the colour.
+        StopAllCoroutines();
         StartCoroutine(FadeinCoroutine());
     }
 
     public void StartFadeOut()
     {
+        StopAllCoroutines();
         StartCoroutine(FadeoutCoroutine());
     }
 

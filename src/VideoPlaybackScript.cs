@@ -178,6 +178,8 @@ public class VideoPlaybackScript : MonoBehaviour
             {
                 Debug.Log("Could not load video '" + m_path + "' for media type " + mMediaType);
                 HandleStateChange(VideoPlayerHelper.MediaState.ERROR);
+                // Reported once: disabling stops Update, as Start does for a missing path.
+                enabled = false;
             }
 
             else if (state < VideoPlayerHelper.MediaState.NOT_READY)
@@ -249,8 +251,8 @@ public class VideoPlaybackScript : MonoBehaviour
         }
 
         // Keeps the target just inside the video: for a length of 10 s, a request for 12 becomes
-        // 9.999.
-        time = Mathf.Clamp(time, 0, m_VideoLength - 0.001f);
+        // 9.999; with no known length it becomes 0.
+        time = Mathf.Clamp(time, 0, Mathf.Max(0, m_VideoLength - 0.001f));
 
         mVideoPlayer.SeekTo(time);
     }
@@ -404,6 +406,11 @@ public class VideoPlaybackScript : MonoBehaviour
         {
             // The helper is deinitialised with the component.
             mVideoPlayer.Deinit();
+        }
+        if (mVideoTexture != null)
+        {
+            DestroyImmediate(mVideoTexture);
+            mVideoTexture = null;
         }
     }
 

@@ -147,10 +147,11 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
         {
             mVideoPlayer.Unload();
             // mIsInited stays true, so Update goes straight to the load step and loads whatever
-            // path SetMovieName sets next.
+            // path SetMovieName sets next, from its start.
             mIsLoadOK = false;
             mIsPrepared = false;
             m_path = null;
+            mSeekPosition = 0.0f;
             m_LoadFinishAction = null;
         }
     }
@@ -184,8 +185,9 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
         if (!mIsInited || !mIsPrepared)
             return;
 
-        // Keeps the target inside the clip: for a 10 s video, 12 becomes 9.999 and -1 becomes 0.
-        time = Mathf.Clamp(time, 0, m_VideoLength - 0.001f);
+        // Keeps the target inside the clip: for a 10 s video, 12 becomes 9.999 and -1 becomes 0;
+        // with no known length it becomes 0.
+        time = Mathf.Clamp(time, 0, Mathf.Max(0, m_VideoLength - 0.001f));
 
         VideoPlayerHelper.MediaState state = mVideoPlayer.GetStatus();
         // While paused, the new time also becomes the resume point, so the next StartPlayMovie
@@ -340,8 +342,8 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // After an app pause clears mIsInited, this branch re-initialises the player. Because
-        // mIsLoadOK stays true, Update then skips the load and goes straight to the prepare step.
+        // After an app pause clears mIsInited and mIsLoadOK, this branch re-initialises the player,
+        // and the next ones load the same path again and prepare it.
         if (!mIsInited)
         {
             // 如果视频未初始化，则进行初始化。
@@ -462,9 +464,10 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
 
             // 反初始化视频播放器。
             mVideoPlayer.Deinit();
-            // Clearing both flags makes Update run init and prepare again. mIsLoadOK is left as it
-            // is, so no second Load happens.
+            // Deinit lets go of the movie, so clearing the flags makes Update run init, load and
+            // prepare again.
             mIsInited = false;
+            mIsLoadOK = false;
             mIsPrepared = false;
             HandleStateChange(VideoPlayerHelper.MediaState.NOT_READY);
             mCurrentState = VideoPlayerHelper.MediaState.NOT_READY;
@@ -476,6 +479,11 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
         if (mVideoPlayer != null)
         {
             mVideoPlayer.Deinit();
+        }
+        if (mVideoTexture != null)
+        {
+            GameObject.DestroyImmediate(mVideoTexture);
+            mVideoTexture = null;
         }
     }
 

@@ -136,13 +136,14 @@ public class VideoSetRTClass : BaseSetRTClass
 
     /// <summary>
     /// InitData captures the original transform only on its first run, so later calls just switch
-    /// camera and mode and recompute the plane sizes.
+    /// camera and mode and recompute the plane sizes. It runs before the new mode is set, so its
+    /// first run cannot put the mode back to card.
     /// </summary>
     public override void ChangeRoot(int type, Camera camera)
     {
+        InitData();
         m_camera = camera;
         m_CurentRootType = type;
-        InitData();
         ResetPanelData();
     }
 

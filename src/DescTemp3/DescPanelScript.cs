@@ -113,7 +113,7 @@ public class DescPanelScript : MonoBehaviour {
 	/// <summary>
 	/// Must run before any fade or page change, since the coroutines and page buttons use the
 	/// render texture, material and canvas group created here. Calling it again replaces the old
-	/// render texture, but the button listeners are added again each time.
+	/// render texture and material, but the button listeners are added again each time.
 	/// </summary>
 	public void Init(GameObject parentObj, DescShowManager showManager){
 		if (m_DispRT!=null){
@@ -122,6 +122,9 @@ public class DescPanelScript : MonoBehaviour {
 			}
 		m_DispRT=new RenderTexture(m_RTSizeX,m_RTSizeY,0,RenderTextureFormat.ARGB32);
 		m_DispPanel.texture=m_DispRT;
+		if (m_CombineMaterial!=null){
+			GameObject.Destroy(m_CombineMaterial);
+			}
 		m_CombineMaterial=new Material(m_CombinePageShader);
 		m_CombineMaterial.SetTexture("_PageTex1",m_Pages[0]);
 		m_CombineMaterial.SetTexture("_PageTex2",m_Pages[0]);

@@ -109,8 +109,9 @@ namespace VideoControl
         public int m_StartRetryframe = 120;
 
         /// <summary>
-        /// Set to -1 whenever the render texture is destroyed. UpdateRT then sees a size change and
-        /// rebuilds it, even for a video of the same size.
+        /// Set to -1 whenever the render texture is destroyed or a load changes the aspect override
+        /// or alpha flag. UpdateRT then sees a size change and rebuilds it, even for a video of the
+        /// same size.
         /// </summary>
         [HideInInspector]
         public int m_VideoWidth = -1;
@@ -257,6 +258,10 @@ namespace VideoControl
                 DestroyImmediate(m_IdleRT);
                 m_IdleRT = null;
             }
+            Destroy(m_MovieBlitMat);
+            Destroy(m_MovieBlitAlphaMat);
+            Destroy(m_IdleBlitMat);
+            Destroy(m_IdleBlitMat2);
         }
 
         //get the texture & aspect for user showing
@@ -310,6 +315,10 @@ namespace VideoControl
                 m_VideoHeight = -1;
                 m_VideoWidth = -1;
             }
+            // The aspect is worked out only when UpdateRT rebuilds the render texture, so a new
+            // override or alpha flag has it rebuilt even at the same size.
+            if (aspOverride != m_OverrideAsp || bAlphaMovie != m_bUseAlphaBlit)
+                m_VideoWidth = -1;
             m_OverrideAsp = aspOverride;
             m_bUseAlphaBlit = bAlphaMovie;
             m_CallerCB = callerCB;
@@ -459,8 +468,8 @@ namespace VideoControl
             m_IdleTex = idletex;
             m_IdleBlitMode = blitmode;
 
-            // In a custom mode the aspect stays that of the custom size, and only m_IdleRT is
-            // redrawn from the new texture.
+            // In a custom mode the aspect is that of the custom size, and only m_IdleRT is redrawn
+            // from the new texture; it is made here when Start had no placeholder to draw.
             if (m_CustomIdleSizeMode == CustomIdleTextureSizeMode.None)
             {
                 m_IdleTexAsp = System.Convert.ToSingle(m_IdleTex.width) / System.Convert.ToSingle(m_IdleTex.height);
@@ -468,6 +477,12 @@ namespace VideoControl
             }
             else
             {
+                if (m_IdleRT == null)
+                {
+                    m_IdleRT = new RenderTexture(m_IdleSizeX, m_IdleSizeY, 0);
+                    m_IdleTexAsp = System.Convert.ToSingle(m_IdleSizeX) / System.Convert.ToSingle(m_IdleSizeY);
+                    RefreshIdleAsp();
+                }
                 BlitIdleRT();
             }
         }

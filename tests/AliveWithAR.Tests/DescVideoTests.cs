@@ -26,6 +26,7 @@ namespace AliveWithAR.Tests
             Assert.Contains("DescTemp1 [Backdrop on screen]", shown);
             Assert.Matches("Buttons/整体 .*\n.*Buttons/细节 .*\n.*Buttons/内部 ", shown);
             Assert.Contains("[3D view \"DemoWhole(Clone)\" yaw 0.00 tilt 0.50 distance 5.00]", shown);
+            RenderTexture first = Find<DescCameraScript>().m_RT;
 
             shown = Show("drag 700 360 1000 360 1", "pinch 780 360 100 400 1", "click 细节");
             Assert.Contains("[3D view \"DemoDetail(Clone)\" yaw -0.98 tilt 0.50 distance 4.00]", shown);
@@ -35,6 +36,10 @@ namespace AliveWithAR.Tests
             Assert.Contains("DescTemp1 [Backdrop off screen]", shown);
             Assert.DoesNotContain("3D view", shown);
             Assert.Contains("playing \"spin\"", Show(Body, "wait 0.5"));
+
+            // opened again: the window's render texture is made anew and the old one let go
+            Do(Book, "wait 3");
+            Assert.True(first == null);
         }
 
         [Fact]
@@ -115,6 +120,29 @@ namespace AliveWithAR.Tests
             Assert.Contains("Canvas/Edit/RText [Text] \"254\"", Show("click RDeBtn"));
             Assert.Contains("Canvas/Edit/RText [Text] \"0\"", Show("click RInBtn", "click RInBtn"));
             Assert.Contains("Canvas/Edit/BText [Text] \"255\"", Show("click BInBtn", "click BDeBtn"));
+
+            // hidden with the screen when the close-up is closed, back when the card is found again
+            Assert.DoesNotContain("Canvas/Edit", Show("target card_demo2 lost", "wait 2", "click CenterCloseButton", "wait 2"));
+            Assert.Contains("Canvas/Edit/BText [Text] \"255\"", Show("target card_demo2 found", "wait 2"));
+        }
+
+        [Fact]
+        public void VideoQuadPutFullScreenBeforeItsFirstInitStaysFullScreen()
+        {
+            VideoSetRTClass quad = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("mdl_demo2")).GetComponentInChildren<VideoSetRTClass>(true);
+            quad.ChangeRoot(1, Find<ARObjManager>().m_VideoCam);
+            Assert.Contains("Screen [Video quad blank, full screen]", Show("wait 0.1"));
+        }
+
+        [Fact]
+        public void IdlePictureGivenLaterIsFittedToThePlayersOwnIdleSize()
+        {
+            VideoControl.VideoPlayerControlClass second = Find<VideoControl.VideoPlayerControlManager>().GetController(1);
+            second.SetIdleTexture(new Texture2D(640, 360), VideoControl.VideoPlayerControlClass.IdleTextureBlitMode.Crop);
+            float asp = 0;
+            bool alpha = false;
+            Assert.IsType<RenderTexture>(second.GetTexture(ref asp, ref alpha));
+            Assert.Equal(2, asp);
         }
 
         // Rules under the jobs.

@@ -51,6 +51,13 @@ namespace AliveWithAR.Tests
         }
 
         [Fact]
+        public void MoviePausedWhileLoadingPlaysWhenTheAppResumes()
+        {
+            StartApp(0.03f);
+            Assert.Contains("[Movie] PLAYING 0.5/3.0 s", Show("app pause", "app resume", "wait 0.5"));
+        }
+
+        [Fact]
         public void SceneZeroLoadedAgainInTheSameRunPlaysNoMovie()
         {
             StartApp(10);

@@ -47,11 +47,11 @@ public class VideoPlayerHelper
         return true;
     }
 
-    // The loaded video stays, paused, for the next Init.
+    // The player lets go of the loaded video, as on a device: after the next Init it has to be loaded again.
     public bool Deinit()
     {
         OnPause();
-        return true;
+        return Unload();
     }
 
     // Relative names are in the app's StreamingAssets, as on a device.

@@ -143,6 +143,11 @@ namespace Player
             GameObject players = Scenes.Root("VideoControllerManager");
             VideoPlayerControlManager manager = players.AddComponent<VideoPlayerControlManager>();
             manager.m_Controls = new[] { VideoPlayer("VideoPlayer0", players), VideoPlayer("VideoPlayer1", players) };
+            // the second player has no idle picture at start: one given later is fitted to its own 2:1 size
+            manager.m_Controls[1].m_IdleTex = null;
+            manager.m_Controls[1].m_CustomIdleSizeMode = VideoPlayerControlClass.CustomIdleTextureSizeMode.CustomSizeCrop;
+            manager.m_Controls[1].m_IdleSizeX = 512;
+            manager.m_Controls[1].m_IdleSizeY = 256;
 
             // the camera that draws full-screen video follows the AR camera
             ARObjManager ar = null;
