@@ -71,7 +71,7 @@ public class Toolbox : Singleton<Toolbox>
         m_UserInfo = new UserInfo.UserInfoClass();
         m_ActivateInfo = new ActivateInfo.ActivateInfoClass();
         m_WebCallHelper = new WebCommu.WebCallClass();
-		m_WebCallHelper.SetBaseUrl("http://www.service-host.example:8088/app_http_service.jspx?");
+		m_WebCallHelper.SetBaseUrl("https://www.service-host.example:8088/app_http_service.jspx?");
 
 		m_bLoadFinish = false;
 		m_bUseTouch = true;

@@ -267,8 +267,11 @@ namespace StartScene
             m_MoviePanel.texture = m_RT;
             Graphics.Blit(m_IdleTexture, m_RT);
 
-            // The panel's colour is saved so the fade-out changes only alpha and keeps the tint.
+            // The panel's colour is saved so the fade-out changes only alpha and keeps the tint;
+            // the alpha an earlier fade-out left at 0 is put back.
             m_Color = m_MoviePanel.color;
+            m_Color.a = 1.0f;
+            m_MoviePanel.color = m_Color;
 
             CalculateBorder();
         }

@@ -6,11 +6,11 @@ namespace WebCommu
 {
     public class ResetPassClass
     {
-        // 1 done, -1 unknown phone
-        public static IEnumerator ResetUserPass(string phone, string password, Action<int, string> callback, WebCallClass web, JsonInterface json)
+        // 1 done, -1 unknown phone, 0 wrong SMS code
+        public static IEnumerator ResetUserPass(string phone, string password, string smsCode, Action<int, string> callback, WebCallClass web, JsonInterface json)
         {
             return web.CallMethod(json, callback, "resetPass",
-                "phone", phone, "password", password);
+                "phone", phone, "password", password, "code", smsCode);
         }
     }
 }

@@ -9,7 +9,8 @@ namespace WebService
 {
     /// <summary>
     /// Accounts kept in a JSON file: sign up, sign in, reset and change password, change
-    /// nickname, and SMS codes (written to the console, returned to the app, which checks them).
+    /// nickname, and SMS codes (written to the console and kept per phone; sign up and reset
+    /// password carry the code the user typed, checked here).
     /// Results: 1 done, 0 refused by a rule, -1 phone not known.
     /// </summary>
     public class AccountService
@@ -17,6 +18,7 @@ namespace WebService
         private string m_File;
         private Dictionary<string, Account> m_Accounts;
         private Random m_Random = new Random();
+        private Dictionary<string, string> m_SentCodes = new Dictionary<string, string>();
 
         public AccountService(string file)
         {
@@ -48,6 +50,23 @@ namespace WebService
             return account;
         }
 
+        // the last code sent to the phone and not yet used, or null
+        public string SentCode(string phone)
+        {
+            string code;
+            m_SentCodes.TryGetValue(phone ?? "", out code);
+            return code;
+        }
+
+        // true when code is the one sent to phone; a code serves once
+        bool UseCode(string phone, string code)
+        {
+            if (SentCode(phone) == null || SentCode(phone) != code)
+                return false;
+            m_SentCodes.Remove(phone);
+            return true;
+        }
+
         object UserSignup(NameValueCollection q)
         {
             string phone = q["phone"] ?? "";
@@ -55,6 +74,8 @@ namespace WebService
                 return AppServer.Answer(-1, "");
             if (GetAccount(phone) != null)
                 return AppServer.Answer(0, "");
+            if (!UseCode(phone, q["code"]))
+                return AppServer.Answer(-1, "");
             Account account = new Account();
             account.m_Nickname = q["nickname"] ?? "";
             account.m_Password = q["password"] ?? "";
@@ -83,8 +104,9 @@ namespace WebService
             if (!existing && GetAccount(phone) != null)
                 return AppServer.Answer(0, "");
             string code = m_Random.Next(0, 1000000).ToString("D6");
+            m_SentCodes[phone] = code;
             Console.WriteLine("SMS to " + phone + ": " + code);
-            return AppServer.Answer(1, code);
+            return AppServer.Answer(1, "");
         }
 
         object ResetPass(NameValueCollection q)
@@ -92,6 +114,8 @@ namespace WebService
             Account account = GetAccount(q["phone"]);
             if (account == null)
                 return AppServer.Answer(-1, "");
+            if (!UseCode(q["phone"], q["code"]))
+                return AppServer.Answer(0, "");
             account.m_Password = q["password"] ?? "";
             Save();
             return AppServer.Answer(1, "");

@@ -83,8 +83,14 @@ namespace AliveWithAR.Tests
             Assert.Equal("请输入正确的手机号码", Popup("click SendCodeButton"));
             Do("type PhoneInput " + Phone);
             Assert.Equal("验证码已发送", Popup("click SendCodeButton"));
-            Do("type SMSCodeInput 00000x");
             Assert.Equal("验证码错误", Popup("click NextButton"));
+
+            // a wrong code is refused by the server: no account, back to the code
+            Do("type SMSCodeInput 00000x", "click NextButton", "wait 1.5");
+            Do("type NickNameInput 小明", "type PasswordInput abc123", "type PasswordConfirmInput abc123");
+            Assert.Equal("操作失败", Popup("click NextButton"));
+            Assert.Null(m_Server.Accounts.GetAccount(Phone));
+            Do("click FillInfoPage/BackButton", "wait 1.5");
             Do("type SMSCodeInput " + SmsCode(Phone), "click NextButton", "wait 1.5");
             Do("type NickNameInput 小明", "type PasswordInput abc123", "type PasswordConfirmInput abc123");
 
@@ -96,6 +102,13 @@ namespace AliveWithAR.Tests
             // sign up again from the sign-in page, once the code button's countdown is over: the number is taken
             Do("click GoSignUpButton", "wait 60", "type PhoneInput " + Phone);
             Assert.Equal("该手机号码已注册", Popup("click SendCodeButton"));
+        }
+
+        [Fact]
+        public void SignUpShownDirectlyOpensTheCodePageWithTheNumber()
+        {
+            Find<StartScene.StartSceneClass>().GetComponent<PageStackManager>().PushPage(5, 1, new StartScene.SignUp.SignupPageIntent { m_PhoneNumber = Phone });
+            Assert.Contains("SignUpPageRoot/SignUpSMSPage/PhoneInput [InputField] \"" + Phone + "\"", m_Player.Execute("show"));
         }
 
         [Fact]
@@ -122,7 +135,8 @@ namespace AliveWithAR.Tests
             Assert.Contains("StartCanvas/MainPageButton [Page 1]", m_Player.Execute("show"));
 
             // the password was changed elsewhere: the saved user is dropped at the next start
-            m_Server.Methods["resetPass"](new NameValueCollection { { "phone", Phone }, { "password", "other1" } });
+            m_Server.Methods["getSmsCode"](new NameValueCollection { { "phone", Phone }, { "existingUser", "true" } });
+            m_Server.Methods["resetPass"](new NameValueCollection { { "phone", Phone }, { "password", "other1" }, { "code", SmsCode(Phone) } });
             StartApp();
             string shown = m_Player.Execute("show");
             Assert.Contains("StartCanvas/UserLogRootPage [Page 2]", shown);
@@ -138,6 +152,12 @@ namespace AliveWithAR.Tests
             Do("click ForgetPassButton", "wait 1.5");
             Assert.Contains("SigninSMSPage/PhoneInput [InputField] \"" + Phone + "\"", m_Player.Execute("show"));
             Assert.Equal("验证码已发送", Popup("click SendCodeButton"));
+
+            // a wrong code is refused by the server: the password stays, back to the code
+            Do("type SMSCodeInput 00000x", "click NextButton", "wait 1.5", "type PasswordInput new123", "type PasswordConfirmInput new123");
+            Assert.Equal("操作失败", Popup("click NextButton"));
+            Assert.Equal(1, ServerSignin(Phone, "abc123"));
+            Do("click ForgetPassPage/BackButton", "wait 1.5");
             Do("type SMSCodeInput " + SmsCode(Phone), "click NextButton", "wait 1.5");
             Assert.Contains("ForgetPassPage/PhoneNumberText [Text] \"" + Phone + "\"", m_Player.Execute("show"));
             Do("type PasswordInput new123", "type PasswordConfirmInput new123");
@@ -178,6 +198,21 @@ namespace AliveWithAR.Tests
             Assert.Equal("密码已修改", Popup("click ApplyButton"));
             Assert.Equal(1, ServerSignin(Phone, "new123"));
             Assert.Equal(0, ServerSignin(Phone, "abc123"));
+        }
+
+        [Fact]
+        public void SettingsShownDirectlyOpenOnTheNameTabAndEachTabOpens()
+        {
+            ServerAccount(Phone, "abc123", "小明");
+            SignIn(Phone, "abc123");
+            PageStackManager stack = Find<StartScene.StartSceneClass>().GetComponent<PageStackManager>();
+            stack.PushPage(4, 1);
+            Assert.Contains("SettingPageRoot/ChangeNamePage [Page 0]", Show("wait 0.5"));
+            Do("click PassTab", "wait 1.5", "click ReturnButton", "wait 1.5");
+
+            stack.PushPage(4, 1);
+            Assert.Contains("SettingPageRoot/ChangeNamePage [Page 0]", Show("wait 0.5"));
+            Assert.Contains("OldPasswordInput", Show("click PassTab", "wait 1.5"));
         }
 
         [Fact]

@@ -48,9 +48,11 @@ namespace AliveWithAR.Tests
             m_Server.Start();
         }
 
+        // An account made on the server with the code it sent.
         protected void ServerAccount(string phone, string password, string nickname)
         {
-            m_Server.Methods["userSignup"](new NameValueCollection { { "phone", phone }, { "password", password }, { "nickname", nickname } });
+            m_Server.Methods["getSmsCode"](new NameValueCollection { { "phone", phone } });
+            m_Server.Methods["userSignup"](new NameValueCollection { { "phone", phone }, { "password", password }, { "nickname", nickname }, { "code", m_Server.Accounts.SentCode(phone) } });
         }
 
         // The engine on the Player's data folder; the web helper points at the server, else at a closed loopback port.

@@ -41,6 +41,12 @@ namespace AliveWithAR.Tests
             shown = Show("wait 5");
             Assert.DoesNotContain("IntroMoviePage", shown);
             Assert.DoesNotContain("StartupWaitingPage", shown);
+
+            // the faded-out movie page shown again with the movie
+            Find<StartScene.StartSceneClass>().GetComponent<PageStackManager>().PushPage(7, 1, new StartScene.IntroMoviePageIntent { m_PlayMovie = 1 });
+            Assert.Contains("StartCanvas/IntroMoviePage [Page 7] [Movie] PLAYING", Show("wait 1"));
+            Assert.Equal(1f, Find<StartScene.IntroMoviePage>().GetComponent<UnityEngine.UI.RawImage>().color.a);
+            Do("wait 3");
             foreach (string button in new[] { "SignUpButton", "SignInButton", "TrialButton", "InstructButton" })
             {
                 Assert.Matches("UserLogRootPage/Buttons/\\w+Root/" + button + " \\[Button\\]\n", shown + "\n");
@@ -101,6 +107,10 @@ namespace AliveWithAR.Tests
             Assert.DoesNotContain("InstructionPageRoot", shown);
             Assert.Contains("UserLogRootPage/Buttons/InstructRoot/InstructButton [Button]", shown);
             Assert.DoesNotContain("(disabled)", shown);
+
+            // shown again directly, without the fade-in, after the fade-out
+            Find<StartScene.StartSceneClass>().GetComponent<PageStackManager>().PushPage(3, 1);
+            Assert.Contains(Guide + "InstructionPage1 [Page 0]", m_Player.Execute("show"));
         }
 
         [Fact]

@@ -59,6 +59,8 @@ namespace StartScene.Instruction
             // the last visit.
             GetComponent<PageStackManager>().ClearAllPage();
             GetComponent<PageStackManager>().PushPage((int)InstructionPageID.InstructionPageIDElement1, (int)PageTransitionAnimationID.PageTransitionAnimationIDDirect);
+            // an earlier fade-out left the alpha at 0
+            GetComponent<CanvasGroup>().alpha = 1.0f;
             gameObject.SetActive(true);
             m_ShowState = (int)WindowsShowState.WindowsShowStateIDShow;
         }

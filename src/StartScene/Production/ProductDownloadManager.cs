@@ -106,7 +106,8 @@ namespace StartScene.Production
                     }
                     else
                     {
-                        return (false);
+                        // a request parked during a stat refresh is dropped too
+                        return (m_PendingAddTask.Remove(node));
                     }
                 }
             }
@@ -121,6 +122,7 @@ namespace StartScene.Production
                     m_TaskList[i].ReleasePending();
                 }
                 m_TaskList.Clear();
+                m_PendingAddTask.Clear();
                 if (m_RunTask != null)
                 {
                     m_DownloadHelper.CancelProductDownload();

@@ -59,6 +59,7 @@ namespace StartScene.Production {
                 return false;
             }
             m_DisableScale = m_CoreLogic.DisableScale;
+            m_LastDistanceValue = 100000f;
 
             m_LongPressButton = m_SubImage.GetComponent<LongPressButton>();
             m_SubImage.texture = m_CoreLogic.GetImg();

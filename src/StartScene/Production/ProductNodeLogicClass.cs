@@ -107,8 +107,8 @@ namespace StartScene.Production {
 
         /// <summary>
         /// Clicks are locked until the action finishes; asynchronous activate and delete unlock in
-        /// their coroutines, the synchronous queue and cancel unlock at once. A click that matches
-        /// no state leaves the lock set.
+        /// their coroutines, the synchronous queue and cancel unlock at once, as does a click that
+        /// matches no state.
         /// </summary>
         public void OnButtonClick(int buttonindex) {
             if(!m_ButtonInteractable) {
@@ -124,6 +124,9 @@ namespace StartScene.Production {
                     m_ProductManager.AddDownloadProduct(this);
                     m_ButtonInteractable = true;
                 }
+                else {
+                    m_ButtonInteractable = true;
+                }
             }
             else {
                 if(m_Stat == ProductNodeStat.HasUpdate || m_Stat == ProductNodeStat.Ready) {
@@ -134,6 +137,9 @@ namespace StartScene.Production {
                           m_Stat == ProductNodeStat.PendingDownload ||
                           m_Stat == ProductNodeStat.PendingUpdate) {
                     m_ProductManager.CancelDownloadProduct(this);
+                    m_ButtonInteractable = true;
+                }
+                else {
                     m_ButtonInteractable = true;
                 }
             }

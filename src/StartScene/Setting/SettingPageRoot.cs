@@ -78,6 +78,12 @@ namespace StartScene.Setting
         
         public override void ShowPage() 
         {
+            // ShowPage, like ClosePage, can run before Awake has cached the CanvasGroup.
+            if(m_CanvasGroup == null)
+            {
+                m_CanvasGroup = GetComponent<CanvasGroup>();
+            }
+
             m_CanvasGroup.interactable = true;
             m_CanvasGroup.alpha = 1;
 
@@ -87,6 +93,7 @@ namespace StartScene.Setting
             GetComponent<PageStackManager>().PushPage(0, 1);
             
             ResetVars();
+            ResetData();
             
             gameObject.SetActive(true);
 

@@ -55,6 +55,8 @@ namespace StartScene.Setting
             this.gameObject.SetActive(true);
             ResetVars();
             this.GetComponent<CanvasGroup>().interactable = true;
+            // an earlier fade-out (another tab chosen) left the alpha at 0
+            this.GetComponent<CanvasGroup>().alpha = 1;
             m_ShowState = 1;
         }
 

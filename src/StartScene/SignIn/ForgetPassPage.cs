@@ -39,6 +39,7 @@ namespace StartScene.SignIn
 
         private int m_NextButtonState = 0;
         private string m_PhoneNumber;
+        private string m_SMSCode;
         private string m_Password;
 
         public override int GetPageID()
@@ -90,6 +91,7 @@ namespace StartScene.SignIn
             if (pageIntent != null)
             {
                 m_PhoneNumber = pageIntent.m_PhoneNumber;
+                m_SMSCode = pageIntent.m_SMSCode;
                 Debug.Log("GetPhone:" + m_PhoneNumber);
 
                 //不是启动imtent时，发送phonenumber给signinpage
@@ -310,7 +312,7 @@ namespace StartScene.SignIn
                     // PopupMsg freezes the UI, so only a popup callback can unfreeze it.
                     PopupMsg((int)SignInPageRoot.MessageList.WAITING);
 
-                    StartCoroutine(WebCommu.ResetPassClass.ResetUserPass(m_PhoneNumber, m_Password,
+                    StartCoroutine(WebCommu.ResetPassClass.ResetUserPass(m_PhoneNumber, m_Password, m_SMSCode,
                         OnResetPassResult, Singleton<Toolbox>.Instance.m_WebCallHelper, (UnityJsonInterface.JsonInterface)Singleton<Toolbox>.Instance.m_Json));
                 }
             }

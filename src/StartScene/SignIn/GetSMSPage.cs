@@ -36,7 +36,6 @@ namespace StartScene.SignIn
         public float m_CountDownMaxTime = 60.0f;
 
         private bool m_LastSendSuccess;
-        private string m_ReturnSMSCode = string.Empty;
 
         private Text m_SendCodeBtnText;
 
@@ -225,7 +224,6 @@ namespace StartScene.SignIn
 
         private void OnSendButtonClick()
         {
-            m_ReturnSMSCode = string.Empty;
             m_LastSendSuccess = false;
             if (CheckSendSMSCondition())
             {
@@ -264,7 +262,6 @@ namespace StartScene.SignIn
                 m_LastSendCodeTime = Time.time;
 
                 RefreshPopupMsg(2, 102, OnPopupMsgEnd);
-                m_ReturnSMSCode = Str.Trim().ToLower();
                 m_LastSendSuccess = true;
 
                 m_SendCodeButton.interactable = false;
@@ -273,14 +270,12 @@ namespace StartScene.SignIn
             else if(result == -4)
             {
                 RefreshPopupMsg(2, -4, OnPopupMsgEnd);
-                m_ReturnSMSCode = string.Empty;
                 m_LastSendSuccess = false;
                 m_LastSendCodeTime = -m_CountDownMaxTime;
             }
             else if (result == -1)
             {
                 RefreshPopupMsg(2, 301, OnPopupMsgEnd);
-                m_ReturnSMSCode = string.Empty;
                 m_LastSendSuccess = false;
                 m_LastSendCodeTime = -m_CountDownMaxTime;
             }
@@ -288,7 +283,6 @@ namespace StartScene.SignIn
             {
                 m_LastSendSuccess = false;
                 RefreshPopupMsg(1, 103, OnPopupMsgEnd);
-                m_ReturnSMSCode = string.Empty;
                 m_LastSendCodeTime = -m_CountDownMaxTime;
             }
         }
@@ -331,7 +325,7 @@ namespace StartScene.SignIn
 
         private void OnNextButtonClick()
         {
-            if (!m_LastSendSuccess || string.IsNullOrEmpty(m_ReturnSMSCode))
+            if (!m_LastSendSuccess)
             {
                 if (Time.time - m_LastSendCodeTime > m_CountDownMaxTime)
                 {
@@ -356,10 +350,12 @@ namespace StartScene.SignIn
             }
 
             string T_SMScode = m_SMSCodeInput.text.Trim().ToLower();
-            if (string.Compare(T_SMScode, m_ReturnSMSCode) == 0)
+            // the server checks the code when the password is reset
+            if (T_SMScode.Length > 0)
             {
                 SigninPageIntent T_intent = new SigninPageIntent();
                 T_intent.m_PhoneNumber = m_PhoneNumber;
+                T_intent.m_SMSCode = T_SMScode;
                 m_ParentPageStack.ReplacePage(2, 0, T_intent);
             }
             else

@@ -5,6 +5,7 @@ namespace StartScene.SignIn
     public class SigninPageIntent
     {
         public string m_PhoneNumber;
+        public string m_SMSCode;
         public string m_Password;
         public int m_State;
         public float m_SelfCloseTime;
@@ -15,6 +16,7 @@ namespace StartScene.SignIn
         public SigninPageIntent()
         {
             m_PhoneNumber = string.Empty;
+            m_SMSCode = string.Empty;
             m_Password = string.Empty;
             m_Result = 0;
             m_State = 0;

@@ -32,6 +32,7 @@ namespace StartScene.SignUp
         private int m_NextButtonState = 0;
 
         private string m_PhoneNumber;
+        private string m_SMSCode;
 
         private string m_NickName;
         private string m_Password;
@@ -79,6 +80,7 @@ namespace StartScene.SignUp
             if(Intent != null)
             {
                 m_PhoneNumber = Intent.m_PhoneNumber;
+                m_SMSCode = Intent.m_SMSCode;
                 if (Intent.m_PopReturnValue == (int)ReturnValue.SIGNUP_TO_GET)
                 {
                     SignupPageIntent obj1 = new SignupPageIntent();
@@ -281,7 +283,7 @@ namespace StartScene.SignUp
                 if(CheckNickName() && CheckPassword())
                 {
                     PopupMsg(0);
-                    StartCoroutine(UserSignupClass.UserSignup(m_PhoneNumber,m_Password,m_NickName,OnSignUpResult,Toolbox.Instance.m_WebCallHelper,Toolbox.Instance.m_Json));
+                    StartCoroutine(UserSignupClass.UserSignup(m_PhoneNumber,m_Password,m_NickName,m_SMSCode,OnSignUpResult,Toolbox.Instance.m_WebCallHelper,Toolbox.Instance.m_Json));
                 }
             }
             else if (m_NextButtonState == (int)SIGNUP_BUTTON_STATE.LOGIN_AFTER_SIGNUP)

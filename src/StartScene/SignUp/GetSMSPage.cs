@@ -33,7 +33,6 @@ namespace StartScene.SignUp
         private bool m_bBackButtonInit = false;
 
         private string m_PhoneNumber = string.Empty;
-        private string m_ReturnSMSCode = string.Empty;
 
         public Vector4 m_NextButtonPos;
         public int[] m_SMSBtnMsgID;
@@ -261,7 +260,6 @@ namespace StartScene.SignUp
         }
         private void OnSendButtonClick()
         {
-            m_ReturnSMSCode = string.Empty;
             m_LastSendSuccess = false;
             if (CheckSendSMSCondition())
             {
@@ -296,7 +294,6 @@ namespace StartScene.SignUp
             {
                 m_LastSendCodeTime = Time.time;
                 RefreshPopupMsg(2, 102, OnPopupMsgEnd);
-                m_ReturnSMSCode = Str.Trim().ToLower();
                 m_LastSendSuccess = true;
                 m_SendCodeButton.interactable = false;
                 Debug.Log("SMS code received");
@@ -304,14 +301,12 @@ namespace StartScene.SignUp
             else if(result == -4)
             {
                 RefreshPopupMsg(2, -4, OnPopupMsgEnd);
-                m_ReturnSMSCode = string.Empty;
                 m_LastSendSuccess = false;
                 m_LastSendCodeTime = -m_CountDownMaxTime;
             }
             else if(result == 0)
             {
                 RefreshPopupMsg(2, 206, OnPopupMsgEnd);
-                m_ReturnSMSCode = string.Empty;
                 m_LastSendSuccess = false;
                 m_LastSendCodeTime = -m_CountDownMaxTime;
             }
@@ -319,7 +314,6 @@ namespace StartScene.SignUp
             {
                 m_LastSendSuccess = false;
                 RefreshPopupMsg(2, 103, OnPopupMsgEnd);
-                m_ReturnSMSCode = string.Empty;
                 m_LastSendCodeTime = -m_CountDownMaxTime;
             }
         }
@@ -348,7 +342,7 @@ namespace StartScene.SignUp
 
         private void OnNextButtonClick()
         {
-            if (!m_LastSendSuccess || string.IsNullOrEmpty(m_ReturnSMSCode))
+            if (!m_LastSendSuccess)
             {
                 if (Time.time - m_LastSendCodeTime > m_CountDownMaxTime)
                 {
@@ -369,10 +363,12 @@ namespace StartScene.SignUp
             }
 
             string tmpSMSCode = m_SMSCodeInput.text.Trim().ToLower();
-            if(string.Compare(tmpSMSCode, m_ReturnSMSCode) == 0)
+            // the server checks the code when the account is made
+            if(tmpSMSCode.Length > 0)
             {
                 SignupPageIntent obj = new SignupPageIntent();
                 obj.m_PhoneNumber = m_PhoneNumber;
+                obj.m_SMSCode = tmpSMSCode;
                 Debug.Log(m_PhoneNumber.ToString());
                 m_ParentPageStack.ReplacePage((int)SignUpPage.FILL_INFO_VALUE, 0, obj);
             }

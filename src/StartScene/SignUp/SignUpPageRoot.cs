@@ -30,7 +30,7 @@ public class SignUpPageRoot : PageBaseClass {
 
 	public override void ShowPage(){
 		GetComponent<PageStackManager>().ClearAllPage();
-		GetComponent<PageStackManager>().PushPage(0,1);
+		GetComponent<PageStackManager>().PushPage(0,1, m_Intent);
 
 		gameObject.SetActive(true);
 		m_ShowState = ShowState.SHOW;

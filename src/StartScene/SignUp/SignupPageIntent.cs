@@ -5,6 +5,7 @@ namespace StartScene.SignUp
 	public class SignupPageIntent
 	{
 		public string m_PhoneNumber;
+		public string m_SMSCode;
 		public bool   m_bShowBackButton;
 
 		/// <summary>
@@ -20,6 +21,7 @@ namespace StartScene.SignUp
 		public SignupPageIntent(){
 			m_bShowBackButton = false;
 			m_PhoneNumber     = string.Empty;
+			m_SMSCode         = string.Empty;
 			m_Result          = 0;
 			m_State           = 0;
 			m_SelfCloseTime   = 1.0f;
