@@ -61,7 +61,7 @@ namespace WebService
         // true when code is the one sent to phone; a code serves once
         bool UseCode(string phone, string code)
         {
-            if (SentCode(phone) == null || SentCode(phone) != code)
+            if (code == null || SentCode(phone) != code)
                 return false;
             m_SentCodes.Remove(phone);
             return true;
