@@ -30,7 +30,7 @@ namespace ResourceManager
             GameObject prefab = bundle.LoadAsset<GameObject>(m_MainPrefabName);
             if (prefab != null)
             {
-                result.m_GameObj = GameObject.Instantiate(prefab) as GameObject;
+                result.m_GameObj = GameObject.Instantiate(prefab);
             }
             bundle.Unload(false);
         }
