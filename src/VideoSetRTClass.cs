@@ -329,16 +329,16 @@ public class VideoSetRTClass : BaseSetRTClass
             {
                 // fieldOfView is the vertical angle in degrees; it is converted to radians and
                 // halved.
-                float camFovRadian = m_camera.fieldOfView;
-                float halfFrustumCenter = camFovRadian * Mathf.Deg2Rad * 0.5f;
+                float camFovDegree = m_camera.fieldOfView;
+                float halfFovRadian = camFovDegree * Mathf.Deg2Rad * 0.5f;
 
                 // The visible height at distance d is 2 · d · tan(fov/2); with 60° and d = 1 this
                 // gives 1.155.
-                m_CamCropPlaneSize.y = 2.0f * m_VideoPlaneDistance * Mathf.Tan(halfFrustumCenter);
+                m_CamCropPlaneSize.y = 2.0f * m_VideoPlaneDistance * Mathf.Tan(halfFovRadian);
                 m_CamCropPlaneSize.x = m_CamCropPlaneSize.y * Screen.width / Screen.height;
 
                 //Set the range of video background board
-                m_VideoBGSize.y = 2.0F * m_VideoBGDistance * Mathf.Tan(halfFrustumCenter);
+                m_VideoBGSize.y = 2.0F * m_VideoBGDistance * Mathf.Tan(halfFovRadian);
                 m_VideoBGSize.x = m_VideoBGSize.y * Screen.width / Screen.height;
             }
         }
