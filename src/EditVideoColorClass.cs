@@ -100,7 +100,7 @@ public class EditVideoColorClass : MonoBehaviour
 		// Values are shown as 0-255 bytes. Color to Color32 clamps to 0..1 first, so HDR
 		// components read as 255.
 		Color color = m_mat.GetColor ("_MainColor");
-		Color32 color32 = (Color32)color;
+		Color32 color32 = color;
 		m_ROutText.text = color32.r.ToString ();
 		m_GOutText.text = color32.g.ToString ();
 		m_BOutText.text = color32.b.ToString ();
@@ -141,7 +141,7 @@ public class EditVideoColorClass : MonoBehaviour
 	void onRIncreaseButton()
 	{
 		Color color = m_mat.GetColor ("_MainColor");
-		Color32 color32 = (Color32)color;
+		Color32 color32 = color;
 		int nColor = color32.r;
 		nColor += 1;
 		// Wraps around instead of clamping: 255 + 1 becomes 0 and 0 - 1 becomes 255.
@@ -156,7 +156,7 @@ public class EditVideoColorClass : MonoBehaviour
 	void onRDecreaseButton()
 	{
 		Color color = m_mat.GetColor ("_MainColor");
-		Color32 color32 = (Color32)color;
+		Color32 color32 = color;
 		int nColor = color32.r;
 		nColor -= 1;
 		nColor = nColor < 0 ? nColor + 256 : nColor > 255 ? nColor - 256 : nColor;
@@ -169,7 +169,7 @@ public class EditVideoColorClass : MonoBehaviour
 	void onGIncreaseButton()
 	{
 		Color color = m_mat.GetColor ("_MainColor");
-		Color32 color32 = (Color32)color;
+		Color32 color32 = color;
 		int nColor = color32.g;
 		nColor += 1;
 		nColor = nColor < 0 ? nColor + 256 : nColor > 255 ? nColor - 256 : nColor;
@@ -182,7 +182,7 @@ public class EditVideoColorClass : MonoBehaviour
 	void onGDecreaseButton()
 	{
 		Color color = m_mat.GetColor ("_MainColor");
-		Color32 color32 = (Color32)color;
+		Color32 color32 = color;
 		int nColor = color32.g;
 		nColor -= 1;
 		nColor = nColor < 0 ? nColor + 256 : nColor > 255 ? nColor - 256 : nColor;
@@ -195,7 +195,7 @@ public class EditVideoColorClass : MonoBehaviour
 	void onBIncreaseButton()
 	{
 		Color color = m_mat.GetColor ("_MainColor");
-		Color32 color32 = (Color32)color;
+		Color32 color32 = color;
 		int nColor = color32.b;
 		nColor += 1;
 		nColor = nColor < 0 ? nColor + 256 : nColor > 255 ? nColor - 256 : nColor;
@@ -208,7 +208,7 @@ public class EditVideoColorClass : MonoBehaviour
 	void onBDecreaseButton()
 	{
 		Color color = m_mat.GetColor ("_MainColor");
-		Color32 color32 = (Color32)color;
+		Color32 color32 = color;
 		int nColor = color32.b;
 		nColor -= 1;
 		nColor = nColor < 0 ? nColor + 256 : nColor > 255 ? nColor - 256 : nColor;
