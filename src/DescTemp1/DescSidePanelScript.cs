@@ -144,7 +144,7 @@ namespace DescTemp1
 			int totalH=buttoninfos.Count*buttonH;
 			m_ButtonPanelObj.GetComponent<RectTransform>().offsetMin=new Vector2(-115f, -totalH/2);
 			m_ButtonPanelObj.GetComponent<RectTransform>().offsetMax=new Vector2(+115f, +totalH/2);
-			float posy=(float)(totalH/2-buttonH/2);
+			float posy=totalH/2-buttonH/2;
 			DescButtonClass newTempButtonClass;
 			foreach(TestDescButtonInfo info in buttoninfos)
 			{
