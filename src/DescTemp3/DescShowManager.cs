@@ -55,12 +55,12 @@ public class DescShowManager : MonoBehaviour {
 		m_DescButtonGroup.SetVis(true);
 		// The model is parented to the 3D camera with identity local transform, so it sits at the
 		// camera's origin.
-		GameObject del3obj=Instantiate(objscript.m_3DGameObj);
-		del3obj.transform.SetParent(m_3DCam.transform);
-		del3obj.transform.localPosition=Vector3.zero;
-		del3obj.transform.localRotation=Quaternion.identity;
-		del3obj.transform.localScale=Vector3.one;
-		m_CreatedObj.Add(del3obj);
+		GameObject modelObj=Instantiate(objscript.m_3DGameObj);
+		modelObj.transform.SetParent(m_3DCam.transform);
+		modelObj.transform.localPosition=Vector3.zero;
+		modelObj.transform.localRotation=Quaternion.identity;
+		modelObj.transform.localScale=Vector3.one;
+		m_CreatedObj.Add(modelObj);
 		}
 
 	/// <summary>
