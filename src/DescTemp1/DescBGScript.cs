@@ -32,7 +32,7 @@ namespace DescTemp1
 		private float m_SidePanelSize;
 		private float m_SidePanelOffset;
 
-		List<TestDescButtonInfo> testButtons=new List<TestDescButtonInfo>();
+		List<TestDescButtonInfo> m_TopicButtons=new List<TestDescButtonInfo>();
 		// Use this for initialization
 		void Awake()
 		{
@@ -43,10 +43,10 @@ namespace DescTemp1
 		// One button a topic, its ID the topic index.
 		public void SetTopicNames(string[] names)
 		{
-			testButtons.Clear();
+			m_TopicButtons.Clear();
 			for(int i=0;i<names.Length;i++)
 			{
-				testButtons.Add(new TestDescButtonInfo(i, names[i]));
+				m_TopicButtons.Add(new TestDescButtonInfo(i, names[i]));
 			}
 		}
 		void Start()
@@ -77,7 +77,7 @@ namespace DescTemp1
 			m_BGRectTrans.localPosition=new Vector3(0.5f*m_SidePanelSize, 0f, 0f);
 			m_SideRectTrans.localPosition=new Vector3(m_SidePanelOffset, 0f, 0f);
 
-			m_SidePanelScript.CreateButtons(testButtons);
+			m_SidePanelScript.CreateButtons(m_TopicButtons);
 			m_SidePanelScript.ShowAllButton();
 		}
 
@@ -124,7 +124,7 @@ namespace DescTemp1
 			m_SideRectTrans.localPosition=new Vector3(m_SidePanelOffset, 0f, 0f);
 			// Buttons are built only after the slide and start invisible; the side panel's fade
 			// then runs m_ActionAfterAnim, so this coroutine does not call it.
-			m_SidePanelScript.CreateButtons(testButtons);
+			m_SidePanelScript.CreateButtons(m_TopicButtons);
 			m_SidePanelScript.StartFadeIn();
 		}
 		IEnumerator FadeoutCoroutine()
