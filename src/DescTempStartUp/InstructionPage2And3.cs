@@ -95,8 +95,8 @@ namespace DescTempStartUp
 
         private void Awake()
         {
-            m_ParentClass = base.transform.parent.gameObject.GetComponent<DescSceneInstructionClass>();
-            m_ParentPageStack = base.transform.parent.gameObject.GetComponent<PageStackManager>();
+            m_ParentClass = transform.parent.gameObject.GetComponent<DescSceneInstructionClass>();
+            m_ParentPageStack = transform.parent.gameObject.GetComponent<PageStackManager>();
         }
 
         private void Start()
@@ -169,19 +169,19 @@ namespace DescTempStartUp
                 ratio = (Time.time - startTime) / m_AnimTime;
                 curvevalue = m_MovingCurve.Evaluate(ratio);
                 curvevalue *= m_ScreenWidth;
-                recttran.localPosition = new Vector3(0f - curvevalue, m_PosY, 0f);
+                recttran.localPosition = new Vector3(-curvevalue, m_PosY, 0f);
                 yield return 0;
             }
             // Leaves the page exactly one slide distance to the left, then runs the callback
             // before the help state is reset and the object hidden.
-            recttran.localPosition = new Vector3(0f - m_ScreenWidth, m_PosY, 0f);
+            recttran.localPosition = new Vector3(-m_ScreenWidth, m_PosY, 0f);
             if (afterAction != null)
             {
                 afterAction();
             }
             // Runs after afterAction, so the callback still sees the old help state.
             Singleton<Toolbox>.Instance.SetShowHelpState(0);
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
 
         private void OnPrevPageButtonClick()
@@ -267,8 +267,8 @@ namespace DescTempStartUp
 
         private void Awake()
         {
-            m_ParentClass = base.transform.parent.gameObject.GetComponent<DescSceneInstructionClass>();
-            m_ParentPageStack = base.transform.parent.gameObject.GetComponent<PageStackManager>();
+            m_ParentClass = transform.parent.gameObject.GetComponent<DescSceneInstructionClass>();
+            m_ParentPageStack = transform.parent.gameObject.GetComponent<PageStackManager>();
         }
 
         private void Start()
@@ -331,16 +331,16 @@ namespace DescTempStartUp
                 ratio = (Time.time - startTime) / m_AnimTime;
                 curvevalue = m_MovingCurve.Evaluate(ratio);
                 curvevalue *= m_ScreenWidth;
-                recttran.localPosition = new Vector3(0f - curvevalue, m_PosY, 0f);
+                recttran.localPosition = new Vector3(-curvevalue, m_PosY, 0f);
                 yield return 0;
             }
-            recttran.localPosition = new Vector3(0f - m_ScreenWidth, m_PosY, 0f);
+            recttran.localPosition = new Vector3(-m_ScreenWidth, m_PosY, 0f);
             if (afterAction != null)
             {
                 afterAction();
             }
             Singleton<Toolbox>.Instance.SetShowHelpState(0);
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
 
         private void OnPrevPageButtonClick()
