@@ -110,7 +110,7 @@ public class ProductNavigationClass : PageBaseClass {
             m_CropMaterial.SetVector("_UVScale", cliparam);
             m_BGPanalImg.material = m_CropMaterial;
 
-            m_BGPanalImg.texture = m_BGSourceImg as Texture;
+            m_BGPanalImg.texture = m_BGSourceImg;
         }
 
         // Clear first so repeated Start calls never stack duplicate click handlers.

@@ -79,7 +79,7 @@ namespace CustomUI
             Transform root = (m_ContentRoot != null) ? m_ContentRoot : transform;
             for (int i = m_Items.Count; i < m_Logics.Count; i++)
             {
-                GameObject obj = Instantiate(m_ItemPrefab) as GameObject;
+                GameObject obj = Instantiate(m_ItemPrefab);
                 obj.name = m_ItemPrefab.name + i;
                 obj.transform.SetParent(root, false);
                 ISubDragContentInterf item = obj.GetComponent<ISubDragContentInterf>();
