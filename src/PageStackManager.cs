@@ -120,8 +120,8 @@ public class PageStackManager : MonoBehaviour
     {
         while (m_PageStack.Count > 0)
         {
-            int tempid = m_PageStack.Pop();
-            m_AllPages[tempid].ClosePage();
+            int index = m_PageStack.Pop();
+            m_AllPages[index].ClosePage();
         }
     }
 
@@ -155,22 +155,22 @@ public class PageStackManager : MonoBehaviour
              
             Debug.Log("Push Page:" + ID.ToString());
 
-            int ToBepushID = m_PageMapping[ID];
+            int pushIndex = m_PageMapping[ID];
             if (m_PageStack.Count > 0)
             {
                 // The page below loses focus before the new one is pushed; it gets OnInFocus again
                 // only when a pop's fade-out ends.
                 m_AllPages[m_PageStack.Peek()].OnLostFocus();
             }
-            m_PageStack.Push(ToBepushID);
+            m_PageStack.Push(pushIndex);
             if (initstat == 0)
             {
                 m_TransitState = 1;
-                m_AllPages[ToBepushID].StartFadeIn(SetTransitEnd);
+                m_AllPages[pushIndex].StartFadeIn(SetTransitEnd);
             }
             else
             {
-                m_AllPages[ToBepushID].ShowPage();
+                m_AllPages[pushIndex].ShowPage();
             }
             
             return 1;
@@ -196,31 +196,31 @@ public class PageStackManager : MonoBehaviour
             }
             Debug.Log("replace Page");
 
-            int ToBepushID = m_PageMapping[ID];
+            int pushIndex = m_PageMapping[ID];
             // Set before the fades start, so a call made while they run returns 0; SetTransitEnd
             // clears it when the new page's fade-in ends.
             m_TransitState = 1;
             if (m_PageStack.Count > 0)
             {
-                int oldPageID = m_PageStack.Pop();
-                Debug.Log("OldPage:" + oldPageID.ToString());
+                int oldIndex = m_PageStack.Pop();
+                Debug.Log("OldPage:" + oldIndex.ToString());
                 // The new index is pushed before the fade-out finishes, because LateFadeIn reads
                 // it from the top of the stack.
-                m_PageStack.Push(ToBepushID);
+                m_PageStack.Push(pushIndex);
                 if (fademode == 0)
                 {
-                    m_AllPages[oldPageID].StartFadeOut(LateFadeIn);
+                    m_AllPages[oldIndex].StartFadeOut(LateFadeIn);
                 }
                 else
                 {
-                    m_AllPages[oldPageID].StartFadeOut(null);
-                    m_AllPages[ToBepushID].StartFadeIn(SetTransitEnd);
+                    m_AllPages[oldIndex].StartFadeOut(null);
+                    m_AllPages[pushIndex].StartFadeIn(SetTransitEnd);
                 }
             }
             else
             {
-                m_PageStack.Push(ToBepushID);
-                m_AllPages[ToBepushID].StartFadeIn(SetTransitEnd);
+                m_PageStack.Push(pushIndex);
+                m_AllPages[pushIndex].StartFadeIn(SetTransitEnd);
             }
            
 
@@ -248,27 +248,27 @@ public class PageStackManager : MonoBehaviour
 
             Debug.Log("Push Page:" + ID.ToString());
 
-            int ToBepushID = m_PageMapping[ID];
+            int pushIndex = m_PageMapping[ID];
             if (m_PageStack.Count > 0)
             {
                 m_AllPages[m_PageStack.Peek()].OnLostFocus();
             }
-            m_PageStack.Push(ToBepushID);
+            m_PageStack.Push(pushIndex);
             if (initstat == 0)
             {
                 m_TransitState = 1;
-                m_AllPages[ToBepushID].SetIntent(intent);
-                m_AllPages[ToBepushID].StartFadeIn(SetTransitEnd);
+                m_AllPages[pushIndex].SetIntent(intent);
+                m_AllPages[pushIndex].StartFadeIn(SetTransitEnd);
             }
             else if (initstat == 1)
             {
-                m_AllPages[ToBepushID].SetIntent(intent);
-                m_AllPages[ToBepushID].ShowPage();
+                m_AllPages[pushIndex].SetIntent(intent);
+                m_AllPages[pushIndex].ShowPage();
             }
             else
             {
-                m_AllPages[ToBepushID].ShowPage();
-                m_AllPages[ToBepushID].SetIntent(intent);
+                m_AllPages[pushIndex].ShowPage();
+                m_AllPages[pushIndex].SetIntent(intent);
             }
             return 1;
         }
@@ -282,11 +282,11 @@ public class PageStackManager : MonoBehaviour
     {
         if (m_PageStack.Count > 0)
         {
-            int OpenPageID = m_PageStack.Peek();
-            if (m_AllPages[OpenPageID].GetPageID() != ID)
+            int openIndex = m_PageStack.Peek();
+            if (m_AllPages[openIndex].GetPageID() != ID)
                 return -1;
 
-            m_AllPages[OpenPageID].SetIntent(intent);
+            m_AllPages[openIndex].SetIntent(intent);
             return 1;
         }
         else
@@ -308,30 +308,30 @@ public class PageStackManager : MonoBehaviour
             }
             Debug.Log("replace Page");
 
-            int ToBepushID = m_PageMapping[ID];
+            int pushIndex = m_PageMapping[ID];
             m_TransitState = 1;
             if (m_PageStack.Count > 0)
             {
-                int oldPageID = m_PageStack.Pop();
-                Debug.Log("OldPage:" + oldPageID.ToString());
-                m_PageStack.Push(ToBepushID);
+                int oldIndex = m_PageStack.Pop();
+                Debug.Log("OldPage:" + oldIndex.ToString());
+                m_PageStack.Push(pushIndex);
                 if (fademode == 0)
                 {
-                    m_AllPages[ToBepushID].SetIntent(intent);
-                    m_AllPages[oldPageID].StartFadeOut(LateFadeIn);
+                    m_AllPages[pushIndex].SetIntent(intent);
+                    m_AllPages[oldIndex].StartFadeOut(LateFadeIn);
                 }
                 else
                 {
-                    m_AllPages[oldPageID].StartFadeOut(null);
-                    m_AllPages[ToBepushID].SetIntent(intent);
-                    m_AllPages[ToBepushID].StartFadeIn(SetTransitEnd);
+                    m_AllPages[oldIndex].StartFadeOut(null);
+                    m_AllPages[pushIndex].SetIntent(intent);
+                    m_AllPages[pushIndex].StartFadeIn(SetTransitEnd);
                 }
             }
             else
             {
-                m_PageStack.Push(ToBepushID);
-                m_AllPages[ToBepushID].SetIntent(intent);
-                m_AllPages[ToBepushID].StartFadeIn(SetTransitEnd);
+                m_PageStack.Push(pushIndex);
+                m_AllPages[pushIndex].SetIntent(intent);
+                m_AllPages[pushIndex].StartFadeIn(SetTransitEnd);
             }
 
 
@@ -352,11 +352,11 @@ public class PageStackManager : MonoBehaviour
             }
             if (m_PageStack.Count > 0)
             {
-                int toClosePageID = m_PageStack.Pop();
+                int closeIndex = m_PageStack.Pop();
                 // The index is popped before the fade-out, so the page now on top is the one that
                 // gets focus when OnFadeoutEnd runs.
                 m_TransitState = 1;
-                m_AllPages[toClosePageID].StartFadeOut(OnFadeoutEnd);
+                m_AllPages[closeIndex].StartFadeOut(OnFadeoutEnd);
                 return 1;
             }
             return -1;
@@ -373,12 +373,12 @@ public class PageStackManager : MonoBehaviour
             }
             if (m_PageStack.Count > 0)
             {
-                int toClosePageID = m_PageStack.Pop();
+                int closeIndex = m_PageStack.Pop();
                 m_TransitState = 1;
                 // Kept until the fade-out ends; only one pop can be pending at once, because
                 // m_TransitState blocks a second.
                 m_TempIntent = intent;
-                m_AllPages[toClosePageID].StartFadeOut(OnFadeoutEnd_Intent);
+                m_AllPages[closeIndex].StartFadeOut(OnFadeoutEnd_Intent);
                 return 1;
             }
             return 0;
@@ -389,8 +389,8 @@ public class PageStackManager : MonoBehaviour
     {
         if (m_PageStack.Count > 0)
         {
-            int OpenPageID = m_PageStack.Peek();
-            m_AllPages[OpenPageID].OnInFocus();
+            int openIndex = m_PageStack.Peek();
+            m_AllPages[openIndex].OnInFocus();
         }
         m_TransitState = 0;
     }
@@ -401,16 +401,16 @@ public class PageStackManager : MonoBehaviour
     /// </summary>
     void OnFadeoutEnd_Intent()
     {
-        int OpenPageID = -1;
+        int openIndex = -1;
         if (m_PageStack.Count > 0)
         {
-            OpenPageID = m_PageStack.Peek();
-            m_AllPages[OpenPageID].OnInFocus();
+            openIndex = m_PageStack.Peek();
+            m_AllPages[openIndex].OnInFocus();
         }
         m_TransitState = 0;
-        if (OpenPageID >= 0)
+        if (openIndex >= 0)
         {
-            m_AllPages[OpenPageID].SetIntent(m_TempIntent);
+            m_AllPages[openIndex].SetIntent(m_TempIntent);
         }
 
     }
@@ -421,8 +421,8 @@ public class PageStackManager : MonoBehaviour
     /// </summary>
     void LateFadeIn()
     {
-        int OpenPageID = m_PageStack.Peek();
-        m_AllPages[OpenPageID].StartFadeIn(SetTransitEnd);
+        int openIndex = m_PageStack.Peek();
+        m_AllPages[openIndex].StartFadeIn(SetTransitEnd);
     }
 
     void SetTransitEnd()
