@@ -54,8 +54,7 @@ public class ProductProgressClass : MonoBehaviour
 
 	string GetProgressString(){
 		// Example: 0.456 shows as "45.6%".
-		string result = string.Format ("{0:f1}%", (m_progress * 100.0f));
-		return result;
+		return string.Format ("{0:f1}%", (m_progress * 100.0f));
 	}
 
 }
