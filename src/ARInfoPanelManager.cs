@@ -113,7 +113,7 @@ public class ARInfoPanelManager : MutexPanelBase
 			m_RT = null;
 		}
 		// Sized from m_RTRect, so GetTouchRect must run first.
-		m_RT = new RenderTexture((int)Mathf.FloorToInt(m_RTRect.width), (int)Mathf.FloorToInt(m_RTRect.height), 0, RenderTextureFormat.ARGB32);
+		m_RT = new RenderTexture(Mathf.FloorToInt(m_RTRect.width), Mathf.FloorToInt(m_RTRect.height), 0, RenderTextureFormat.ARGB32);
 		
 		CreateBlankPage();
 		CreateBlackTitle();
@@ -734,8 +734,8 @@ public class ARInfoPanelManager : MutexPanelBase
 		
 		// UI offsets are scaled from a 720-unit reference height; on a 1440 px screen ratio = 2.
 		float wr = 720f;
-		float nowWr = (float)System.Convert.ToSingle(Screen.width);
-		float nowHr = (float)System.Convert.ToSingle(Screen.height);
+		float nowWr = System.Convert.ToSingle(Screen.width);
+		float nowHr = System.Convert.ToSingle(Screen.height);
 		float ratio = nowHr / wr;
 		
 		// 读取Transform属性
