@@ -116,7 +116,7 @@ public class ARInfoPanelManager : MutexPanelBase
 		m_RT = new RenderTexture(Mathf.FloorToInt(m_RTRect.width), Mathf.FloorToInt(m_RTRect.height), 0, RenderTextureFormat.ARGB32);
 		
 		CreateBlankPage();
-		CreateBlackTitle();
+		CreateBlankTitle();
 		
 		m_ImgPanel.texture = m_RT;
 		
@@ -152,7 +152,7 @@ public class ARInfoPanelManager : MutexPanelBase
 		Graphics.Blit(m_BlankTex, m_RT, m_CombineMat);
 	}
 	
-	private void CreateBlackTitle()
+	private void CreateBlankTitle()
 	{
 		m_InfoTitleImg.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(m_BlankTex,
 			new Rect(0, 0, m_BlankTex.width, m_BlankTex.height),
@@ -384,7 +384,7 @@ public class ARInfoPanelManager : MutexPanelBase
 		else
 		{
 			CreateBlankPage();
-			CreateBlackTitle();
+			CreateBlankTitle();
 		}
 	}
 	
