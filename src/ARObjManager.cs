@@ -434,7 +434,7 @@ public class ARObjManager : MonoBehaviour {
 
         m_PanelContainPoints.Clear();
         // A panel used the touches, so models get none this frame.
-        if (m_PanelManager.ProcessTouchEvent_Alt(ref m_TouchEventProcessor.m_PointEvents, ref m_PanelContainPoints) > 0)
+        if (m_PanelManager.ProcessAllPanelsTouchEvent(ref m_TouchEventProcessor.m_PointEvents, ref m_PanelContainPoints) > 0)
         {
             m_TouchEventProcessor.ClearDeadPoint();
             return 0;

@@ -233,7 +233,7 @@ public class MutexPanelsManager
     /// <param name="pointEvents"></param>
     /// <param name="exceptPoint"></param>
     /// <returns></returns>
-    public int ProcessTouchEvent_Alt(
+    public int ProcessAllPanelsTouchEvent(
         ref Dictionary<int, MyTouchEvent> pointEvents,
         ref Dictionary<int, MyTouchEvent.POINTER_EVENT_TYPE> exceptPoint)
     {
