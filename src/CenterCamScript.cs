@@ -398,7 +398,7 @@ public class CenterCamScript : MonoBehaviour
         // the vertical field of view, converted from degrees to radians, and VertDis is that times
         // the aspect. Each axis is scaled by its own extent and then clamped to the screen move
         // area.
-        float newFOV = m_camera.fieldOfView * 0.5f * 0.017453292f;
+        float newFOV = m_camera.fieldOfView * 0.5f * Mathf.Deg2Rad;
         float HorzDis = 2.0f * deltaDis * Mathf.Tan(newFOV);
         float VertDis = WHRatio * HorzDis;
         movdis.x = pointerDis.x * VertDis / Screen.width;
@@ -644,11 +644,11 @@ public class CenterCamScript : MonoBehaviour
     private void AdjustAngleToNearst(ref float destangle, float refangle)
     {
         // Shifts the angle by whole turns until it lies within (ref - π, ref + π].
-        while (destangle > refangle + 3.14159274f)
+        while (destangle > refangle + Mathf.PI)
         {
             destangle -= 6.28318548f;
         }
-        while (destangle <= refangle - 3.14159274f)
+        while (destangle <= refangle - Mathf.PI)
         {
             destangle += 6.28318548f;
         }
