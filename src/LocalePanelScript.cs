@@ -74,8 +74,7 @@ public class LocalePanelScript : MutexPanelBase
         m_LocaleBtnTrans = new Transform[m_LocaleBtnSprite.Length];
         for (int iLocalID = 0; iLocalID < m_LocaleBtnTrans.Length; ++iLocalID)
         {
-            int LocaleID = iLocalID;
-            m_LocaleBtnTrans[LocaleID] = this.transform.FindChild("Btn_" + LocaleID.ToString());
+            m_LocaleBtnTrans[iLocalID] = this.transform.FindChild("Btn_" + iLocalID.ToString());
         }
 
         SetLocaleBtnSprite();  
