@@ -183,7 +183,7 @@ public class ShareMomentsManager : MonoBehaviour {
     }
 
     private void OnShareMomentsBtnClick() {
-        ShareToFriends(2);
+        ShareToMoments(2);
     }
 
     private void OnSaveLocalBtnClick() {
@@ -329,7 +329,7 @@ public class ShareMomentsManager : MonoBehaviour {
     /// 分享到朋友圈
     /// </summary>
     /// <param name="reqID"></param>
-    private void ShareToFriends(int reqID) {
+    private void ShareToMoments(int reqID) {
         ShareContent content = new ShareContent();
         content.SetTitle("天才联盟AR！");
         content.SetText("天才联盟AR");
