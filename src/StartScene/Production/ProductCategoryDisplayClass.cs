@@ -56,11 +56,11 @@ namespace StartScene.Production
             // position. With (80, 40, 10, -5), the image is 80 by 40 and sits at (10, -5).
             Vector4 paramvalues = m_CoreLogic.ImgPosParams;
             m_ImgPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(paramvalues.x, paramvalues.y);
-            (m_ImgPanel.GetComponent<RectTransform>() as Transform).localPosition = new Vector3(paramvalues.z, paramvalues.w, 0);
+            m_ImgPanel.GetComponent<RectTransform>().localPosition = new Vector3(paramvalues.z, paramvalues.w, 0);
 
             paramvalues = m_CoreLogic.NoticeIconPosParams;
             m_NoticeIconPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(paramvalues.x, paramvalues.y);
-            (m_NoticeIconPanel.GetComponent<RectTransform>() as Transform).localPosition = new Vector3(paramvalues.z, paramvalues.w, 0);
+            m_NoticeIconPanel.GetComponent<RectTransform>().localPosition = new Vector3(paramvalues.z, paramvalues.w, 0);
             m_NoticeIconPanel.gameObject.SetActive(false);
 
             // Setting isOn here can raise onValueChanged on listeners left from an earlier

@@ -247,7 +247,7 @@ namespace StartScene.Setting
                     m_NickName,
                     OnChangeNameResult,
                     Toolbox.Instance.m_WebCallHelper,
-                    (JsonInterface)Toolbox.Instance.m_Json));
+                    Toolbox.Instance.m_Json));
             }
         }
 

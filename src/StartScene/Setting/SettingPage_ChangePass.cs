@@ -268,7 +268,7 @@ namespace StartScene.Setting
                     m_Password,
                     OnChangePassResult,
                     Toolbox.Instance.m_WebCallHelper,
-                    (UnityJsonInterface.JsonInterface)Toolbox.Instance.m_Json));
+                    Toolbox.Instance.m_Json));
             }
         }
 

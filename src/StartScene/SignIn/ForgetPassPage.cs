@@ -313,7 +313,7 @@ namespace StartScene.SignIn
                     PopupMsg((int)SignInPageRoot.MessageList.WAITING);
 
                     StartCoroutine(WebCommu.ResetPassClass.ResetUserPass(m_PhoneNumber, m_Password, m_SMSCode,
-                        OnResetPassResult, Singleton<Toolbox>.Instance.m_WebCallHelper, (UnityJsonInterface.JsonInterface)Singleton<Toolbox>.Instance.m_Json));
+                        OnResetPassResult, Singleton<Toolbox>.Instance.m_WebCallHelper, Singleton<Toolbox>.Instance.m_Json));
                 }
             }
             else if (m_NextButtonState == 1)
