@@ -21,7 +21,7 @@ namespace StartScene
 
 		public override int GetPageID()
 		{
-			return 3;
+			return PAGE_INDEX.INSTRUCTIONS;
 		}
 
 		public override void OnInFocus()

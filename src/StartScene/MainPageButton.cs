@@ -119,8 +119,8 @@ namespace StartScene
               MainPageButtonIntent objIntent = obj as MainPageButtonIntent;
               if (objIntent != null)
               {
-                // Only page ID 2 causes a page replacement here; other IDs are ignored.
-                if (objIntent.m_StartButtonPageID == 2)
+                // Only the welcome page's ID causes a page replacement here; other IDs are ignored.
+                if (objIntent.m_StartButtonPageID == (int)SCENE_STATUS.STATUS_LOGIN_PAGE)
                 {
                     m_ParentPageManager.ReplacePage(objIntent.m_StartButtonPageID);
                 }

@@ -46,7 +46,7 @@ namespace StartScene
 			// 初始化 主页面堆栈
 
 			m_MainPageStack.ClearAllPage();
-			m_MainPageStack.PushPage(0, 1);
+			m_MainPageStack.PushPage(PAGE_INDEX.MAIN_START_SCENE_BG, 1);
 			if(Singleton<Toolbox>.Instance.m_PlayIntroMovieState>0)
 			{
 				// Reset before pushing, so a later Start skips the movie and takes the user-info
@@ -66,17 +66,17 @@ namespace StartScene
 				if (Singleton<Toolbox>.Instance.m_UserLevel > 0)
 				{
 					aButtonIntent.m_StartButtonPageID = 101; //主界面开始按钮功能
-					m_MainPageStack.PushPage(2, 2, aButtonIntent);
+					m_MainPageStack.PushPage((int)SCENE_STATUS.STATUS_WELCOME_PAGE, 2, aButtonIntent);
 				}
 				else
 				{
 					aButtonIntent.m_StartButtonPageID = 100; //主界面开始按钮功能
-					m_MainPageStack.PushPage(2, 0, aButtonIntent);
+					m_MainPageStack.PushPage((int)SCENE_STATUS.STATUS_WELCOME_PAGE, 0, aButtonIntent);
 				}
 			}
 			else
 			{
-				m_MainPageStack.PushPage(1, 0);
+				m_MainPageStack.PushPage(PAGE_INDEX.MAIN_START_SCENE_BUTTON, 0);
 			}
 
 

@@ -5,7 +5,7 @@ namespace StartScene
 {
 	/// <summary>
 	/// Startup page that spins an indicator, runs the startup tasks, then replaces itself with
-	/// sign-in or the product view.
+	/// the welcome page or the main menu.
 	/// </summary>
 	public class StartupWaitingPage : PageBaseClass {
 		public float m_AnimTime = 0.5f;
@@ -127,15 +127,15 @@ namespace StartScene
 			yield return StartCoroutine( m_StartUpClass.ClearWideFiles());
 			m_StartUpClass.GenProductLoadList(false);
 			
-			// A value below 1 means the user info is not valid, so the user is sent to sign-in
-			// instead of the product view.
+			// A value below 1 means the user info is not valid, so the user is sent to the welcome
+			// page instead of the main menu.
 			int userstat = Singleton<Toolbox>.Instance.m_UserInfo.CheckUserInfoValid();
 			if(  userstat < 1)
 			{
-				m_ParentPageManager.ReplacePage(2, 0, null); //SIGN_ROOT , START_MAIN
+				m_ParentPageManager.ReplacePage((int)SCENE_STATUS.STATUS_WELCOME_PAGE, 0, null);
 			}else
 			{
-				m_ParentPageManager.ReplacePage(1, 0); //PRODUCT_VIEW , 
+				m_ParentPageManager.ReplacePage(PAGE_INDEX.MAIN_START_SCENE_BUTTON, 0);
 			}
 		}
 

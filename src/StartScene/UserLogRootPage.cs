@@ -298,8 +298,8 @@ namespace StartScene
 
         private void OnInstructButtonClick()
         {
-            // Pushes page ID 3 on top of this page, leaving this page on the stack.
-            m_ParentPageManager.PushPage(3);
+            // Pushes the guide on top of this page, leaving this page on the stack.
+            m_ParentPageManager.PushPage(PAGE_INDEX.INSTRUCTIONS);
         }
 
         private void OpenSignInPages()

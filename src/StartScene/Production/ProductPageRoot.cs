@@ -78,8 +78,8 @@ namespace StartScene.Production
 
 		#region send_to
 		public void CloseProductPage(){
-			// Leaves the product screens by replacing this page with page 1 in the root stack.
-			m_ParentPageManager.ReplacePage (1, 1);
+			// Leaves the product screens by replacing this page with the main menu in the root stack.
+			m_ParentPageManager.ReplacePage (PAGE_INDEX.MAIN_START_SCENE_BUTTON, 1);
 		}
 		#endregion
 

@@ -63,7 +63,7 @@ namespace StartScene.Setting
         /// </summary>
         public override int GetPageID()
         {
-            return 4;
+            return PAGE_INDEX.MAIN_START_SCENE_BUTTON_OPTION;
         }
 
         public override void OnInFocus() 
@@ -243,15 +243,15 @@ namespace StartScene.Setting
 
         public void CloseSettingPage()
         {
-            m_ParentPageManager.ReplacePage(1, 0);
+            m_ParentPageManager.ReplacePage(PAGE_INDEX.MAIN_START_SCENE_BUTTON, 0);
         }
 
         public void CloseSettingPage_SignOut()
         {
             MainPageButtonIntent intentObj = new MainPageButtonIntent();
-            intentObj.m_StartButtonPageID = 2;
+            intentObj.m_StartButtonPageID = (int)SCENE_STATUS.STATUS_LOGIN_PAGE;
 
-            m_ParentPageManager.ReplacePage(2, 0, intentObj);
+            m_ParentPageManager.ReplacePage((int)SCENE_STATUS.STATUS_WELCOME_PAGE, 0, intentObj);
         }
 
         /// <summary>

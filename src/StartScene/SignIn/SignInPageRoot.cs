@@ -37,7 +37,7 @@ namespace StartScene.SignIn
 
         public override int GetPageID()
         {
-            return 6;
+            return PAGE_INDEX.SIGN_IN;
         }
         public override void OnInFocus()
         {
@@ -101,19 +101,19 @@ namespace StartScene.SignIn
         public void Close_Sucess()
         {
             MainPageButtonIntent T_intent = new MainPageButtonIntent();
-            T_intent.m_StartButtonPageID = 1;
-            m_ParentPageManager.ReplacePage(1, 1, T_intent);
+            T_intent.m_StartButtonPageID = PAGE_INDEX.MAIN_START_SCENE_BUTTON;
+            m_ParentPageManager.ReplacePage(PAGE_INDEX.MAIN_START_SCENE_BUTTON, 1, T_intent);
         }
 
         public void Close_Failed()
         {
-            m_ParentPageManager.ReplacePage(2, 1);
+            m_ParentPageManager.ReplacePage((int)SCENE_STATUS.STATUS_WELCOME_PAGE, 1);
         }
 
         public void Close_SignUp()
         {
             MainPageButtonIntent T_intent = new MainPageButtonIntent();
-            T_intent.m_StartButtonPageID = 5;
+            T_intent.m_StartButtonPageID = PAGE_INDEX.SIGN_UP;
             m_ParentPageManager.PopPage(T_intent);
         }
         #endregion

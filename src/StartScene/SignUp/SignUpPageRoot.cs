@@ -18,7 +18,7 @@ public class SignUpPageRoot : PageBaseClass {
 	PageStackManager m_CurrentPageManager;
 
 	public override int GetPageID(){
-		return 5; //SIGNUP_PAGE
+		return PAGE_INDEX.SIGN_UP;
 	}
 
 	public override void OnInFocus(){
@@ -84,23 +84,23 @@ public class SignUpPageRoot : PageBaseClass {
 #region Function
 	public void CloseSignUpPage()
 	{
-		m_ParentPageManager.ReplacePage(2 ,1); //SIGN_ROOT, SIGN_FIRST_PAGE
+		m_ParentPageManager.ReplacePage((int)SCENE_STATUS.STATUS_WELCOME_PAGE, 1);
 	}
 	public void CloseSignUpPage(string PhoneNumber)
 	{
 		MainPageButtonIntent intent = new MainPageButtonIntent();
 		intent.m_PhoneNumber = PhoneNumber;
 
-		m_ParentPageManager.ReplacePage(2 ,1, intent); //SIGN_ROOT , SIGN_FIRST_PAGE
+		m_ParentPageManager.ReplacePage((int)SCENE_STATUS.STATUS_WELCOME_PAGE, 1, intent);
 	}
 
 	public void CloseSignUp_SignIn(string PhoneNumber, string Password)
 	{
 		MainPageButtonIntent intent = new MainPageButtonIntent();
 		intent.m_PhoneNumber = PhoneNumber;
-		intent.m_StartButtonPageID = 6; //SET_ACCOUNT
+		intent.m_StartButtonPageID = PAGE_INDEX.SIGN_IN;
 
-		// Pops back to the previous page with SET_ACCOUNT as the start button page, instead of
+		// Pops back to the previous page with sign-in as the start button page, instead of
 		// replacing the stack like CloseSignUpPage.
 		m_ParentPageManager.PopPage(intent);
 	}
