@@ -41,7 +41,7 @@ namespace StartScene.Instruction
 		private float m_ScreenWidth = 1284.0f;
 
 		public override int GetPageID() {
-			return 0;
+			return (int)InstructionPageID.InstructionPageIDElement1;
 		}
 
 		public override void OnInFocus() {
@@ -175,7 +175,7 @@ namespace StartScene.Instruction
 
 
 			// push page
-			m_ParentPageStack.PushPage(1, 0, pageinfo);
+			m_ParentPageStack.PushPage((int)InstructionPageID.InstructionPageIDPattern, 0, pageinfo);
 
 		}
 
@@ -185,7 +185,7 @@ namespace StartScene.Instruction
 			pageinfo.m_FadeInDirection = 1;
 
 			// push page
-			m_ParentPageStack.ReplacePage(2, 1, pageinfo);
+			m_ParentPageStack.ReplacePage((int)InstructionPageID.InstructionPageIDElement2, 1, pageinfo);
 		}
 
 

@@ -51,7 +51,7 @@ namespace StartScene.Instruction
 
         public override int GetPageID()
         {
-            return 2;
+            return (int)InstructionPageID.InstructionPageIDElement2;
         }
         
         public override void OnInFocus()
@@ -196,9 +196,9 @@ namespace StartScene.Instruction
             if( m_ShowState == 1 )
             {
                 int direction = Toolbox.RegisterComponent<TouchManager>().GetMoveDirection();
-                if( direction == 1 ){
+                if( direction == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDLeft ){
                     OnNextPageButtonClick();
-                }else if( direction == 2 ){
+                }else if( direction == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDRight ){
                     OnPrevPageButtonClick();
                 }
             }
@@ -361,7 +361,7 @@ namespace StartScene.Instruction
             
             InstructionPageIntent intent = new InstructionPageIntent();
             intent.m_FadeInDirection = 1;
-            m_ParentPageStack.ReplacePage( 3, 1, intent );
+            m_ParentPageStack.ReplacePage( (int)InstructionPageID.InstructionPageIDElement3, 1, intent );
         }
         
         void OnPrevPageButtonClick()
@@ -370,7 +370,7 @@ namespace StartScene.Instruction
             
             InstructionPageIntent intent = new InstructionPageIntent();
             intent.m_FadeInDirection = -1;
-            m_ParentPageStack.ReplacePage( 0, 1, intent );
+            m_ParentPageStack.ReplacePage( (int)InstructionPageID.InstructionPageIDElement1, 1, intent );
         }
         
         void OnCloseButtonClick()

@@ -49,7 +49,7 @@ namespace StartScene.Instruction
 
         public override int GetPageID()
         {
-            return 3;
+            return (int)InstructionPageID.InstructionPageIDElement3;
         }
         
         public override void OnInFocus()
@@ -182,9 +182,9 @@ namespace StartScene.Instruction
             if( m_ShowState == 1 )
             {
                 int direction = Toolbox.RegisterComponent<TouchManager>().GetMoveDirection();
-                if( direction == 1 ){
+                if( direction == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDLeft ){
                     OnNextPageButtonClick();
-                }else if( direction == 2 ){
+                }else if( direction == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDRight ){
                     OnPrevPageButtonClick();
                 }
             }
@@ -343,7 +343,7 @@ namespace StartScene.Instruction
 
             InstructionPageIntent intent = new InstructionPageIntent();
             intent.m_FadeInDirection = 1;
-            m_ParentPageStack.ReplacePage( 4, 1, intent );
+            m_ParentPageStack.ReplacePage( (int)InstructionPageID.InstructionPageIDElement4, 1, intent );
         }
         
         /// <summary>
@@ -355,7 +355,7 @@ namespace StartScene.Instruction
 
             InstructionPageIntent intent = new InstructionPageIntent();
             intent.m_FadeInDirection = -1;
-            m_ParentPageStack.ReplacePage( 2, 1, intent );
+            m_ParentPageStack.ReplacePage( (int)InstructionPageID.InstructionPageIDElement2, 1, intent );
         }
         
         void OnCloseButtonClick()

@@ -94,7 +94,7 @@ namespace StartScene.Production
 				// 12 or 13; the two ranges must not overlap.
 				if (intent.m_ActionID == 3 || intent.m_ActionID == 2) {
 					OnActivatePageReturn (intent.m_ActionID);
-				} else if (intent.m_ActionID == 12 || intent.m_ActionID == 13) {
+				} else if (intent.m_ActionID == (int)eProductPageResult.delete || intent.m_ActionID == (int)eProductPageResult.cancel) {
 					OnDeleteConfirmPageReturn (intent.m_ActionID);
 				}
 			}
@@ -355,7 +355,7 @@ namespace StartScene.Production
 			ProductPageIntent intent = new ProductPageIntent ();
 			intent.m_ActionID = 16;
 			intent.m_ProductID = node.ProductID;
-            if (m_ParentPageManager.PushPage (5, 0, intent) != 1) {
+            if (m_ParentPageManager.PushPage ((int)eProductPageID.eConfirmDelete, 0, intent) != 1) {
 				m_DeleteProductStat = 0;
 				yield break;
 			}

@@ -20,7 +20,7 @@ namespace StartScene.Setting {
 		public override int GetPageID()
 		{
 			// Fixed page id that the page stack uses to identify this dialog.
-			return 4;
+			return (int)MainSettingPageRoot.PAGEID.CONFIRM;
 		}
 		
 		public override void OnInFocus()

@@ -90,7 +90,7 @@ namespace StartScene.Setting
             // Clearing before the push keeps exactly one sub-page on the child stack, page 0,
             // whenever the screen is shown directly without a fade.
             GetComponent<PageStackManager>().ClearAllPage();
-            GetComponent<PageStackManager>().PushPage(0, 1);
+            GetComponent<PageStackManager>().PushPage((int)MainSettingPageRoot.PAGEID.CHANGENAME, 1);
             
             ResetVars();
             ResetData();
@@ -486,7 +486,7 @@ namespace StartScene.Setting
         private IEnumerator FadeInCoroutine_Sub(Action afteraction)
         {
             ResetData();
-            m_CurrentPageManager.PushPage(0, 0);
+            m_CurrentPageManager.PushPage((int)MainSettingPageRoot.PAGEID.CHANGENAME, 0);
             yield return null;
         }
 

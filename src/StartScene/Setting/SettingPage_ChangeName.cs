@@ -37,7 +37,7 @@ namespace StartScene.Setting
         
         public override int GetPageID()
         {
-            return 0;
+            return (int)MainSettingPageRoot.PAGEID.CHANGENAME;
         }
 
         public override void OnInFocus()
@@ -228,9 +228,9 @@ namespace StartScene.Setting
 
         void OnSignoutButtonClick()
         {
-            // Pushes page 4 onto the settings child stack; a result of 10 from it arrives back
-            // through SetIntent.
-            m_ParentPageStack.PushPage(4, 0);
+            // Pushes the confirm page onto the settings child stack; a result of 10 from it arrives
+            // back through SetIntent.
+            m_ParentPageStack.PushPage((int)MainSettingPageRoot.PAGEID.CONFIRM, 0);
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace StartScene.Setting
         
         public override int GetPageID()
         {
-            return 1;
+            return (int)MainSettingPageRoot.PAGEID.CHANGEPASS;
         }
 
         public override void OnInFocus()

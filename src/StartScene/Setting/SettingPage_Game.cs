@@ -24,7 +24,7 @@ namespace StartScene.Setting
 		
 		public override int GetPageID ()
 		{
-			return 2;
+			return (int)MainSettingPageRoot.PAGEID.GAME;
 		}
 		
 		public override void OnInFocus ()

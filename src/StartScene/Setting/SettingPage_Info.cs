@@ -19,7 +19,6 @@ namespace StartScene.Setting
 
 		public override int GetPageID ()
 		{
-			// The ID comes from the root's page enum, unlike the game page's hard-coded 2.
 			return (int)MainSettingPageRoot.PAGEID.INFO;
 		}
 

@@ -298,7 +298,7 @@ namespace StartScene.SignIn
 
         private void OnBackButtonClick()
         {
-            m_ParentPageStack.ReplacePage(0, 0);
+            m_ParentPageStack.ReplacePage((int)SignInPageRoot.SigninMessage.SIGNINPAGE, 0);
         }
 
         private void OnCloseButtonClick()
@@ -356,7 +356,7 @@ namespace StartScene.SignIn
                 SigninPageIntent T_intent = new SigninPageIntent();
                 T_intent.m_PhoneNumber = m_PhoneNumber;
                 T_intent.m_SMSCode = T_SMScode;
-                m_ParentPageStack.ReplacePage(2, 0, T_intent);
+                m_ParentPageStack.ReplacePage((int)SignInPageRoot.SigninMessage.CHANGEPASSWORD, 0, T_intent);
             }
             else
             {

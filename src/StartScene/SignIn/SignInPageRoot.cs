@@ -48,7 +48,7 @@ namespace StartScene.SignIn
         public override void ShowPage()
         {
             GetComponent<PageStackManager>().ClearAllPage();
-            GetComponent<PageStackManager>().PushPage(0, 1, m_StartIntent);
+            GetComponent<PageStackManager>().PushPage((int)SigninMessage.SIGNINPAGE, 1, m_StartIntent);
             gameObject.SetActive(true);
             m_ShowState = 1;
         }
@@ -135,7 +135,7 @@ namespace StartScene.SignIn
                 if (Time.time > (startTime + 0.4f*m_AnimTime) && !bStartSubPage)
                 {
                     bStartSubPage = true;
-                    m_CurrentPageManager.PushPage(0, 0, m_StartIntent);
+                    m_CurrentPageManager.PushPage((int)SigninMessage.SIGNINPAGE, 0, m_StartIntent);
                 }
                 ratio = (Time.time - startTime) / m_AnimTime;
                 curvevalue = m_MovingCurve.Evaluate(ratio);
@@ -146,7 +146,7 @@ namespace StartScene.SignIn
             if (!bStartSubPage)
             {
                 bStartSubPage = true;
-                m_CurrentPageManager.PushPage(0, 0, m_StartIntent);
+                m_CurrentPageManager.PushPage((int)SigninMessage.SIGNINPAGE, 0, m_StartIntent);
             }
             ratio = 1.0f;
             canvasgroup.alpha = 1.0f;

@@ -38,7 +38,7 @@ namespace StartScene.SignIn
 
         public override int GetPageID()
         {
-            return 0;
+            return (int)SignInPageRoot.SigninMessage.SIGNINPAGE;
         }
         public override void OnInFocus()
         {

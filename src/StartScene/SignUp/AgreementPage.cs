@@ -14,7 +14,7 @@ namespace StartScene.SignUp
 
         public override int GetPageID()
         {
-            return 2;
+            return (int)SignUpPage.AGREEMENT_VALUE;
         }
 
         public override void OnInFocus()

@@ -30,7 +30,7 @@ public class SignUpPageRoot : PageBaseClass {
 
 	public override void ShowPage(){
 		GetComponent<PageStackManager>().ClearAllPage();
-		GetComponent<PageStackManager>().PushPage(0,1, m_Intent);
+		GetComponent<PageStackManager>().PushPage((int)SignUpPage.GET_SMS_VALUE, 1, m_Intent);
 
 		gameObject.SetActive(true);
 		m_ShowState = ShowState.SHOW;
@@ -128,7 +128,7 @@ public class SignUpPageRoot : PageBaseClass {
 			if( Time.time > startTime + ( 0.4f * m_AnimTime ) && !bStartSubPage )
 			{
 				bStartSubPage = true;
-				m_CurrentPageManager.PushPage(0,0, m_Intent); //ROOT_SIGN_UP , SIGN_UP_FIRST_PAGE
+				m_CurrentPageManager.PushPage((int)SignUpPage.GET_SMS_VALUE, 0, m_Intent);
 			}
 
 			ratio = (Time.time - startTime) / m_AnimTime;
@@ -142,7 +142,7 @@ public class SignUpPageRoot : PageBaseClass {
 		if( !bStartSubPage )
 		{
 			bStartSubPage = true;
-			m_CurrentPageManager.PushPage(0,0, m_Intent); //ROOT_SIGN_UP , SIGN_UP_FIRST_PAGE
+			m_CurrentPageManager.PushPage((int)SignUpPage.GET_SMS_VALUE, 0, m_Intent);
 		}
 
 		ratio = 1.0f;
