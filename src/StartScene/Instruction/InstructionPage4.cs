@@ -190,12 +190,12 @@ namespace StartScene.Instruction
             {
                 // A left swipe goes to the next page and a right swipe to the previous one,
                 // matching the buttons.
-                int li_MoveDiection = Toolbox.RegisterComponent<TouchManager>().GetMoveDirection();
-                if (li_MoveDiection == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDLeft)
+                int direction = Toolbox.RegisterComponent<TouchManager>().GetMoveDirection();
+                if (direction == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDLeft)
                 {
                     OnNextPageButtonClick();
                 }
-                else if (li_MoveDiection == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDRight)
+                else if (direction == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDRight)
                 {
                     OnPrevPageButtonClick();
                 }

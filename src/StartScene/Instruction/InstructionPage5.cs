@@ -157,8 +157,8 @@ namespace StartScene.Instruction
             // Only a right swipe is handled, because there is no page after this one.
             if (m_ShowState == (int)WindowsShowState.WindowsShowStateIDShow)
             {
-                int li_MoveDiection = Toolbox.RegisterComponent<TouchManager>().GetMoveDirection();
-                if (li_MoveDiection == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDRight)
+                int direction = Toolbox.RegisterComponent<TouchManager>().GetMoveDirection();
+                if (direction == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDRight)
                 {
                     OnPrevPageButtonClick();
                 }
