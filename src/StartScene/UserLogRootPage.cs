@@ -327,14 +327,12 @@ namespace StartScene
 
         private void DisableButton()
         {
-            var group = GetComponent<CanvasGroup>();
-            group.interactable = false;
+            GetComponent<CanvasGroup>().interactable = false;
         }
 
         private void EnableButton()
         {
-            var group = GetComponent<CanvasGroup>();
-            group.interactable = true;
+            GetComponent<CanvasGroup>().interactable = true;
         }
         /// <summary>
         /// Sets the final shown pose instantly, with no animation. It must match the end state of

@@ -448,7 +448,7 @@ namespace StartScene.Setting
             comStrAdvance = comStrAdvance * 3;
             
             float nameLength = 0;
-            tempFont.RequestCharactersInTexture(nickname, 30, FontStyle.Normal);
+            tempFont.RequestCharactersInTexture(nickname, comStrSize, FontStyle.Normal);
 
             for (int i = 0; i < nickname.Length; i++)
             {

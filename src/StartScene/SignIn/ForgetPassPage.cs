@@ -383,18 +383,16 @@ namespace StartScene.SignIn
 
         private void PopupMsg(int msgID)
         {
-            WaitingPanelScript script = Toolbox.RegisterComponent<WaitingPanelScript>();
-            script.ShowWaitingPanel(m_MsgTable.GetMsg(msgID));
+            Toolbox.RegisterComponent<WaitingPanelScript>().ShowWaitingPanel(m_MsgTable.GetMsg(msgID));
 
             FreezeUI();
         }
 
         private void RefreshPopupMsg(int state, int msgID, UnityAction action)
         {
-            WaitingPanelScript script = Toolbox.RegisterComponent<WaitingPanelScript>();
             // The popup closes after 1.2 and then calls the action, which has to unfreeze the UI
             // or the page stays frozen.
-            script.SetPanelIntent(state, m_MsgTable.GetMsg(msgID), 1.2f, action);
+            Toolbox.RegisterComponent<WaitingPanelScript>().SetPanelIntent(state, m_MsgTable.GetMsg(msgID), 1.2f, action);
         }
 
         private void OnPopupMsgEnd()
