@@ -179,7 +179,7 @@ namespace StartScene
                 MainPageButtonIntent intent = new MainPageButtonIntent();
                 // Transit state 1 reaches MainPageBG through the pop and starts the scene change
                 // there.
-                intent.m_TransitState = 1;
+                intent.m_TransitState = (int)SCENE_STATUS.STATUS_MAIN;
 
                 m_ParentPageManager.PopPage(intent);
                 
