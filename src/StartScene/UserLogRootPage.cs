@@ -298,8 +298,8 @@ namespace StartScene
 
         private void OnInstructButtonClick()
         {
-            // Pushes page ID 3 on top of this page, leaving this page on the stack.
-            m_ParentPageManager.PushPage(3);
+            // Pushes the guide on top of this page, leaving this page on the stack.
+            m_ParentPageManager.PushPage(PAGE_INDEX.INSTRUCTIONS);
         }
 
         private void OpenSignInPages()
@@ -327,14 +327,12 @@ namespace StartScene
 
         private void DisableButton()
         {
-            var group = GetComponent<CanvasGroup>();
-            group.interactable = false;
+            GetComponent<CanvasGroup>().interactable = false;
         }
 
         private void EnableButton()
         {
-            var group = GetComponent<CanvasGroup>();
-            group.interactable = true;
+            GetComponent<CanvasGroup>().interactable = true;
         }
         /// <summary>
         /// Sets the final shown pose instantly, with no animation. It must match the end state of

@@ -63,7 +63,7 @@ namespace StartScene.Setting
         /// </summary>
         public override int GetPageID()
         {
-            return 4;
+            return PAGE_INDEX.MAIN_START_SCENE_BUTTON_OPTION;
         }
 
         public override void OnInFocus() 
@@ -90,7 +90,7 @@ namespace StartScene.Setting
             // Clearing before the push keeps exactly one sub-page on the child stack, page 0,
             // whenever the screen is shown directly without a fade.
             GetComponent<PageStackManager>().ClearAllPage();
-            GetComponent<PageStackManager>().PushPage(0, 1);
+            GetComponent<PageStackManager>().PushPage((int)MainSettingPageRoot.PAGEID.CHANGENAME, 1);
             
             ResetVars();
             ResetData();
@@ -243,15 +243,15 @@ namespace StartScene.Setting
 
         public void CloseSettingPage()
         {
-            m_ParentPageManager.ReplacePage(1, 0);
+            m_ParentPageManager.ReplacePage(PAGE_INDEX.MAIN_START_SCENE_BUTTON, 0);
         }
 
         public void CloseSettingPage_SignOut()
         {
             MainPageButtonIntent intentObj = new MainPageButtonIntent();
-            intentObj.m_StartButtonPageID = 2;
+            intentObj.m_StartButtonPageID = (int)SCENE_STATUS.STATUS_LOGIN_PAGE;
 
-            m_ParentPageManager.ReplacePage(2, 0, intentObj);
+            m_ParentPageManager.ReplacePage((int)SCENE_STATUS.STATUS_WELCOME_PAGE, 0, intentObj);
         }
 
         /// <summary>
@@ -448,7 +448,7 @@ namespace StartScene.Setting
             comStrAdvance = comStrAdvance * 3;
             
             float nameLength = 0;
-            tempFont.RequestCharactersInTexture(nickname, 30, FontStyle.Normal);
+            tempFont.RequestCharactersInTexture(nickname, comStrSize, FontStyle.Normal);
 
             for (int i = 0; i < nickname.Length; i++)
             {
@@ -486,7 +486,7 @@ namespace StartScene.Setting
         private IEnumerator FadeInCoroutine_Sub(Action afteraction)
         {
             ResetData();
-            m_CurrentPageManager.PushPage(0, 0);
+            m_CurrentPageManager.PushPage((int)MainSettingPageRoot.PAGEID.CHANGENAME, 0);
             yield return null;
         }
 
