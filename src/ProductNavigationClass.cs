@@ -39,14 +39,14 @@ public class ProductNavigationClass : PageBaseClass {
         gameObject.SetActive(true);
         ResetVars();
         GetComponent<CanvasGroup>().interactable = true;
-        m_ShowState = ShowStateEnum.E_Show;
+        m_ShowState = SHOW_STATE_SHOW;
     }
 
     public override void ClosePage() {
         GetComponent<CanvasGroup>().interactable = false;
         gameObject.SetActive(false);
 
-        m_ShowState = ShowStateEnum.E_Close;
+        m_ShowState = SHOW_STATE_HIDE;
     }
 
     /// <summary>
@@ -56,12 +56,12 @@ public class ProductNavigationClass : PageBaseClass {
     public override void StartFadeIn(Action endAction) {
         gameObject.SetActive(true);
         StartCoroutine(FadeInCoroutine(endAction));
-        m_ShowState = ShowStateEnum.E_Show;
+        m_ShowState = SHOW_STATE_SHOW;
     }
 
     public override void StartFadeOut(Action endAction) {
         StartCoroutine(FadeOutCoroutine(endAction));
-        m_ShowState = ShowStateEnum.E_Close;
+        m_ShowState = SHOW_STATE_HIDE;
     }
 
     public override void SetIntent(System.Object obj) {

@@ -94,24 +94,24 @@ public class InstructionPage1 : PageBaseClass {
 	public override void ShowPage(){
 		gameObject.SetActive(true);
 		GetComponent<CanvasGroup>().interactable=true;
-		m_ShowState=1;
+		m_ShowState=SHOW_STATE_SHOW;
 	}
 
 	public override void ClosePage(){
 		GetComponent<CanvasGroup>().interactable=false;
 		gameObject.SetActive(false);
-		m_ShowState=0;
+		m_ShowState=SHOW_STATE_HIDE;
 	}
 	
 	public override void StartFadeIn( Action endAction){
 		gameObject.SetActive(true);
 		StartCoroutine(FadeInCoroutine(endAction));
-		m_ShowState=1;		
+		m_ShowState=SHOW_STATE_SHOW;		
 	}
 
 	public override void StartFadeOut(Action endAction){
 		StartCoroutine(FadeOutCoroutine(endAction));
-		m_ShowState=0;
+		m_ShowState=SHOW_STATE_HIDE;
 	}
 
 	/// <summary>

@@ -62,14 +62,14 @@ namespace DescTempStartUp
         {
             gameObject.SetActive(true);
             GetComponent<CanvasGroup>().interactable = true;
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
         {
             GetComponent<CanvasGroup>().interactable = false;
             gameObject.SetActive(false);
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace DescTempStartUp
         {
             gameObject.SetActive(true);
             StartCoroutine(FadeInCoroutine(endAction));
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace DescTempStartUp
         public override void StartFadeOut(System.Action endAction)
         {
             StartCoroutine(FadeOutCoroutine(endAction));
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         private void Awake()
@@ -240,7 +240,7 @@ namespace DescTempStartUp
         {
             gameObject.SetActive(true);
             GetComponent<CanvasGroup>().interactable = true;
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
@@ -249,20 +249,20 @@ namespace DescTempStartUp
             // Cleared before deactivation, matching what the fade-out path does on finish.
             Singleton<Toolbox>.Instance.SetShowHelpState(0);
             gameObject.SetActive(false);
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         public override void StartFadeIn(System.Action endAction)
         {
             gameObject.SetActive(true);
             StartCoroutine(FadeInCoroutine(endAction));
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void StartFadeOut(System.Action endAction)
         {
             StartCoroutine(FadeOutCoroutine(endAction));
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         private void Awake()

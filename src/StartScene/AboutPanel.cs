@@ -38,7 +38,7 @@ namespace StartScene
 			GetComponent<CanvasGroup>().alpha=1.0f;
 			// m_ShowState is 1 while shown and 0 while hidden. It is set at once in the fade
 			// methods, before the animation finishes.
-			m_ShowState = 1;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 
 		public override void ClosePage() 
@@ -46,21 +46,21 @@ namespace StartScene
 			// if initially hidden, then just hide
 			GetComponent<CanvasGroup>().alpha=0.0f;
 			gameObject.SetActive(false);
-			m_ShowState = 0;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 
 		public override void StartFadeIn(Action endAction)
 		{
 			gameObject.SetActive(true);
 			StartCoroutine(FadeInCoroutine(endAction));
-			m_ShowState = 1;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 
 		public override void StartFadeOut(Action endAction)
 		{
 			StartCoroutine(FadeOutCoroutine(endAction));
 			// The object stays active until the fade-out coroutine ends, then deactivates itself.
-			m_ShowState = 0;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 
 

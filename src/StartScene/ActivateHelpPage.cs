@@ -42,7 +42,7 @@ namespace StartScene
 			// Alpha and interactable are set before activation, so the page appears in its final
 			// state on its first frame.
 			gameObject.SetActive(true);
-			m_ShowState = 1;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 
 		public override void ClosePage()
@@ -51,7 +51,7 @@ namespace StartScene
 			GetComponent<CanvasGroup>().alpha=0.0f;
 			GetComponent<CanvasGroup>().interactable=false;
 			gameObject.SetActive(false);
-			m_ShowState = 0;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 
 		public override void StartFadeIn(Action endAction)
@@ -59,14 +59,14 @@ namespace StartScene
 			gameObject.SetActive(true);
 
 			StartCoroutine(FadeinCoroutine(endAction));
-			m_ShowState = 1;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 
 		public override void StartFadeOut(Action endAction)
 		{
 
 			StartCoroutine(FadeoutCoroutine(endAction));
-			m_ShowState = 0;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 
 		void Awake()

@@ -36,13 +36,13 @@ namespace StartScene
 			ResetVars();
 
 			GetComponent<CanvasGroup>().interactable = true;
-			m_ShowState = ShowState.SHOW;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 		
 		public override void ClosePage(){
 			GetComponent<CanvasGroup>().interactable = false;
 			gameObject.SetActive(false);
-			m_ShowState = ShowState.HIDE;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 		
 		public override void StartFadeIn(System.Action endAction)
@@ -50,12 +50,12 @@ namespace StartScene
 			gameObject.SetActive(true);
 			
 			StartCoroutine(FadeInCoroutine(endAction));
-			m_ShowState = ShowState.SHOW;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 		
 		public override void StartFadeOut(System.Action endAction){
 			StartCoroutine( FadeOutCoroutine(endAction));
-			m_ShowState = ShowState.HIDE;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 
         public override void SetIntent(System.Object obj)

@@ -74,7 +74,7 @@ namespace StartScene
             GetComponent<CanvasGroup>().interactable = true;
             GetComponent<CanvasGroup>().alpha = 1;
             ShowPageEle();
-            m_ShowState = PageShowState.SHOWN;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
@@ -84,7 +84,7 @@ namespace StartScene
             ClosePageEle();
             // Deactivation comes last, after the elements are put into their hidden pose.
             gameObject.SetActive(false);
-            m_ShowState = PageShowState.CLOSED;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         public override void StartFadeIn(System.Action endAction)
@@ -94,7 +94,7 @@ namespace StartScene
             gameObject.SetActive(true);
             StartCoroutine(FadeInCoroutine(endAction));
             // The state is marked SHOWN immediately, while the fade is still running.
-            m_ShowState = PageShowState.SHOWN;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void StartFadeOut(System.Action endAction)
@@ -102,7 +102,7 @@ namespace StartScene
             StartCoroutine(FadeOutCoroutine(endAction));
             // The state is marked CLOSED at the start of the fade-out, before the object is
             // actually deactivated.
-            m_ShowState = PageShowState.CLOSED;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         /// <summary>

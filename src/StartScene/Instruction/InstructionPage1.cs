@@ -58,26 +58,26 @@ namespace StartScene.Instruction
 			GetComponent<CanvasGroup>().interactable = true;
 			// m_PosY is never assigned here, so this always resets the page to y = 0.
 			GetComponent<RectTransform>().localPosition = new Vector3(0.0f, m_PosY, 0.0f);
-			m_ShowState = 1;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 		public override void ClosePage() 
 		{
 			// if initially hidden, then just hide
 			gameObject.SetActive(false);
 			GetComponent<CanvasGroup>().interactable = false;
-			m_ShowState = 0;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 
 		public override void StartFadeIn(Action endAction)
 		{
 			gameObject.SetActive(true);
 			StartCoroutine(FadeInCoroutine(endAction));
-			m_ShowState = 1;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 		public override void StartFadeOut(Action endAction)
 		{
 			StartCoroutine(FadeOutCoroutine(endAction));
-			m_ShowState = 0;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 
 		void Awake()

@@ -73,7 +73,7 @@ namespace StartScene.Instruction
             GetComponent<CanvasGroup>().interactable = true;
             GetComponent<RectTransform>().localPosition = new Vector3( 0f, m_PosY, 0f );
             
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
@@ -81,7 +81,7 @@ namespace StartScene.Instruction
             GetComponent<CanvasGroup>().interactable = false;
             gameObject.SetActive(false);
             
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
         
         /// <summary>
@@ -98,7 +98,7 @@ namespace StartScene.Instruction
                 StartCoroutine( FadeInCoroutine1( endAction ) );
             }
             
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace StartScene.Instruction
                 StartCoroutine( FadeOutCoroutine1( endAction ) );
             }
             
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
         
         /// <summary>
@@ -193,7 +193,7 @@ namespace StartScene.Instruction
         /// </summary>
         void Update()
         {
-            if( m_ShowState == 1 )
+            if( m_ShowState == SHOW_STATE_SHOW )
             {
                 int direction = Toolbox.RegisterComponent<TouchManager>().GetMoveDirection();
                 if( direction == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDLeft ){

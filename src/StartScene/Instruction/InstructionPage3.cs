@@ -68,7 +68,7 @@ namespace StartScene.Instruction
             GetComponent<CanvasGroup>().interactable = true;
             GetComponent<RectTransform>().localPosition = new Vector3( 0f, m_PosY, 0f );
             
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
@@ -76,7 +76,7 @@ namespace StartScene.Instruction
             GetComponent<CanvasGroup>().interactable = false;
             gameObject.SetActive(false);
             
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
         
         /// <summary>
@@ -93,7 +93,7 @@ namespace StartScene.Instruction
                 StartCoroutine( FadeInCoroutine1( endAction ) );
             }
             
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace StartScene.Instruction
                 StartCoroutine( FadeOutCoroutine1( endAction ) );
             }
             
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace StartScene.Instruction
         {
             // Swipe code 1 means Next and 2 means Prev. Codes are read every frame while the page
             // is shown.
-            if( m_ShowState == 1 )
+            if( m_ShowState == SHOW_STATE_SHOW )
             {
                 int direction = Toolbox.RegisterComponent<TouchManager>().GetMoveDirection();
                 if( direction == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDLeft ){

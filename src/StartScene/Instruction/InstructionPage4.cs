@@ -70,14 +70,14 @@ namespace StartScene.Instruction
             gameObject.SetActive(true);
             GetComponent<CanvasGroup>().interactable = true;
             GetComponent<RectTransform>().localPosition = new Vector3(0.0f, m_PosY, 0.0f);
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDShow;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
         {
             GetComponent<CanvasGroup>().interactable = false;
             gameObject.SetActive(false);
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDClose;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         //the page start fade in with animation
@@ -90,7 +90,7 @@ namespace StartScene.Instruction
                 StartCoroutine(FadeInCoroutine2(endAction));
             else
                 StartCoroutine(FadeInCoroutine1(endAction));
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDShow;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
             //start to fade out the page
@@ -102,7 +102,7 @@ namespace StartScene.Instruction
                 StartCoroutine(FadeOutCoroutine1(endAction));
             // The state flips to Close at once, not when the coroutine ends, so Update stops
             // reading swipes during the slide.
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDClose;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace StartScene.Instruction
         // Update is called once per frame
         void Update()
         {
-            if (m_ShowState == (int)WindowsShowState.WindowsShowStateIDShow)
+            if (m_ShowState == SHOW_STATE_SHOW)
             {
                 // A left swipe goes to the next page and a right swipe to the previous one,
                 // matching the buttons.

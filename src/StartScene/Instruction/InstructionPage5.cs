@@ -58,14 +58,14 @@ namespace StartScene.Instruction
             gameObject.SetActive(true);
             GetComponent<CanvasGroup>().interactable = true;
             GetComponent<RectTransform>().localPosition = new Vector3(0.0f, m_PosY, 0.0f);
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDShow;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
         {
             GetComponent<CanvasGroup>().interactable = false;
             gameObject.SetActive(false);
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDClose;
+            m_ShowState = SHOW_STATE_HIDE;
         }
             
         public override void StartFadeIn(Action endAction)
@@ -75,7 +75,7 @@ namespace StartScene.Instruction
                 StartCoroutine(FadeInCoroutine2(endAction));
             else
                 StartCoroutine(FadeInCoroutine1(endAction));
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDShow;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace StartScene.Instruction
         public override void StartFadeOut(Action endAction)
         {
             StartCoroutine(FadeOutCoroutine(endAction));
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDClose;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         public override void SetIntent(System.Object obj)
@@ -155,7 +155,7 @@ namespace StartScene.Instruction
         void Update()
         {
             // Only a right swipe is handled, because there is no page after this one.
-            if (m_ShowState == (int)WindowsShowState.WindowsShowStateIDShow)
+            if (m_ShowState == SHOW_STATE_SHOW)
             {
                 int direction = Toolbox.RegisterComponent<TouchManager>().GetMoveDirection();
                 if (direction == (int)SydeRexMoveDirection.SydeRexMoveDirectionIDRight)

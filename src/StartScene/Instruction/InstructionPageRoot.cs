@@ -62,27 +62,27 @@ namespace StartScene.Instruction
             // an earlier fade-out left the alpha at 0
             GetComponent<CanvasGroup>().alpha = 1.0f;
             gameObject.SetActive(true);
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDShow;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
         {
             GetComponent<PageStackManager>().ClearAllPage();
             gameObject.SetActive(false);
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDClose;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         public override void StartFadeIn(Action endAction)
         {
             gameObject.SetActive(true);
             StartCoroutine(FadeInCoroutine(endAction));
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDShow;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void StartFadeOut(Action endAction)
         {
             StartCoroutine(FadeOutCoroutine(endAction));
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDClose;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
 

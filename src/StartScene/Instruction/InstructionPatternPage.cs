@@ -51,7 +51,7 @@ namespace StartScene.Instruction
             GetComponent<CanvasGroup>().alpha = 1.0f;
             GetComponent<CanvasGroup>().interactable = true;
             gameObject.SetActive(true);
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDShow;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
@@ -59,20 +59,20 @@ namespace StartScene.Instruction
             GetComponent<CanvasGroup>().alpha = 0.0f;
             GetComponent<CanvasGroup>().interactable = false;
             gameObject.SetActive(false);
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDClose;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         public override void StartFadeIn(Action endAction)
         {
             gameObject.SetActive(true);
             StartCoroutine(FadeinCoroutine(endAction));
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDShow;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void StartFadeOut(Action endAction)
         {
             StartCoroutine(FadeoutCoroutine(endAction));
-            m_ShowState = (int)WindowsShowState.WindowsShowStateIDClose;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         public override void SetIntent(System.Object obj)

@@ -39,7 +39,7 @@ namespace StartScene.Production
             GetComponent<CanvasGroup>().alpha = 1.0f;
             GetComponent<CanvasGroup>().interactable = true;
             gameObject.SetActive(true);
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
@@ -47,7 +47,7 @@ namespace StartScene.Production
             GetComponent<CanvasGroup>().alpha = 0.0f;
             GetComponent<CanvasGroup>().interactable = false;
             gameObject.SetActive(false);
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         /// <summary>
@@ -57,13 +57,13 @@ namespace StartScene.Production
         {
             gameObject.SetActive(true);
             StartCoroutine(FadeinCoroutine(endAction));
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void StartFadeOut(System.Action endAction)
         {
             StartCoroutine(FadeoutCoroutine(endAction));
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         #region Messy code

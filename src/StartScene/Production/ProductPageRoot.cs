@@ -38,24 +38,24 @@ namespace StartScene.Production
 			GetComponent<PageStackManager> ().ClearAllPage();
 			GetComponent<PageStackManager> ().PushPage (0, 1);
 			gameObject.SetActive (true);
-			m_ShowState = 1;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 
 		public override void ClosePage(){
 			GetComponent<PageStackManager> ().ClearAllPage();
 			gameObject.SetActive (false);
-			m_ShowState = 0;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 
 		public override void StartFadeIn(System.Action endAction){
 			gameObject.SetActive (true);
 			StartCoroutine (FadeInCoroutine (endAction));
-			m_ShowState = 1;
+			m_ShowState = SHOW_STATE_SHOW;
 		}	
 
 		public override void StartFadeOut(System.Action endAction){
 			StartCoroutine (FadeOutCoroutine (endAction));
-			m_ShowState = 0;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 
 		void Awake(){

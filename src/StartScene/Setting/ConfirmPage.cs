@@ -40,7 +40,7 @@ namespace StartScene.Setting {
 			this.GetComponent<CanvasGroup>().alpha = 1;
 			this.GetComponent<CanvasGroup>().interactable = true;
 			this.gameObject.SetActive(true);
-			m_ShowState = 1;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 		
 		public override void ClosePage()
@@ -48,20 +48,20 @@ namespace StartScene.Setting {
 			this.GetComponent<CanvasGroup>().alpha = 0;
 			this.GetComponent<CanvasGroup>().interactable = false;
 			this.gameObject.SetActive(false);
-			m_ShowState = 0;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 		
 		public override void StartFadeIn (System.Action endAction)
 		{
 			this.gameObject.SetActive(true);
 			StartCoroutine(FadeinCoroutine(endAction));
-			m_ShowState = 1;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 		
 		public override void StartFadeOut (System.Action endAction)
 		{
 			StartCoroutine(FadeoutCoroutine(endAction));
-			m_ShowState = 0;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 		
 		void Awake()

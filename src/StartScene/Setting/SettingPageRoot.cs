@@ -97,7 +97,7 @@ namespace StartScene.Setting
             
             gameObject.SetActive(true);
 
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
         
         public override void ClosePage()
@@ -116,7 +116,7 @@ namespace StartScene.Setting
 
             gameObject.SetActive(false);
 
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         public override void StartFadeIn(System.Action endAction)
@@ -125,14 +125,14 @@ namespace StartScene.Setting
 
             StartCoroutine(FadeInCoroutine(endAction));
 
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
         
         public override void StartFadeOut(System.Action endAction)
         {
             StartCoroutine(FadeOutCoroutine(endAction));
 
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         void Awake()

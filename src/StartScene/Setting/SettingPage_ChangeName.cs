@@ -57,27 +57,27 @@ namespace StartScene.Setting
             this.GetComponent<CanvasGroup>().interactable = true;
             // an earlier fade-out (another tab chosen) left the alpha at 0
             this.GetComponent<CanvasGroup>().alpha = 1;
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
         {
             this.GetComponent<CanvasGroup>().interactable = false;
             this.gameObject.SetActive(false);
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         public override void StartFadeIn(Action endAction)
         {
             this.gameObject.SetActive(true);
             StartCoroutine(FadeInCoroutine(endAction));
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void StartFadeOut(Action endAction)
         {
             StartCoroutine(FadeOutCoroutine(endAction));
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
         
         /// <summary>

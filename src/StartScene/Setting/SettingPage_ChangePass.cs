@@ -51,27 +51,27 @@ namespace StartScene.Setting
             this.gameObject.SetActive(true);
             ResetVars();
             this.GetComponent<CanvasGroup>().interactable = true;
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void ClosePage()
         {
             this.GetComponent<CanvasGroup>().interactable = false;
             this.gameObject.SetActive(false);
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
 
         public override void StartFadeIn(Action endAction)
         {
             this.gameObject.SetActive(true);
             StartCoroutine(FadeInCoroutine(endAction));
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
 
         public override void StartFadeOut(Action endAction)
         {
             StartCoroutine(FadeOutCoroutine(endAction));
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
         
         public override void SetIntent(System.Object obj)

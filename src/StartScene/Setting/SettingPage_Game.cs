@@ -42,27 +42,27 @@ namespace StartScene.Setting
 			gameObject.SetActive(true);
             ResetVars();
             GetComponent<CanvasGroup>().interactable = true;
-			m_ShowState = (int)SHOWSTATE.Showing;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 		
 		public override void ClosePage ()
 		{
             GetComponent<CanvasGroup>().interactable = false;
 			gameObject.SetActive(false);
-			m_ShowState = (int)SHOWSTATE.Closed;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 		
 		public override void StartFadeIn (Action endAction)
 		{
 			gameObject.SetActive(true);
 			StartCoroutine( FadeInCoroutine(endAction) );
-			m_ShowState = (int)SHOWSTATE.Showing;
+			m_ShowState = SHOW_STATE_SHOW;
 		}
 		
 		public override void StartFadeOut (Action endAction)
 		{
 			StartCoroutine( FadeOutCoroutine(endAction) );
-			m_ShowState = (int)SHOWSTATE.Closed;
+			m_ShowState = SHOW_STATE_HIDE;
 		}
 
 

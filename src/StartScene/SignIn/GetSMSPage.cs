@@ -60,25 +60,25 @@ namespace StartScene.SignIn
             gameObject.SetActive(true);
             GetComponent<CanvasGroup>().interactable = true;
             ResetVars();
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
         public override void ClosePage()
         {
             GetComponent<CanvasGroup>().interactable = false;
             gameObject.SetActive(false);
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
         public override void StartFadeIn(System.Action endAction)
         {
             gameObject.SetActive(true);
             StartCoroutine(FadeInCoroutine(endAction));
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
 
         }
         public override void StartFadeOut(System.Action endAction)
         {
             StartCoroutine(FadeOutCoroutine(endAction));
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
 
         }
 

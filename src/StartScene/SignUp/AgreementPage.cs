@@ -30,7 +30,7 @@ namespace StartScene.SignUp
             GetComponent<CanvasGroup>().alpha = 1;
             GetComponent<CanvasGroup>().interactable = true;
             gameObject.SetActive(true);
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
         public override void ClosePage()
         {
@@ -38,18 +38,18 @@ namespace StartScene.SignUp
             GetComponent<CanvasGroup>().interactable = false;
 
             gameObject.SetActive(false);
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
         public override void StartFadeIn(System.Action endAction)
         {
             gameObject.SetActive(true);
             StartCoroutine(FadeinCoroutine(endAction));
-            m_ShowState = 1;
+            m_ShowState = SHOW_STATE_SHOW;
         }
         public override void StartFadeOut(System.Action endAction)
         {
             StartCoroutine(FadeoutCoroutine(endAction));
-            m_ShowState = 0;
+            m_ShowState = SHOW_STATE_HIDE;
         }
         void Awake()
         {

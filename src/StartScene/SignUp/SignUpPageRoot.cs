@@ -33,25 +33,25 @@ public class SignUpPageRoot : PageBaseClass {
 		GetComponent<PageStackManager>().PushPage((int)SignUpPage.GET_SMS_VALUE, 1, m_Intent);
 
 		gameObject.SetActive(true);
-		m_ShowState = ShowState.SHOW;
+		m_ShowState = SHOW_STATE_SHOW;
 	}
 
 	public override void ClosePage(){
 		GetComponent<PageStackManager>().ClearAllPage();
 		gameObject.SetActive(false);
-		m_ShowState = ShowState.HIDE;
+		m_ShowState = SHOW_STATE_HIDE;
 	}
 
 	public override void StartFadeIn(Action endAction)
 	{
 		gameObject.SetActive(true);
 		StartCoroutine(FadeInCoroutine(endAction));
-		m_ShowState = ShowState.SHOW;
+		m_ShowState = SHOW_STATE_SHOW;
 	}
 
 	public override void StartFadeOut(Action endAction){
 		StartCoroutine( FadeOutCoroutine(endAction));
-		m_ShowState = ShowState.HIDE;
+		m_ShowState = SHOW_STATE_HIDE;
 	}
 
 
