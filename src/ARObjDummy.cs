@@ -94,7 +94,7 @@ public class ARObjDummy : MonoBehaviour
 					StartCoroutine(DelayRecheck());
 				}
 				// Outside the chain above, so an object with no delay follows a hand-over too.
-				if(m_bDetected && m_TrackableType == 2 && m_MutexGroup.IsRootChanged())
+				if(m_bDetected && m_TrackableType == TrackableType.Plane && m_MutexGroup.IsRootChanged())
 				{
 					ChangeARRoot();
 				}
@@ -144,7 +144,7 @@ public class ARObjDummy : MonoBehaviour
 	{
 		if(m_OpeningParticleIndex>=0)
 		{
-			if(m_TrackableType == 2)
+			if(m_TrackableType == TrackableType.Plane)
 			{
 				m_Manager.PlayIntroParticleEff(m_OpeningParticleIndex,m_MutexGroup.GetRootObj());
 			}
@@ -218,7 +218,7 @@ public class ARObjDummy : MonoBehaviour
 	
 	bool GetDetectedStat()
 	{
-		if(m_TrackableType == 2)
+		if(m_TrackableType == TrackableType.Plane)
 		{
 			GameObject rootObj = m_MutexGroup.GetDetectedRoot();
 			if(rootObj != null)
@@ -255,7 +255,7 @@ public class ARObjDummy : MonoBehaviour
 		m_ObjPool = objPool;
 		// Type 2 stays where it is in the hierarchy because its root can change at run time. Other
 		// types are parented under the trackable's own object.
-		if(m_TrackableType == 2)
+		if(m_TrackableType == TrackableType.Plane)
 		{
 			m_MutexGroup.Init();
 			m_ConnectRootObj = gameObject; 
@@ -288,7 +288,7 @@ public class ARObjDummy : MonoBehaviour
 			if(objInstance!=null)
 			{
 				// The pooled object may still sit on the target that showed it last.
-				if(m_TrackableType == 2)
+				if(m_TrackableType == TrackableType.Plane)
 					ChangeARRoot();
 				objInstance.SetVisble(m_bVis, m_Manager);
 			}
@@ -319,7 +319,7 @@ public class ARObjDummy : MonoBehaviour
 	
 	public void ConnectToARRoot( Camera camera)
 	{
-		if(m_TrackableType != 2)
+		if(m_TrackableType != TrackableType.Plane)
 			m_ConnectRootObj = m_TrackBehaviour.gameObject;
 		else 
 			{
@@ -335,7 +335,7 @@ public class ARObjDummy : MonoBehaviour
 	
 	void ChangeARRoot()
 	{ // only used by m_MutexGroup
-		if(m_TrackableType == 2)
+		if(m_TrackableType == TrackableType.Plane)
 		{
 			m_ConnectRootObj = m_MutexGroup.GetRootObj();
 			if(m_ConnectRootObj == null)
@@ -463,7 +463,7 @@ public class ARObjDummy : MonoBehaviour
 	
 	public void SetTrackerObject(int index, GameObject obj)
 	{
-		if(m_TrackableType == 2)
+		if(m_TrackableType == TrackableType.Plane)
 		{
 			if(index >= 0)
 				m_MutexGroup.SetTrackableObj(index, obj);
@@ -472,7 +472,7 @@ public class ARObjDummy : MonoBehaviour
 	
 	public void SetTrackerDetected(int index)
 	{
-		if(m_TrackableType == 2)
+		if(m_TrackableType == TrackableType.Plane)
 		{
 			m_MutexGroup.SetTrackerDetected(index);
 		}
@@ -480,7 +480,7 @@ public class ARObjDummy : MonoBehaviour
 	
 	public void SetTrackerLost(int index)
 	{
-		if(m_TrackableType == 2)
+		if(m_TrackableType == TrackableType.Plane)
 		{
 			m_MutexGroup.SetTrackerLost(index);
 		}
@@ -491,7 +491,7 @@ public class ARObjDummy : MonoBehaviour
 		
 		// Non-mutex objects have one trackable, so index 0 is always returned. For mutex objects,
 		// -1 means the name was not found.
-		if(m_TrackableType != 2)
+		if(m_TrackableType != TrackableType.Plane)
 			return 0;
 		
 		for(int i=0; i<m_MutexGroup.m_TrackableNames.Length ; ++i)
@@ -507,7 +507,7 @@ public class ARObjDummy : MonoBehaviour
 	{
 		outlist.Clear();
 		
-		if(m_TrackableType != 2)
+		if(m_TrackableType != TrackableType.Plane)
 		{
 			outlist.Add(m_TrackableName);
 		}
