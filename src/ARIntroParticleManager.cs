@@ -50,7 +50,7 @@ public class ARIntroParticleManager : MonoBehaviour
 		m_particleObjs = new GameObject[m_ParticlePrefab.Length];
 		for(int i = 0; i < m_ParticlePrefab.Length; ++i)
 		{
-			m_particleObjs[i] = GameObject.Instantiate(m_ParticlePrefab[i]) as GameObject;
+			m_particleObjs[i] = GameObject.Instantiate(m_ParticlePrefab[i]);
 			m_particleObjs[i].SetActive(false);
 			m_particleObjs[i].transform.localPosition = Vector3.zero;
 			m_particleObjs[i].transform.localRotation = Quaternion.identity;
@@ -71,7 +71,7 @@ public class ARIntroParticleManager : MonoBehaviour
 		m_particleObjs = new GameObject[m_ParticlePrefab.Length];
 		for(int i = 0; i < m_ParticlePrefab.Length; ++i)
 		{
-			m_particleObjs[i] = GameObject.Instantiate(m_ParticlePrefab[i]) as GameObject;
+			m_particleObjs[i] = GameObject.Instantiate(m_ParticlePrefab[i]);
 			m_particleObjs[i].SetActive(false);
 			m_particleObjs[i].transform.localPosition = Vector3.zero;
 			m_particleObjs[i].transform.localRotation = Quaternion.identity;

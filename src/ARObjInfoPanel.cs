@@ -36,11 +36,6 @@ public class ARObjInfoPanel : MonoBehaviour {
         m_PageTex2ID = Shader.PropertyToID("_PageTex2");
         m_PagePropertiesID = Shader.PropertyToID("_PageProperties");
 
-        int len = m_Pages.Length;
-        // len is clamped to the shortest of the three arrays but is not used after this point.
-        len = len > (int)m_PageIndex.Length ? m_PageIndex.Length : len;
-        len = len > (int)m_LocaleIndex.Length ? m_LocaleIndex.Length : len;
-
         m_PageMapping.Clear();
         m_LocalePageNumf.Clear();
         // If the three parallel arrays differ in length, both maps stay empty, so every locale

@@ -25,7 +25,7 @@ public class ARObjPool : MonoBehaviour {
 		/// </summary>
 		public ARObjInstance(GameObject prefabObj, GameObject parentNode,int id,  float time, string idname)
 		{
-			m_GameObj = (GameObject)GameObject.Instantiate(prefabObj);
+			m_GameObj = GameObject.Instantiate(prefabObj);
 			m_bInUse = true;
 			SetupInstance(parentNode, id);
 			m_RefTime = time;

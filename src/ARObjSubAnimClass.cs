@@ -87,13 +87,13 @@ public class ARObjSubAnimClass : ARObjSubAnimBaseClass, IARObjAnimInterf
 
 		if (m_AnimObject != null)
 		{
-			m_Anim = m_AnimObject.GetComponent<Animation>() as Animation;
-			m_AnimEventClass = m_AnimObject.GetComponent<ObjAnimEventClass>() as ObjAnimEventClass;
+			m_Anim = m_AnimObject.GetComponent<Animation>();
+			m_AnimEventClass = m_AnimObject.GetComponent<ObjAnimEventClass>();
 		}
 		else
 		{
-			m_Anim = GetComponent<Animation>() as Animation;
-			m_AnimEventClass = GetComponent<ObjAnimEventClass>() as ObjAnimEventClass;
+			m_Anim = GetComponent<Animation>();
+			m_AnimEventClass = GetComponent<ObjAnimEventClass>();
 		}
 
 		if (m_Anim == null)
