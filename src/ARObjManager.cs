@@ -207,8 +207,8 @@ public class ARObjManager : MonoBehaviour {
                 //------------------------------------
                 if (tempscript.m_TrackableType != ARObjDummy.TrackableType.Plane)
                 {
-                    GameObject m_ARObjManager = m_TargetList[m_ObjMapping[tb.TrackableName]];
-					tempscript = m_ARObjManager.GetComponent<ARObjDummy>();
+                    GameObject targetObj = m_TargetList[m_ObjMapping[tb.TrackableName]];
+					tempscript = targetObj.GetComponent<ARObjDummy>();
 					tempscript.Init(tb, this, m_ConnectedObjScript.Count, this.GetComponent<ARObjPool>());
                 }
                 else
@@ -255,22 +255,22 @@ public class ARObjManager : MonoBehaviour {
             m_ARDatasetManager = this.GetComponent<ARDataSetManager>();
         }
 
-        List<string> m_DatasetList = Toolbox.Instance.GetDatasets();
-        Dictionary<string, bool> m_DataSetLocationState = new Dictionary<string, bool>();
+        List<string> datasetList = Toolbox.Instance.GetDatasets();
+        Dictionary<string, bool> dataSetLocationState = new Dictionary<string, bool>();
 
-        m_DataSetLocationState.Clear();
-        for (int i = 0; i < m_DatasetList.Count; i++)
+        dataSetLocationState.Clear();
+        for (int i = 0; i < datasetList.Count; i++)
         {
-            ResourceManager.DatasetInfo m_DataSetInfo = Toolbox.Instance.m_DatasetInfoManager.GetDatasetInfo(m_DatasetList[i]);
-            if (m_DataSetInfo == null)
+            ResourceManager.DatasetInfo dataSetInfo = Toolbox.Instance.m_DatasetInfoManager.GetDatasetInfo(datasetList[i]);
+            if (dataSetInfo == null)
                 continue;
 
-            bool bFromStoragePath = m_DataSetInfo.m_STORETYPE == 0 ? false : true;
+            bool bFromStoragePath = dataSetInfo.m_STORETYPE == 0 ? false : true;
 
-            m_DataSetLocationState.Add(m_DataSetInfo.DatasetLoadURL, bFromStoragePath);
+            dataSetLocationState.Add(dataSetInfo.DatasetLoadURL, bFromStoragePath);
         }
 
-        m_ARDatasetManager.LoadDatasetGroup(m_DataSetLocationState, AfterLoadDatasetAction);
+        m_ARDatasetManager.LoadDatasetGroup(dataSetLocationState, AfterLoadDatasetAction);
 	}
 
     private void AfterLoadDatasetAction()
@@ -284,35 +284,35 @@ public class ARObjManager : MonoBehaviour {
     /// </summary>
     private IEnumerator LoadTargetCoroutine()
     {
-        List<string> m_TargetsList = Toolbox.Instance.GetTargets();
+        List<string> targetNames = Toolbox.Instance.GetTargets();
 
-        for (int i = 0; i < m_TargetsList.Count; i++)
+        for (int i = 0; i < targetNames.Count; i++)
         {
-            ResourceManager.TargetAssetBundleInfo m_TargetAssetBundleInfo = Toolbox.Instance.m_TargetAssetInfoManager.GetTargetAssetInfo(m_TargetsList[i]);
-            ResourceManager.AssetLoadResultClass m_GenResult = new ResourceManager.AssetLoadResultClass();
-            yield return StartCoroutine(m_TargetAssetBundleInfo.InstantiateAssetsInstant(this, m_GenResult));
+            ResourceManager.TargetAssetBundleInfo targetAssetBundleInfo = Toolbox.Instance.m_TargetAssetInfoManager.GetTargetAssetInfo(targetNames[i]);
+            ResourceManager.AssetLoadResultClass genResult = new ResourceManager.AssetLoadResultClass();
+            yield return StartCoroutine(targetAssetBundleInfo.InstantiateAssetsInstant(this, genResult));
 
-            m_TargetList.Add(m_GenResult.m_GameObj);
+            m_TargetList.Add(genResult.m_GameObj);
         }
 
 
         //create dictionary mapping
-        List<string> m_TrackNames = new List<string>();
-        m_TrackNames.Clear();
+        List<string> trackNames = new List<string>();
+        trackNames.Clear();
         for (int i = 0; i < m_TargetList.Count; ++i)
         {
             ARObjDummy tempscript = m_TargetList[i].GetComponent<ARObjDummy>();
-            tempscript.GetTrackerNames(m_TrackNames);
-            for (int j = 0; j < m_TrackNames.Count; ++j)
+            tempscript.GetTrackerNames(trackNames);
+            for (int j = 0; j < trackNames.Count; ++j)
             {
-                m_ObjMapping.Add(m_TrackNames[j], i);
+                m_ObjMapping.Add(trackNames[j], i);
             }
         }
 
         yield return StartCoroutine(Init());
 
-        var m_Transit = Toolbox.RegisterComponent<SceneTransitScript>();
-        m_Transit.EndTransit(this.AfterEndTransitAction, 0);
+        var transit = Toolbox.RegisterComponent<SceneTransitScript>();
+        transit.EndTransit(this.AfterEndTransitAction, 0);
 
         StartCoroutine(SetCamFocusMode());
 
@@ -503,7 +503,7 @@ public class ARObjManager : MonoBehaviour {
         }
         else
         {
-            float m_ARYRot = m_ARTouchProcessor.ProcessYRotate(ref m_TouchEventProcessor.m_PointEvents);
+            float arYRot = m_ARTouchProcessor.ProcessYRotate(ref m_TouchEventProcessor.m_PointEvents);
             int lastDispObj = GetLastDispModel();
 
             if (lastDispObj >= 0)
@@ -514,7 +514,7 @@ public class ARObjManager : MonoBehaviour {
 
             if (lastDispObj >= 0)
             {
-                m_ConnectedObjScript[lastDispObj].RotateYAxi(m_ARYRot);
+                m_ConnectedObjScript[lastDispObj].RotateYAxi(arYRot);
             }
         }
 
