@@ -269,7 +269,7 @@ public class ARObjAnimClass : MonoBehaviour, IARObjAnimInterf
     IEnumerator TriggerAnimWatcher()
     {
         bool bFade = false;
-        string m_PostAnimName = m_IdleAnimName;
+        string postAnimName = m_IdleAnimName;
         // Reads m_bAbort every frame; setting it ends this loop on the next frame without playing
         // the post animation.
         while (Time.time < m_StartTime + m_TriggerAnimLength && !m_bAbort)
@@ -279,15 +279,15 @@ public class ARObjAnimClass : MonoBehaviour, IARObjAnimInterf
                 if (m_PostAniIndex < 0 || m_PostAniIndex >= m_TriggerAnimNames.Length)
                 {
                     m_PostAniIndex = -1;
-                    m_PostAnimName = m_IdleAnimName;
+                    postAnimName = m_IdleAnimName;
                 }
                 else
                 {
-                    m_PostAnimName = m_TriggerAnimNames[m_PostAniIndex];
+                    postAnimName = m_TriggerAnimNames[m_PostAniIndex];
                 }
 
                 bFade = true;
-                m_Anim.CrossFade(m_PostAnimName, m_FadeOutTime);
+                m_Anim.CrossFade(postAnimName, m_FadeOutTime);
             }
             yield return null;
         }
@@ -299,14 +299,14 @@ public class ARObjAnimClass : MonoBehaviour, IARObjAnimInterf
             if (m_PostAniIndex < 0 || m_PostAniIndex >= m_TriggerAnimNames.Length)
             {
                 m_PostAniIndex = -1;
-                m_PostAnimName = m_IdleAnimName;
+                postAnimName = m_IdleAnimName;
             }
             else
             {
-                m_PostAnimName = m_TriggerAnimNames[m_PostAniIndex];
+                postAnimName = m_TriggerAnimNames[m_PostAniIndex];
             }
 
-            m_Anim.Play(m_PostAnimName);
+            m_Anim.Play(postAnimName);
             bFade = true;
         }
 
