@@ -58,9 +58,9 @@ public class ARObjInfoPanel : MonoBehaviour {
 
         // Each locale's pages are sorted by page number so that list position equals page order;
         // pagevalue indexes this sorted list, not m_Pages.
-        foreach(KeyValuePair<int,List<PageIndexStruct>> addr in m_PageMapping)
+        foreach(KeyValuePair<int,List<PageIndexStruct>> localePages in m_PageMapping)
         {
-            addr.Value.Sort(
+            localePages.Value.Sort(
                (a, b) =>
                {
                    // Subtraction comparer; page numbers that are equal keep no guaranteed order,
@@ -68,7 +68,7 @@ public class ARObjInfoPanel : MonoBehaviour {
                    return a.m_PageIndex - b.m_PageIndex;
                }
                 );
-             m_LocalePageNumf.Add(addr.Key, System.Convert.ToSingle(addr.Value.Count));
+             m_LocalePageNumf.Add(localePages.Key, System.Convert.ToSingle(localePages.Value.Count));
         }
     }
 

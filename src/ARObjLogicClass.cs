@@ -153,20 +153,20 @@ public class ARObjLogicClass : MonoBehaviour {
         // A phase of -1 means "ignore m_Phase" and stores under key 0.
         int curPhase = phase < 0 ? 0 : phase;
         m_PhaseClickMapping.Add(curPhase, new Dictionary<int, List<LogicState>>());
-        Dictionary<int, List<LogicState>> addr = m_PhaseClickMapping[curPhase];
+        Dictionary<int, List<LogicState>> clickMapping = m_PhaseClickMapping[curPhase];
         for (int i = 0; i < m_ClickID.Length; ++i)
         {
             if (phase >= 0 && m_Phase[i] != phase)
             {
                 continue;
             }
-            if (!addr.ContainsKey(m_ClickID[i]))
+            if (!clickMapping.ContainsKey(m_ClickID[i]))
             {
-                addr.Add(m_ClickID[i], new List<LogicState>());
+                clickMapping.Add(m_ClickID[i], new List<LogicState>());
             }
             LogicState curState = new LogicState(m_ClickID[i], m_ClickAction[i], m_DestIndex[i], bInitPostState ? m_PostAnimIndex[i] : -1);
             InitStateCondition(m_CurrentStates[i], curState.m_CurrentStates);
-            addr[m_ClickID[i]].Add(curState);
+            clickMapping[m_ClickID[i]].Add(curState);
         }
     }
 
