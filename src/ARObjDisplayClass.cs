@@ -378,17 +378,17 @@ public class ARObjDisplayClass : MonoBehaviour, IARObjDisplayInterf
 		// The clamp to ±Screen.width keeps the normalised value in [-1,1]. On a 1000-px screen,
 		// 500 gives 0.5, and with m_ScaleRange.y = 3 the scale is 1 + 2*0.5 = 2.
 		m_CurScaleDistance = Mathf.Clamp(m_CurScaleDistance,-Screen.width,Screen.width);
-		float narmalizedscale = m_CurScaleDistance/Screen.width ; // Value will be from -1 -1
+		float normalizedscale = m_CurScaleDistance/Screen.width ; // Value will be from -1 -1
 		float realscale = 1.0f ;
-		if(narmalizedscale<0.0f)
+		if(normalizedscale<0.0f)
 		{
 			// Pinching in moves toward m_ScaleRange.x and spreading out moves toward
 			// m_ScaleRange.y. Both sides equal 1 at zero, so the mapping has no step there.
-			realscale = 1.0f + (m_ScaleRange.x - 1.0f)* -narmalizedscale;
+			realscale = 1.0f + (m_ScaleRange.x - 1.0f)* -normalizedscale;
 		}
 		else
 		{
-			realscale = 1.0f + (m_ScaleRange.y - 1.0f)* narmalizedscale;
+			realscale = 1.0f + (m_ScaleRange.y - 1.0f)* normalizedscale;
 		}
 		 
 		m_PointerPos[0] = pos0;
