@@ -36,11 +36,6 @@ public class ARObjInfoPanel : MonoBehaviour {
         m_PageTex2ID = Shader.PropertyToID("_PageTex2");
         m_PagePropertiesID = Shader.PropertyToID("_PageProperties");
 
-        int len = m_Pages.Length;
-        // len is clamped to the shortest of the three arrays but is not used after this point.
-        len = len > (int)m_PageIndex.Length ? m_PageIndex.Length : len;
-        len = len > (int)m_LocaleIndex.Length ? m_LocaleIndex.Length : len;
-
         m_PageMapping.Clear();
         m_LocalePageNumf.Clear();
         // If the three parallel arrays differ in length, both maps stay empty, so every locale
@@ -63,9 +58,9 @@ public class ARObjInfoPanel : MonoBehaviour {
 
         // Each locale's pages are sorted by page number so that list position equals page order;
         // pagevalue indexes this sorted list, not m_Pages.
-        foreach(KeyValuePair<int,List<PageIndexStruct>> addr in m_PageMapping)
+        foreach(KeyValuePair<int,List<PageIndexStruct>> localePages in m_PageMapping)
         {
-            addr.Value.Sort(
+            localePages.Value.Sort(
                (a, b) =>
                {
                    // Subtraction comparer; page numbers that are equal keep no guaranteed order,
@@ -73,7 +68,7 @@ public class ARObjInfoPanel : MonoBehaviour {
                    return a.m_PageIndex - b.m_PageIndex;
                }
                 );
-             m_LocalePageNumf.Add(addr.Key, System.Convert.ToSingle(addr.Value.Count));
+             m_LocalePageNumf.Add(localePages.Key, System.Convert.ToSingle(localePages.Value.Count));
         }
     }
 
