@@ -83,9 +83,9 @@ namespace StartScene.SignUp
                 m_SMSCode = Intent.m_SMSCode;
                 if (Intent.m_PopReturnValue == (int)ReturnValue.SIGNUP_TO_GET)
                 {
-                    SignupPageIntent obj1 = new SignupPageIntent();
-                    obj1.m_PhoneNumber = string.Empty;
-                    m_ParentPageStack.ReplacePage((int)SignUpPage.GET_SMS_VALUE, 0, obj1);
+                    SignupPageIntent newIntent = new SignupPageIntent();
+                    newIntent.m_PhoneNumber = string.Empty;
+                    m_ParentPageStack.ReplacePage((int)SignUpPage.GET_SMS_VALUE, 0, newIntent);
                 }
                 else if(Intent.m_PopReturnValue == (int)ReturnValue.SIGNUP_SUCCESS_TO_SIGNIN)
                 {
